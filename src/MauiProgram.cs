@@ -1,0 +1,66 @@
+using BarcodeScanning;
+using CommunityToolkit.Maui;
+using CommunityToolkit.Mvvm.Messaging;
+using Firebase;
+using LiveChartsCore.SkiaSharpView.Maui;
+using Microsoft.Extensions.Logging;
+using Microsoft.Maui.LifecycleEvents;
+using Plugin.Firebase.CloudMessaging;
+using Plugin.Firebase.CloudMessaging.EventArgs;
+using SkiaSharp.Views.Maui.Controls.Hosting;
+using TcIoTCommunicator.Helpers;
+using Microsoft.Maui.Graphics;
+using Microsoft.Maui.Hosting;
+using Plugin.Firebase.Core.Platforms.Android;
+using Android.App;
+
+namespace TcIoTCommunicator;
+
+public static class MauiProgram
+{
+	public static MauiApp CreateMauiApp()
+	{
+		// Firebase registration adds an Android OnCreate hook, so Firebase is initialized when the
+		// activity is created, after this builder runs.
+		var builder = MauiApp.CreateBuilder(true)
+						.UseMauiApp<App>()
+						.UseLiveCharts()
+						.UseSkiaSharp()
+						.UseMauiCommunityToolkit()
+						.UseBarcodeScanning()
+						.RegisterFirebaseServices()
+						.ConfigureFonts(fonts =>
+						{
+							// App font
+							fonts.AddFont("OpenSans-Regular.ttf", "OpenSansRegular");
+							fonts.AddFont("OpenSans-Semibold.ttf", "OpenSansSemibold");
+						});
+
+		// Runs before Build, so all entries created afterwards get the change.
+		EntryHandler.AddDone();
+
+		// Subscribed once at startup; a tapped notification's title and body go out as a
+		// two-element message to any WeakReferenceMessenger recipient.
+		CrossFirebaseCloudMessaging.Current.NotificationTapped += (s, e) =>
+		{
+			WeakReferenceMessenger.Default.Send(new NotificationClickedMessage([e.Notification.Title, e.Notification.Body]));
+		};
+
+		return builder.Build();
+	}
+
+
+	// ------------------------ FIREBASE ------------------------
+
+	static MauiAppBuilder RegisterFirebaseServices(this MauiAppBuilder builder)
+	{
+		builder.ConfigureLifecycleEvents(events =>
+		{
+			// Initialize needs the Android activity, which is only available once OnCreate fires.
+			events.AddAndroid(android => android.OnCreate((activity, _) =>
+				CrossFirebase.Initialize(activity)));
+		});
+
+		return builder;
+	}
+}

@@ -1,0 +1,16 @@
+using TcIoTCommunicator.Constants;
+using TcIoTCommunicator.Helpers;
+using TcIoTCommunicator.ViewModels;
+
+namespace TcIoTCommunicator;
+
+public partial class MessagesView : ContentPage
+{
+	/// <summary>
+	/// Sets no BindingContext; every XAML binding here needs one assigned elsewhere.
+	/// </summary>
+	public MessagesView()
+	{
+		InitializeComponent();
+	}
+}

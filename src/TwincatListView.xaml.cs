@@ -1,0 +1,33 @@
+using System;
+
+using CommunityToolkit.Mvvm.Input;
+using Microsoft.Maui.Controls;
+
+namespace TcIoTCommunicator;
+
+public partial class TwincatListView : ContentPage
+{
+    public TwincatListView()
+    {
+        InitializeComponent();
+    }
+
+    /// <summary>
+    /// Flips when the margin animation finishes, so both lambdas see the pre-tap state.
+    /// </summary>
+    bool rotated = false;
+
+    private void ExFab_Clicked(object sender, EventArgs e)
+    {
+        _ = ((Button)sender).RotateTo(rotated ? 0 : -72, 250);
+        exFabButtonList.Animate("exFab",
+            t => {
+                int hintoo = Convert.ToInt32(t * 30);
+                // Closed: right margin goes -290 to 10; open: 0 to -300.
+                int target = rotated ? (hintoo * 10) * -1 : ((hintoo * 10) - 290);
+                return new Thickness(0, 0, target, 0);
+            },
+            newThickness => exFabButtonList.Margin = newThickness,
+                finished: (t, canceled) => rotated = !rotated);
+    }
+}
