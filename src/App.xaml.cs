@@ -126,7 +126,7 @@ namespace TcIoTCommunicator
                     var customAppActions = Settings.DefaultAppActions;
 
                     Settings.RecentConnections.FindAll(x => x.IsFavorite && !string.IsNullOrWhiteSpace(x.CustomConnectionName))
-                        .ForEach(x => customAppActions.Add(new AppAction(x.FavoriteIdentifier, Resources.Localization.LocalizationV2.LOCAppActionsCustomTitle, x.CustomConnectionName, "ic_star_appaction.png")));
+                        .ForEach(x => customAppActions.Add(new AppAction(x.FavoriteIdentifier, TcIoTCommunicator.Resources.Localization.LocalizationV2.LOCAppActionsCustomTitle, x.CustomConnectionName, "ic_star_appaction.png")));
 
                     // Not awaited, so any failure happens after this try block has finished and is
                     // not caught here.

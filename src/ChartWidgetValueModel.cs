@@ -39,6 +39,16 @@ public class ChartWidgetValueModel : INotifyPropertyChanged
 
     public ObservableCollection<ISeries> Series { get; set; }
 
+    public ChartWidgetValueModel()
+    {
+        Series = [];
+        XAxisList = [new Axis()];
+        YAxisList = [new Axis()];
+
+        ThemeChanged();
+        AppThemeHelper.Instance.ThemeChanged += OnAppThemeChanged;
+    }
+
     public int ChartHeight
     {
         get => chartHeight;

@@ -1,26 +1,16 @@
 using System;
 using System.Collections.Concurrent;
-using MQTTnet.Client;
 using MQTTnet.Packets;
 using MQTTnet.Protocol;
-using TcIoTCommunicator.Extensions;
 using TcIoTCommunicator.Models;
-using TcIoTCommunicator.Models.Widgets;
-using TcIoTCommunicator.Models.Widgets.DataListWidget;
-using TcIoTCommunicator.Models.Widgets.DataListWidget.Simple;
-using TcIoTCommunicator.Models.Widgets.SelectionWidget;
 
 using LiveChartsCore.SkiaSharpView.Maui;
 using Microsoft.Maui.Graphics;
 using MQTTnet.Exceptions;
-using TcIoTCommunicator.Fonts;
 using TcIoTCommunicator.Helpers;
 using TcIoTCommunicator.Helpers.ValueConverter;
-using TcIoTCommunicator.Controls;
-using TcIoTCommunicator.Constants;
 using Microsoft.Maui.Media;
 using Microsoft.Maui.Storage;
-using TcIoTCommunicator.Models.MQTT;
 using Microsoft.Maui.Devices;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.Maui.Controls;

@@ -15,17 +15,6 @@ public partial class DataView
     public DataView()
     {
         this.InitializeComponent();
-        this.Loaded += this.OnPageLoaded;
-    }
-
-    private void OnPageLoaded(object sender, EventArgs e)
-    {
-        if (this.BindingContext is MainViewModel viewModel)
-        {
-            // Re-evaluates whether a connection can be added once the view has its binding
-            // context.
-            viewModel.AddConnectionCommand.NotifyCanExecuteChanged();
-        }
     }
 
     /// <summary>

@@ -28,7 +28,7 @@ namespace TcIoTCommunicator
         private readonly MqttService mqttService;
         private readonly Dictionary<string, ObservableCollection<double>> _observableValues;
 
-        private Timer timerHeartbeat;
+        private System.Threading.Timer timerHeartbeat;
 
         /// <summary>
         /// async void: an exception from the heartbeat send is not caught here and cannot be
@@ -57,6 +57,27 @@ namespace TcIoTCommunicator
         public Axis[] YAxisList { get; set; }
 
         public ObservableCollection<ISeries> Series { get; set; }
+
+        public GraphViewModel(MqttService mqttService, string deviceName, string streamName, IEnumerable<DataModel> values, string nestedStructName)
+        {
+            this.mqttService = mqttService;
+            _observableValues = [];
+            DeviceName = deviceName;
+            StreamName = streamName;
+            MonitoredData = values;
+            NestedStructName = nestedStructName;
+            Series = [];
+            XAxisList = [new Axis()];
+            YAxisList = [new Axis()];
+            LineSmoothness = Settings.GraphSmooth ? 1 : 0;
+
+            ThemeChanged();
+            AppThemeHelper.Instance.ThemeChanged += AppThemeHelper_ThemeChanged;
+            XAxisList.First().PropertyChanged += Chart_PropertyChanged;
+            YAxisList.First().PropertyChanged += Chart_PropertyChanged;
+
+            ReloadChart();
+        }
 
         /// <summary>
         /// A new frame is built on every read, so setting Stroke on one instance never changes
@@ -87,7 +108,7 @@ namespace TcIoTCommunicator
         private Command qrCodeToolbarItemCommand;
 
         [RelayCommand]
-        public async Task PageAppearingCommand()
+        public async Task PageAppearing()
         {
             try
             {
@@ -97,7 +118,7 @@ namespace TcIoTCommunicator
 
                 // Period 1000 with due time 0: the first heartbeat goes out at once, then one
                 // every second until the timer is paused on disappearing.
-                timerHeartbeat = new Timer(TimerHeartbeat_elapsed, null, 0, 1000);
+                timerHeartbeat = new System.Threading.Timer(TimerHeartbeat_elapsed, null, 0, 1000);
 
                 await mqttService.SubscribeToData(DeviceName, StreamName);
                 await mqttService.SendDeviceActive(DeviceName, StreamName);

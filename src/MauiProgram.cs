@@ -11,8 +11,10 @@ using SkiaSharp.Views.Maui.Controls.Hosting;
 using TcIoTCommunicator.Helpers;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Hosting;
+#if ANDROID
 using Plugin.Firebase.Core.Platforms.Android;
 using Android.App;
+#endif
 
 namespace TcIoTCommunicator;
 
@@ -56,9 +58,11 @@ public static class MauiProgram
 	{
 		builder.ConfigureLifecycleEvents(events =>
 		{
+#if ANDROID
 			// Initialize needs the Android activity, which is only available once OnCreate fires.
 			events.AddAndroid(android => android.OnCreate((activity, _) =>
 				CrossFirebase.Initialize(activity)));
+#endif
 		});
 
 		return builder;

@@ -1,6 +1,4 @@
-using TcIoTCommunicator.Constants;
 using TcIoTCommunicator.Helpers;
-using TcIoTCommunicator.ViewModels;
 
 namespace TcIoTCommunicator;
 

@@ -31,9 +31,9 @@ public partial class TwincatListView : ContentPage
 		templateResources.Add("twincatDeviceTemplate", twincatDeviceTemplate);
 		templateResources.Add("DataValue_TemplateSelector", templateSelector);
 
-		SetBinding(TitleProperty, "Title");
-		SetBinding(IsBusyProperty, "IsBusy");
-		SetBinding(IconImageSourceProperty, "Icon");
+		this.SetBinding(TitleProperty, "Title");
+		this.SetBinding(IsBusyProperty, "IsBusy");
+		this.SetBinding(IconImageSourceProperty, "Icon");
 		SetValue(Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
 		this.SetAppThemeColor(BackgroundColorProperty, Colors.White, Colors.Black);
 

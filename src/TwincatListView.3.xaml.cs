@@ -1,4 +1,3 @@
-using TcIoTCommunicator.ViewModels;
 using TcIoTCommunicator.Helpers;
 using CommunityToolkit.Maui.Behaviors;
 using Microsoft.Maui.Controls.Shapes;

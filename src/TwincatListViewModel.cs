@@ -1057,7 +1057,7 @@ namespace TcIoTCommunicator
             foreach (string element in subset)
             {
                 string[] subelement = element.Split("?");
-                dataList.Add(new DataModel(subelement[0], null, subelement[1]));
+                dataList.Add(new DataModel(subelement[0], null, subelement[1], subelement[0]));
             }
 
             MainThread.BeginInvokeOnMainThread(async () =>

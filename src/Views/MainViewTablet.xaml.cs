@@ -1,5 +1,4 @@
 using TcIoTCommunicator.Resources.Localization;
-using TcIoTCommunicator.ViewModel;
 
 namespace TcIoTCommunicator.Views;
 
