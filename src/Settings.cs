@@ -11,7 +11,7 @@ namespace TcIoTCommunicator
 	/// </summary>
 	public static class Settings
 	{
-		public static List<AppAction> DefaultAppActions => [];
+		public static List<AppAction> DefaultAppActions => [new AppAction("scan_qr_code_quick_action", TcIoTCommunicator.Resources.Localization.LocalizationV2.LOCAppActionsQrCodeTitle, TcIoTCommunicator.Resources.Localization.LocalizationV2.LOCAppActionsQrCodeSubTitle, "ic_qrcode_appaction.png")];
 
 		public static List<ConnectionDetailsModel> RecentConnections
 		{

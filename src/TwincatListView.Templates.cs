@@ -6,6 +6,43 @@ namespace TcIoTCommunicator
 {
     public partial class TwincatListView : ContentPage
     {
+        private sealed class DeviceTemplateLoader
+        {
+            public TwincatListView root;
+
+            public object LoadDataTemplate() => root.CreateDeviceItemView();
+        }
+
+        private sealed class HeaderTemplateLoader
+        {
+            public TwincatListView root;
+
+            public object LoadDataTemplate() => CreateTextRowTemplate().CreateContent();
+        }
+
+        /// <summary>
+        /// One star button per favourite; a tap loads and connects that favourite.
+        /// </summary>
+        private sealed class RecentConnectionTemplateLoader
+        {
+            public TwincatListView root;
+
+            public object LoadDataTemplate()
+            {
+                var button = new Button
+                {
+                    BackgroundColor = Constants.Color_PrivalixDarkGray,
+                    TextColor = Colors.White,
+                    HorizontalOptions = LayoutOptions.End
+                };
+                button.SetBinding(Button.TextProperty, new Binding("CustomConnectionName", converter: (IValueConverter)root.Resources["CutTextToXCharsConverter"]));
+                button.SetBinding(Button.CommandProperty, new Binding("BindingContext.FavoriteConnectionTappedCommand", source: root));
+                button.SetBinding(Button.CommandParameterProperty, new Binding("."));
+
+                return button;
+            }
+        }
+
         private static DataTemplate CreateTextRowTemplate()
         {
             return new DataTemplate(() =>

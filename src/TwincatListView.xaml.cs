@@ -7,6 +7,10 @@ namespace TcIoTCommunicator;
 
 public partial class TwincatListView : ContentPage
 {
+    private TwincatListView root;
+    private VerticalStackLayout exFabButtonList;
+    private Button exFab;
+
     public TwincatListView()
     {
         InitializeComponent();

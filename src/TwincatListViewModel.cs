@@ -171,6 +171,10 @@ namespace TcIoTCommunicator
                     // block below clears it on the main thread.
                     if (!IsBusy)
                     {
+                        // Marked as refreshing before IsBusy: the list's RefreshView runs the
+                        // Refresh command when IsBusy turns it on, and that must not start a
+                        // second connect beside this one.
+                        isRefreshing = true;
                         IsBusy = true;
 
                         // The new hash is stored before connecting, so a later call with the same
@@ -740,6 +744,9 @@ namespace TcIoTCommunicator
         public async Task LoadMachinesAsyncCyclic()
         {
             await mqttService.Disconnect();
+            // The loop below makes no attempt without connection details, so the list shows the
+            // missing-details state from here.
+            SettingsChangedUiUpdate(false);
             bool finished = false;
             bool fallback = false;
             // The loop stops once connected, when connection details are missing, when the app

@@ -1,0 +1,96 @@
+using PhoneHost;
+using TcIoTCommunicator.Resources.Localization;
+using TcIoTCommunicator.Views;
+
+namespace TcIoTCommunicator.Tests;
+
+/// <summary>
+/// The program from its start on the phone host: the device list connects to the broker of the
+/// preferences and lists what the devices publish.
+/// </summary>
+[Collection("broker")]
+public class AppStartTests(Broker broker)
+{
+    private const string Desc = "{\"Timestamp\":\"2024-05-13T10:15:30.123\",\"Online\":\"true\",\"Icon\":\"Gear\",\"PermittedUsers\":\"*\"}";
+
+    private static MainView Main => (MainView)((NavigationPage)Host.Window.Page).RootPage;
+
+    private static TwincatListViewModel List => (TwincatListViewModel)Main.Children[0].BindingContext;
+
+    private static DeviceModel Listed(string name) => List.ListTwincat.FirstOrDefault(d => d.Name == name);
+
+    [Fact]
+    public async Task DeviceListShowsTheDevicesOfTheBrokerAndDropsACleared()
+    {
+        await using var device = await broker.Connect();
+        await device.Publish($"{Phone.Topic}/Press/Main/Desc", Desc, retain: true);
+
+        Phone.Start(broker.Port);
+
+        await Phone.UntilToast(LocalizationV2.LOCTcListConnectionSuccess);
+        await Phone.Until(() => Listed("Press") != null, "the device is not listed");
+        var press = await Host.RunOnMain(() => Listed("Press"));
+        Assert.Equal(("Main", "online", new DateTime(2024, 5, 13, 10, 15, 30, 123)), (press.StreamName, press.Online, press.Timestamp));
+        Assert.Equal($"127.0.0.1:{broker.Port} ({LocalizationV2.LOCSettingsMainConnection})", List.ConnectionDetailsText);
+
+        await device.Publish($"{Phone.Topic}/Press/Main/Communicator/{Settings.DeviceId}/unreadMessages", "3", retain: true);
+        await Phone.Until(() => press.UnreadAlarms == 3, "the unread count is not shown");
+
+        await device.Publish($"{Phone.Topic}/Press/Main/Desc", "", retain: true);
+        await Phone.Until(() => Listed("Press") == null, "the cleared device is still listed");
+    }
+
+    [Fact]
+    public async Task SwipingADeviceAwayDeletesItsDataOnTheBroker()
+    {
+        await using var device = await broker.Connect($"{Phone.Topic}/Line/Main/#");
+        await device.Publish($"{Phone.Topic}/Line/Main/Desc", Desc, retain: true);
+        await device.Publish($"{Phone.Topic}/Line/Main/Json/Tx/Data", "{\"Values\":{\"n\":1}}", retain: true);
+        Phone.Start(broker.Port);
+        await Phone.Until(() => Listed("Line") != null, "the device is not listed");
+
+        await Host.RunOnMain(() => List.RemoveDeviceCommand.ExecuteAsync(Listed("Line")));
+
+        await device.WaitFor($"{Phone.Topic}/Line/Main/Messages/255", string.IsNullOrEmpty);
+        await device.WaitFor($"{Phone.Topic}/Line/Main/Json/Tx/Data", string.IsNullOrEmpty);
+        await device.WaitFor($"{Phone.Topic}/Line/Main/Desc", string.IsNullOrEmpty);
+        await Phone.Until(() => Listed("Line") == null, "the deleted device is still listed");
+    }
+
+    [Fact]
+    public async Task WithoutSettingsTheSettingsTabOpensAndDetailsAreMissing()
+    {
+        Phone.Start();
+
+        await Phone.Until(() => Main.CurrentPage == Main.Children[1], "the settings tab is not selected");
+        Assert.True(List.ShowConnectionDetailsMissing);
+    }
+
+    [Fact]
+    public async Task ABrokerThatIsDownShowsTheErrorAndIsReachedOnceItIsUp()
+    {
+        int port = Broker.FreePort();
+        Phone.Start(port);
+
+        await Phone.Until(() => List.IsDisconnected && List.IsDisconnectedErrorMessageFilled, "no connection error is shown");
+
+        using var late = new Broker(port);
+        await Phone.UntilToast(LocalizationV2.LOCTcListConnectionSuccess, 20);
+        await Phone.Until(() => !List.IsDisconnected, "still disconnected");
+
+        int toasts = Host.Toasts.Count(t => t.Text == LocalizationV2.LOCTcListConnectionSuccess);
+        await Host.RunOnMain(() => List.RefreshCommand.ExecuteAsync(null));
+        await Phone.Until(() => Host.Toasts.Count(t => t.Text == LocalizationV2.LOCTcListConnectionSuccess) > toasts, "refresh did not reconnect");
+    }
+
+    [Fact]
+    public async Task ATabletGetsTheFlyoutWithTheListAndTheSettings()
+    {
+        Phone.Start(broker.Port, tablet: true);
+
+        var tablet = Assert.IsType<MainViewTablet>(Host.Window.Page);
+        Assert.IsType<TwincatListView>(((NavigationPage)tablet.Flyout).RootPage);
+        Assert.IsType<SettingsView>(((NavigationPage)tablet.Detail).RootPage);
+        await Phone.UntilToast(LocalizationV2.LOCTcListConnectionSuccess);
+    }
+}

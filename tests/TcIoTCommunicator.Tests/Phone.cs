@@ -1,0 +1,64 @@
+using System.Text.Json.Nodes;
+using PhoneHost;
+
+namespace TcIoTCommunicator.Tests;
+
+/// <summary>
+/// Starts the app on the phone host (stubs/PhoneHost) with a fresh preferences file, and waits for
+/// what the user would see.
+/// </summary>
+public static class Phone
+{
+    public const string Topic = "Plant";
+
+    /// <summary>
+    /// A fresh launch. With a broker port the preferences hold its connection settings, as if entered
+    /// before; extra preference values may be given.
+    /// </summary>
+    public static void Start(int? brokerPort = null, bool tablet = false, params (string Key, object Value)[] preferences)
+    {
+        string folder = Directory.CreateTempSubdirectory("phone").FullName;
+        var prefs = new JsonObject();
+        if (brokerPort != null)
+        {
+            prefs["BrokerAddress"] = "127.0.0.1";
+            prefs["BrokerPort"] = brokerPort;
+            prefs["BrokerTopic"] = Topic;
+        }
+        foreach (var (key, value) in preferences)
+            prefs[key] = JsonValue.Create(value);
+        File.WriteAllText(Path.Combine(folder, "preferences.json"), prefs.ToJsonString());
+
+        while (Host.Answers.TryDequeue(out _)) { }
+        if (Host.Window != null)
+        {
+            // The previous app is left the way the user closes it, so its broker connection ends.
+            Host.RunOnMain(async () =>
+            {
+                if (Host.Window.Page is NavigationPage navigation)
+                    await navigation.PopToRootAsync(false);
+            }).GetAwaiter().GetResult();
+            Host.Back();
+        }
+        Host.Start(new HostOptions { DataFolder = folder, Tablet = tablet, Echo = false });
+    }
+
+    /// <summary>Waits until the condition, read on the main thread, holds.</summary>
+    public static async Task Until(Func<bool> condition, string what, int seconds = 15)
+    {
+        var deadline = DateTime.UtcNow.AddSeconds(seconds);
+        while (!await Host.RunOnMain(condition))
+        {
+            if (DateTime.UtcNow > deadline)
+                throw new TimeoutException($"{what}; the phone showed:\n{string.Join("\n", Host.Lines.TakeLast(30))}");
+            await Task.Delay(50);
+        }
+    }
+
+    public static Task UntilPrinted(string text, int seconds = 15) => Until(() => Host.Lines.Any(l => l.Contains(text)), $"no \"{text}\"", seconds);
+
+    public static Task UntilToast(string text, int seconds = 15) => Until(() => Host.Toasts.Any(t => t.Text == text), $"no toast \"{text}\"", seconds);
+
+    /// <summary>The page on top of the screen (the innermost page shown).</summary>
+    public static Page Top => Host.OnScreen.LastOrDefault();
+}
