@@ -96,8 +96,6 @@ namespace TcIoTCommunicator
             IsDisconnected = !mqttService.IsConnected;
 
             this.mqttService = mqttService;
-            this.mqttService.ConnectionClosed += MqttService_ConnectionClosed;
-            this.mqttService.ConnectionOpened += MqttService_ConnectionOpened;
 
             Data = new ObservableCollection<DataModel>();
 
@@ -966,6 +964,8 @@ namespace TcIoTCommunicator
             ViewEnabled = true;
 
             mqttService.DataReceived += MqttService_DataReceived;
+            mqttService.ConnectionClosed += MqttService_ConnectionClosed;
+            mqttService.ConnectionOpened += MqttService_ConnectionOpened;
             // The heartbeat fires at once and then every 1000 ms. A new timer is created on each
             // appearance.
             timerHeartbeat = new Timer(TimerHeartbeat_elapsed, null, 0, 1000);
@@ -1019,8 +1019,7 @@ namespace TcIoTCommunicator
             mqttService.DataReceived -= MqttService_DataReceived;
             // The timer is stopped, not disposed. PageAppearing replaces it with a new one.
             timerHeartbeat.Change(Timeout.Infinite, Timeout.Infinite);
-            // The connection handlers were attached in the constructor. After this call they are
-            // no longer attached for this instance.
+            // The connection handlers are attached again by PageAppearing.
             mqttService.ConnectionOpened -= MqttService_ConnectionOpened;
             mqttService.ConnectionClosed -= MqttService_ConnectionClosed;
             WeakReferenceMessenger.Default.Unregister<TriggerSendCommandMessage>(this);
@@ -1116,7 +1115,7 @@ namespace TcIoTCommunicator
                         break;
                 }
             }
-            else if (value.ReadOnly)
+            else if (value.ReadOnly && value.Value is not string[])
                 NavigationService.GetInstance().ShowAlert(value.DisplayName, value.Value.ToString() + " " + value.Unit, Resources.Localization.LocalizationV2.LOCOkButton);
             else if (value.Value is string)
             {
