@@ -50,7 +50,17 @@ public partial class DataView : ContentPage
 			PlugWidgetTemplate = plugWidgetTemplate,
 			VentilationWidgetTemplate = ventilationWidgetTemplate,
 			ChargingStationWidgetTemplate = chargingStationWidgetTemplate,
-			EnergyMonitoringWidgetTemplate = energyMonitoringWidgetTemplate
+			EnergyMonitoringWidgetTemplate = energyMonitoringWidgetTemplate,
+			BoolSwitchTemplate = CreateBoolSwitchTemplate(),
+			NestedStructTemplate = CreateNestedStructTemplate(),
+			RgbwWidgetTemplate = CreateRgbwWidgetTemplate(),
+			LedWidgetTemplate = CreateLedWidgetTemplate(),
+			BlindsWidgetTemplate = CreateBlindsWidgetTemplate(),
+			AcWidgetTemplate = CreateAcWidgetTemplate(),
+			TimeSwitchWidgetTemplate = CreateTimeSwitchWidgetTemplate(),
+			ChartWidgetTemplate = CreateChartWidgetTemplate(),
+			GeneralWidgetTemplate = CreateGeneralWidgetTemplate(),
+			UnknownWidgetTemplate = CreateUnknownWidgetTemplate()
 		};
 
 		// The converters the templates look up are application resources (Styles.xaml); the page

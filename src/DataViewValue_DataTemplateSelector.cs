@@ -26,17 +26,45 @@ public class DataViewValue_DataTemplateSelector : DataTemplateSelector
 
     public DataTemplate EnergyMonitoringWidgetTemplate { get; set; }
 
+    public DataTemplate BoolSwitchTemplate { get; set; }
+
+    public DataTemplate NestedStructTemplate { get; set; }
+
+    public DataTemplate RgbwWidgetTemplate { get; set; }
+
+    public DataTemplate LedWidgetTemplate { get; set; }
+
+    public DataTemplate BlindsWidgetTemplate { get; set; }
+
+    public DataTemplate AcWidgetTemplate { get; set; }
+
+    public DataTemplate TimeSwitchWidgetTemplate { get; set; }
+
+    public DataTemplate ChartWidgetTemplate { get; set; }
+
+    public DataTemplate GeneralWidgetTemplate { get; set; }
+
+    /// <summary>
+    /// A widget whose type the app does not know (WidgetType.None).
+    /// </summary>
+    public DataTemplate UnknownWidgetTemplate { get; set; }
+
     protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
     {
         if (item is not DataModel dataModel)
             return GeneralTwinCatDeviceTemplate;
 
-        // Value_BoolSwitch and NestedStruct have no template of their own yet.
         if (dataModel.ValueType != DataModelValueType.Widget)
-            return ValueTemplate;
+        {
+            DataTemplate valueTemplate = dataModel.ValueType switch
+            {
+                DataModelValueType.Value_BoolSwitch => BoolSwitchTemplate,
+                DataModelValueType.NestedStruct => NestedStructTemplate,
+                _ => null
+            };
+            return valueTemplate ?? ValueTemplate;
+        }
 
-        // RGBW, LED, Blinds, AC, TimeSwitch, Chart, General and None (unknown widget) have no
-        // template of their own yet.
         DataTemplate widgetTemplate = dataModel.WidgetType switch
         {
             DataModelWidgetType.Lighting => LightingWidgetTemplate,
@@ -45,6 +73,14 @@ public class DataViewValue_DataTemplateSelector : DataTemplateSelector
             DataModelWidgetType.Ventilation => VentilationWidgetTemplate,
             DataModelWidgetType.ChargingStation => ChargingStationWidgetTemplate,
             DataModelWidgetType.EnergyMonitoring => EnergyMonitoringWidgetTemplate,
+            DataModelWidgetType.RGBW => RgbwWidgetTemplate,
+            DataModelWidgetType.LED => LedWidgetTemplate,
+            DataModelWidgetType.Blinds => BlindsWidgetTemplate,
+            DataModelWidgetType.AC => AcWidgetTemplate,
+            DataModelWidgetType.TimeSwitch => TimeSwitchWidgetTemplate,
+            DataModelWidgetType.Chart => ChartWidgetTemplate,
+            DataModelWidgetType.General => GeneralWidgetTemplate,
+            DataModelWidgetType.None => UnknownWidgetTemplate,
             _ => null
         };
 
