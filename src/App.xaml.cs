@@ -208,6 +208,20 @@ namespace TcIoTCommunicator
         }
 
         /// <summary>
+        /// The app is opened with a link of its scheme (Constants.CustomUrlAppScheme). A navigation
+        /// link is handed on like a scanned one: the device list opens the device, data path or
+        /// graph once the device is listed.
+        /// </summary>
+        protected override void OnAppLinkRequestReceived(Uri uri)
+        {
+            base.OnAppLinkRequestReceived(uri);
+
+            string[] navigation = AppOpenedByUrlMessage.ParseNavigationLink(uri.OriginalString);
+            if (navigation != null)
+                WeakReferenceMessenger.Default.Send(new AppOpenedByUrlMessage(navigation));
+        }
+
+        /// <summary>
         /// Acts on a pending shortcut id. The QR id opens the scan on the settings view model. A
         /// favourite's identifier loads that connection and refreshes the tree. Each step checks
         /// the page layout before touching it and does nothing if the layout doesn't match.

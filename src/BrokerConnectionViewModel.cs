@@ -295,41 +295,9 @@ namespace TcIoTCommunicator
                     BarcodeResult result = e.BarcodeResults.First();
 
                     // --- Check for a navigation link ---
-                    if (result.RawValue.Split("://")[0].Equals("tciotcommunicator") &&
-                        result.RawValue.Contains("/navigate"))
+                    string[] navigation = AppOpenedByUrlMessage.ParseNavigationLink(result.RawValue);
+                    if (navigation != null)
                     {
-                        string qrCodeData = result.RawValue;
-
-                        string navigateDevice = "";
-                        string navigateData = "";
-                        string navigateMonitoring = "";
-
-                        if (qrCodeData != null)
-                        {
-                            if (qrCodeData.Contains("/navigate"))
-                            {
-                                string[] qrCodeSections = qrCodeData.Split("&");
-                                foreach (string section in qrCodeSections)
-                                {
-                                    if (section.Contains("device="))
-                                    {
-                                        navigateDevice = section.Split("=")[1];
-                                        continue;
-                                    }
-                                    if (section.Contains("data="))
-                                    {
-                                        navigateData = section.Split("=")[1];
-                                        continue;
-                                    }
-                                    if (section.Contains("monitoring="))
-                                    {
-                                        navigateMonitoring = section.Split("=")[1];
-                                        continue;
-                                    }
-                                }
-                            }
-                        }
-
                         Microsoft.Maui.ApplicationModel.MainThread.BeginInvokeOnMainThread(async () =>
                         {
                             await NavigationService.GetInstance().PopAsync();
@@ -337,7 +305,7 @@ namespace TcIoTCommunicator
 
                         // Create Alert View for QR Code URI
                         var weakReferenceMessenger = WeakReferenceMessenger.Default;
-                        weakReferenceMessenger.Send(new AppOpenedByUrlMessage(new string[] { navigateDevice, navigateData, navigateMonitoring }));
+                        weakReferenceMessenger.Send(new AppOpenedByUrlMessage(navigation));
                         return;
                     }
 

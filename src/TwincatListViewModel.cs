@@ -1064,7 +1064,7 @@ namespace TcIoTCommunicator
             foreach (string element in subset)
             {
                 string[] subelement = element.Split("?");
-                dataList.Add(new DataModel(subelement[0], null, subelement[1], subelement[0]));
+                dataList.Add(new DataModel(subelement[0], string.Empty, subelement[1], subelement[0]));
             }
 
             MainThread.BeginInvokeOnMainThread(async () =>
@@ -1363,7 +1363,11 @@ namespace TcIoTCommunicator
                 DeviceModel deviceModel = ListTwincat.FirstOrDefault(d => d.Name == device);
                 if (deviceModel != null)
                 {
-                    if (!string.IsNullOrWhiteSpace(RequestOpenDataPath) && string.IsNullOrWhiteSpace(RequestOpenDataMonitoring))
+                    if (string.IsNullOrWhiteSpace(RequestOpenDataPath) && string.IsNullOrWhiteSpace(RequestOpenDataMonitoring))
+                    {
+                        JumpToDeviceView(deviceModel);
+                    }
+                    else if (!string.IsNullOrWhiteSpace(RequestOpenDataPath) && string.IsNullOrWhiteSpace(RequestOpenDataMonitoring))
                     {
                         OpenDataPath(deviceModel, RequestOpenDataPath);
                     }
