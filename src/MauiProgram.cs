@@ -48,6 +48,20 @@ public static class MauiProgram
 			WeakReferenceMessenger.Default.Send(new NotificationClickedMessage([e.Notification.Title, e.Notification.Body]));
 		};
 
+		// One arriving while the app runs goes out the same way as NotificationReceivedMessage
+		// (the device list shows it as a toast with Open).
+		CrossFirebaseCloudMessaging.Current.NotificationReceived += (s, e) =>
+		{
+			WeakReferenceMessenger.Default.Send(new NotificationReceivedMessage([e.Notification.Title, e.Notification.Body]));
+		};
+
+		// The push token is kept in Settings.FCMToken, which the push infos and the push server
+		// update read on every connect.
+		CrossFirebaseCloudMessaging.Current.TokenChanged += (s, e) =>
+		{
+			Settings.FCMToken = e.Token;
+		};
+
 		return builder.Build();
 	}
 

@@ -1,0 +1,156 @@
+using System.Net;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using BarcodeScanning;
+using Newtonsoft.Json;
+using PhoneHost;
+using Plugin.Firebase.CloudMessaging;
+using Plugin.Fingerprint;
+using Plugin.Fingerprint.Abstractions;
+using TcIoTCommunicator.Resources.Localization;
+
+namespace TcIoTCommunicator.Tests;
+
+/// <summary>
+/// Fingerprint lock, push token and notifications, home-screen shortcuts, sleep and resume, each
+/// from the program's start on the phone host.
+/// </summary>
+[Collection("broker")]
+public class AppLifecycleTests(Broker broker)
+{
+    private const string Desc = "{\"Timestamp\":\"2024-05-13T10:15:30.123\",\"Online\":\"true\",\"Icon\":\"Gear\",\"PermittedUsers\":\"*\"}";
+
+    private static MainView Main => (MainView)((NavigationPage)Host.Window.Page).RootPage;
+
+    private static TwincatListViewModel List => (TwincatListViewModel)Main.Children[0].BindingContext;
+
+    private static DeviceModel Listed(string name) => List.ListTwincat.FirstOrDefault(d => d.Name == name);
+
+    private static int Connections => Host.Toasts.Count(t => t.Text == LocalizationV2.LOCTcListConnectionSuccess);
+
+    private static bool MessagesOf(string device) => Phone.Top is MessagesView && Host.OnScreen[^2] is TwincatView page && page.Title == device;
+
+    private static async Task StartConnected(int port, params (string, object)[] preferences)
+    {
+        int seen = Connections;
+        Phone.Start(port, false, preferences);
+        await Phone.Until(() => Connections > seen, "the list did not connect");
+    }
+
+    [Fact]
+    public async Task AFailedFingerprintShowsItsTextAndTryAgainOpensTheMainViewThenThePendingShortcut()
+    {
+        CrossFingerprint.Current.Answer = FingerprintAuthenticationResultStatus.Denied;
+        try
+        {
+            Phone.Start(broker.Port, false, ("UseFingerprint", true));
+            var view = Assert.IsType<FingerprintView>(Phone.Top);
+            var tryAgain = view.FindByName<Button>("TryAgainButton");
+            await Phone.Until(() => tryAgain.IsVisible, "no Try again after the failure");
+            Assert.Equal(LocalizationV2.LOCFingerprintErrorAccessDenied, view.FindByName<Label>("StatusLabel").Text);
+
+            // A shortcut tapped while locked waits for the login.
+            Assert.True(Host.FireAppAction("scan_qr_code_quick_action"));
+            await Host.WaitIdle();
+            Assert.Same(view, Phone.Top);
+
+            CrossFingerprint.Current.Answer = FingerprintAuthenticationResultStatus.Succeeded;
+            await Host.RunOnMain(() => tryAgain.SendClicked());
+            await Phone.Until(() => Phone.Top is ContentPage { Content: CameraView }, "the scanner did not open");
+            Assert.IsType<MainView>(((NavigationPage)Host.Window.Page).RootPage);
+        }
+        finally
+        {
+            CrossFingerprint.Current.Answer = FingerprintAuthenticationResultStatus.NotAvailable;
+        }
+    }
+
+    [Fact]
+    public async Task NamedFavouritesBecomeShortcutsAndOneLoadsItsConnectionAndRefreshesTheList()
+    {
+        await using var device = await broker.Connect();
+        await device.Publish("Hall2/Kiln/Main/Desc", Desc, retain: true);
+        var named = new ConnectionDetailsModel("127.0.0.1", broker.Port, "", "Hall2", "", "", "None", "", "", "", false) { IsFavorite = true, CustomConnectionName = "Hall 2" };
+        var unnamed = new ConnectionDetailsModel("127.0.0.1", broker.Port, "", "Hall3", "", "", "None", "", "", "", false) { IsFavorite = true };
+        await StartConnected(broker.Port, ("RecentConnections", JsonConvert.SerializeObject(new[] { named, unnamed })));
+
+        Assert.Equal(new[] { "scan_qr_code_quick_action", named.FavoriteIdentifier }, Host.AppActions.Actions.Select(a => a.Id));
+        Assert.Equal("Hall 2", Host.AppActions.Actions[1].Subtitle);
+
+        Assert.True(Host.FireAppAction(named.FavoriteIdentifier));
+        await Phone.Until(() => Listed("Kiln") != null, "the favourite's device is not listed");
+        Assert.Equal("Hall2", Settings.BrokerTopic);
+    }
+
+    [Fact]
+    public async Task APushTokenReachesThePushInfosAndThePushServerAndAReceivedNotificationOpensTheMessages()
+    {
+        int port = Broker.FreePort();
+        using var server = new HttpListener();
+        server.Prefixes.Add($"http://127.0.0.1:{port}/");
+        server.Start();
+        var posts = new List<(string Path, JsonNode Body)>();
+        _ = Task.Run(async () =>
+        {
+            while (server.IsListening)
+            {
+                var context = await server.GetContextAsync();
+                var body = JsonNode.Parse(await new StreamReader(context.Request.InputStream).ReadToEndAsync());
+                lock (posts)
+                    posts.Add((context.Request.Url.AbsolutePath, body));
+                context.Response.Close();
+            }
+        });
+        await using var device = await broker.Connect();
+        await device.Publish($"{Phone.Topic}/Boiler/Main/Desc", Desc, retain: true);
+        await StartConnected(broker.Port, ("PushServerAddress", $"http://127.0.0.1:{port}"));
+        await Phone.Until(() => Listed("Boiler") != null, "the device is not listed");
+
+        CrossFirebaseCloudMessaging.Current.RaiseTokenChanged("token-1");
+        await Host.RunOnMain(() => List.RefreshCommand.ExecuteAsync(null));
+
+        string id = Settings.DeviceId;
+        await Phone.Until(() => { lock (posts) return posts.Any(p => p.Path == $"/devices/{id}" && (string)p.Body["fcm"] == "token-1" && (string)p.Body["ba"] == Settings.PrivalixToken); }, "the push server was not told");
+        await using var later = await broker.Connect($"{Phone.Topic}/Boiler/Main/Communicator/{id}");
+        await later.WaitFor($"{Phone.Topic}/Boiler/Main/Communicator/{id}", p => (string)JsonNode.Parse(p)["fcm"] == "token-1");
+
+        int seen = Host.Toasts.Count;
+        CrossFirebaseCloudMessaging.Current.RaiseNotificationReceived("Boiler", "Overpressure");
+        await Phone.Until(() => Host.Toasts.Skip(seen).Any(t => t.Text == LocalizationV2.LOCTcListNotificationTitle), "no notification toast");
+        var toast = Host.Toasts.Skip(seen).First(t => t.Text == LocalizationV2.LOCTcListNotificationTitle);
+        Assert.Equal(LocalizationV2.LOCOpenButton, toast.ActionButtonText);
+        await Host.RunOnMain(() => toast.Tap());
+        await Phone.Until(() => MessagesOf("Boiler"), "the device's messages did not open");
+    }
+
+    [Fact]
+    public async Task ANotificationTappedBeforeItsDeviceIsListedOpensItsMessagesWhenItArrives()
+    {
+        await using var device = await broker.Connect();
+        await StartConnected(broker.Port);
+
+        CrossFirebaseCloudMessaging.Current.RaiseNotificationTapped("Mill", "Jam");
+        await device.Publish($"{Phone.Topic}/Mill/Main/Desc", Desc, retain: true);
+
+        await Phone.Until(() => MessagesOf("Mill"), "the device's messages did not open");
+    }
+
+    [Fact]
+    public async Task SleepDisconnectsAndDropsAPendingJumpAndResumeReconnectsTheList()
+    {
+        await using var device = await broker.Connect();
+        await StartConnected(broker.Port);
+        var mqtt = (MqttService)typeof(TwincatListViewModel).GetField("mqttService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(List);
+        CrossFirebaseCloudMessaging.Current.RaiseNotificationTapped("Ghost", "Alarm");
+
+        Host.Sleep();
+        await Phone.Until(() => !mqtt.IsConnected, "still connected in the background");
+        await device.Publish($"{Phone.Topic}/Ghost/Main/Desc", Desc, retain: true);
+
+        int seen = Connections;
+        Host.Resume();
+        await Phone.Until(() => Connections > seen && Listed("Ghost") != null, "the list did not reconnect");
+        await Host.WaitIdle();
+        Assert.IsType<TwincatListView>(Phone.Top);
+    }
+}
