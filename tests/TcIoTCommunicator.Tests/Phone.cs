@@ -40,6 +40,7 @@ public static class Phone
             }).GetAwaiter().GetResult();
             Host.Back();
         }
+        firstToast = Host.Toasts.Count;
         Host.Start(new HostOptions { DataFolder = folder, Tablet = tablet, Echo = false });
     }
 
@@ -57,7 +58,12 @@ public static class Phone
 
     public static Task UntilPrinted(string text, int seconds = 15) => Until(() => Host.Lines.Any(l => l.Contains(text)), $"no \"{text}\"", seconds);
 
-    public static Task UntilToast(string text, int seconds = 15) => Until(() => Host.Toasts.Any(t => t.Text == text), $"no toast \"{text}\"", seconds);
+    private static int firstToast;
+
+    /// <summary>The toasts shown since this launch.</summary>
+    public static IEnumerable<CommunityToolkit.Maui.Alerts.Snackbar> Toasts => Host.Toasts.Skip(firstToast);
+
+    public static Task UntilToast(string text, int seconds = 15) => Until(() => Toasts.Any(t => t.Text == text), $"no toast \"{text}\"", seconds);
 
     /// <summary>The page on top of the screen (the innermost page shown).</summary>
     public static Page Top => Host.OnScreen.LastOrDefault();
