@@ -109,8 +109,11 @@ public class GraphAndLinkTests(Broker broker)
 
         // Back on the data page the graph takes no more values.
         var plotted = chart.Series.Cast<LineSeries<double>>().First().Values;
+        lock (device.Received)
+            device.Received.Clear();
         Host.Back();
         await Phone.Until(() => Phone.Top == data, "the data page is not back");
+        await device.WaitFor(string.Format(communicator, Settings.DeviceId) + "active");
         await device.Publish($"{Phone.Topic}/Press/Main/Json/Tx/Data", "{\"Values\":{\"nCounter\":44}}");
         await Phone.Until(() => Equals(Item(data, "nCounter").Value, 44L), "the data page is not updated");
         Assert.Empty(plotted);
