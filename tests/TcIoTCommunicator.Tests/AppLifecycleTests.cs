@@ -9,6 +9,8 @@ using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
 using TcIoTCommunicator.Resources.Localization;
 
+using static TcIoTCommunicator.Tests.Phone;
+
 namespace TcIoTCommunicator.Tests;
 
 /// <summary>
@@ -18,14 +20,6 @@ namespace TcIoTCommunicator.Tests;
 [Collection("broker")]
 public class AppLifecycleTests(Broker broker)
 {
-    private const string Desc = "{\"Timestamp\":\"2024-05-13T10:15:30.123\",\"Online\":\"true\",\"Icon\":\"Gear\",\"PermittedUsers\":\"*\"}";
-
-    private static MainView Main => (MainView)((NavigationPage)Host.Window.Page).RootPage;
-
-    private static TwincatListViewModel List => (TwincatListViewModel)Main.Children[0].BindingContext;
-
-    private static DeviceModel Listed(string name) => List.ListTwincat.FirstOrDefault(d => d.Name == name);
-
     private static int Connections => Host.Toasts.Count(t => t.Text == LocalizationV2.LOCTcListConnectionSuccess);
 
     private static bool MessagesOf(string device) => Phone.Top is MessagesView && Host.OnScreen[^2] is TwincatView page && page.Title == device;

@@ -2,6 +2,8 @@ using PhoneHost;
 using TcIoTCommunicator.Resources.Localization;
 using TcIoTCommunicator.Views;
 
+using static TcIoTCommunicator.Tests.Phone;
+
 namespace TcIoTCommunicator.Tests;
 
 /// <summary>
@@ -11,14 +13,6 @@ namespace TcIoTCommunicator.Tests;
 [Collection("broker")]
 public class AppStartTests(Broker broker)
 {
-    private const string Desc = "{\"Timestamp\":\"2024-05-13T10:15:30.123\",\"Online\":\"true\",\"Icon\":\"Gear\",\"PermittedUsers\":\"*\"}";
-
-    private static MainView Main => (MainView)((NavigationPage)Host.Window.Page).RootPage;
-
-    private static TwincatListViewModel List => (TwincatListViewModel)Main.Children[0].BindingContext;
-
-    private static DeviceModel Listed(string name) => List.ListTwincat.FirstOrDefault(d => d.Name == name);
-
     [Fact]
     public async Task DeviceListShowsTheDevicesOfTheBrokerAndDropsACleared()
     {

@@ -11,18 +11,14 @@ namespace TcIoTCommunicator.Tests;
 /// </summary>
 public static class DevicePage
 {
-    public const string Desc = "{\"Timestamp\":\"2024-05-13T10:15:30.123\",\"Online\":\"true\",\"Icon\":\"Gear\",\"PermittedUsers\":\"*\"}";
-
     public static string Base(string device) => $"{Phone.Topic}/{device}/Main";
-
-    public static TwincatListViewModel List => (TwincatListViewModel)((MainView)((NavigationPage)Host.Window.Page).RootPage).Children[0].BindingContext;
 
     /// <summary>Starts the app, waits for the device in the list and taps it; the messages tab shows.</summary>
     public static async Task<TwincatView> Open(int port, string device, params (string, object)[] preferences)
     {
         Phone.Start(port, false, preferences);
-        await Phone.Until(() => List.ListTwincat.Any(d => d.Name == device), "the device is not listed");
-        await Host.RunOnMain(() => List.DeviceModelTappedCommand.ExecuteAsync(List.ListTwincat.First(d => d.Name == device)));
+        await Phone.Until(() => Phone.List.ListTwincat.Any(d => d.Name == device), "the device is not listed");
+        await Host.RunOnMain(() => Phone.List.DeviceModelTappedCommand.ExecuteAsync(Phone.List.ListTwincat.First(d => d.Name == device)));
         await Phone.Until(() => Phone.Top is MessagesView, "the device page is not shown");
         return await Host.RunOnMain(() => Host.OnScreen.OfType<TwincatView>().Single());
     }
@@ -84,7 +80,7 @@ public class DataTabTests(Broker broker)
     private async Task<Broker.Peer> Device(string name, string data)
     {
         var device = await broker.Connect($"{DevicePage.Base(name)}/Communicator/#", $"{DevicePage.Base(name)}/Json/Rx/Data");
-        await device.Publish($"{DevicePage.Base(name)}/Desc", DevicePage.Desc, retain: true);
+        await device.Publish($"{DevicePage.Base(name)}/Desc", Phone.Desc, retain: true);
         await device.Publish($"{DevicePage.Base(name)}/Json/Tx/Data", data, retain: true);
         return device;
     }
@@ -214,7 +210,7 @@ public class DataTabTests(Broker broker)
             string data1 = "{\"Values\":{\"nLevel\":1},\"MetaData\":{\"nLevel\":{\"iot.DisplayName\":\"Level\"}}}";
             await using (var device = await own.Connect())
             {
-                await device.Publish($"{DevicePage.Base("Tank")}/Desc", DevicePage.Desc, retain: true);
+                await device.Publish($"{DevicePage.Base("Tank")}/Desc", Phone.Desc, retain: true);
                 await device.Publish($"{DevicePage.Base("Tank")}/Json/Tx/Data", data1, retain: true);
             }
             var page = await DevicePage.Open(port, "Tank");
@@ -248,7 +244,7 @@ public class MessagesTabTests(Broker broker)
     private async Task<Broker.Peer> Device(string name)
     {
         var device = await broker.Connect($"{DevicePage.Base(name)}/#");
-        await device.Publish($"{DevicePage.Base(name)}/Desc", DevicePage.Desc, retain: true);
+        await device.Publish($"{DevicePage.Base(name)}/Desc", Phone.Desc, retain: true);
         await device.Publish($"{DevicePage.Base(name)}/Messages/a1", Message("08:00:00", "Oil low", "Warning"), retain: true);
         await device.Publish($"{DevicePage.Base(name)}/Messages/a2", Message("09:00:00", "Motor stopped", "Critical"), retain: true);
         await device.Publish($"{DevicePage.Base(name)}/Messages/a3", Message("07:00:00", "Hello", "Custom", "Max"), retain: true);
@@ -263,7 +259,7 @@ public class MessagesTabTests(Broker broker)
         await using var device = await Device("Saw");
         Phone.Start(broker.Port);
         await device.Publish($"{DevicePage.Base("Saw")}/Communicator/{Settings.DeviceId}/unreadMessages", "2", retain: true);
-        await Phone.Until(() => DevicePage.List.ListTwincat.FirstOrDefault(d => d.Name == "Saw")?.UnreadAlarms == 2, "no unread count");
+        await Phone.Until(() => Phone.List.ListTwincat.FirstOrDefault(d => d.Name == "Saw")?.UnreadAlarms == 2, "no unread count");
 
         var page = await DevicePage.Open(broker.Port, "Saw");
         var vm = Vm(page);
@@ -274,7 +270,7 @@ public class MessagesTabTests(Broker broker)
         Assert.False(await Host.RunOnMain(() => DevicePage.Visible(page.Children[0].GetVisualTreeDescendants().OfType<CheckBox>().First(), page)), "the filter is shown");
 
         await device.WaitFor($"{DevicePage.Base("Saw")}/Communicator/{Settings.DeviceId}/unreadMessages", p => p == "0");
-        await Phone.Until(() => DevicePage.List.ListTwincat.First(d => d.Name == "Saw").UnreadAlarms == 0, "the unread count is not reset");
+        await Phone.Until(() => Phone.List.ListTwincat.First(d => d.Name == "Saw").UnreadAlarms == 0, "the unread count is not reset");
     }
 
     [Fact]

@@ -6,6 +6,8 @@ using QRCoder;
 using TcIoTCommunicator.Resources.Localization;
 using TcIoTCommunicator.Views;
 
+using static TcIoTCommunicator.Tests.Phone;
+
 namespace TcIoTCommunicator.Tests;
 
 /// <summary>
@@ -18,7 +20,6 @@ public class GraphAndLinkTests(Broker broker)
     private const string Desc = "{\"Timestamp\":\"2024-05-13T10:15:30.123\",\"Online\":\"true\",\"Icon\":\"Gear\",\"PermittedUsers\":\"*\"}";
     private const string Nested = "{\"Values\":{\"nCount\":7,\"stMotor\":{\"nSpeed\":1500,\"stAxis\":{\"fPosition\":12.5}}}}";
 
-    private static TwincatListViewModel List => (TwincatListViewModel)((MainView)((NavigationPage)Host.Window.Page).RootPage).Children[0].BindingContext;
 
     private static DataModel Item(Page page, string name) => ((DataViewModel)page.BindingContext).Data.FirstOrDefault(x => x.Name == name);
 

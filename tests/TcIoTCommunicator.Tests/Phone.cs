@@ -11,6 +11,16 @@ public static class Phone
 {
     public const string Topic = "Plant";
 
+    /// <summary>A device's retained description, as a device publishes it.</summary>
+    public const string Desc = "{\"Timestamp\":\"2024-05-13T10:15:30.123\",\"Online\":\"true\",\"Icon\":\"Gear\",\"PermittedUsers\":\"*\"}";
+
+    /// <summary>The phone's main view (tabs: device list, settings).</summary>
+    public static MainView Main => (MainView)((NavigationPage)Host.Window.Page).RootPage;
+
+    public static TwincatListViewModel List => (TwincatListViewModel)Main.Children[0].BindingContext;
+
+    public static DeviceModel Listed(string name) => List.ListTwincat.FirstOrDefault(d => d.Name == name);
+
     /// <summary>
     /// A fresh launch. With a broker port the preferences hold its connection settings, as if entered
     /// before; extra preference values may be given.

@@ -6,6 +6,8 @@ using Plugin.Fingerprint.Abstractions;
 using TcIoTCommunicator.Resources.Localization;
 using TcIoTCommunicator.Views;
 
+using static TcIoTCommunicator.Tests.Phone;
+
 namespace TcIoTCommunicator.Tests;
 
 /// <summary>
@@ -16,12 +18,6 @@ namespace TcIoTCommunicator.Tests;
 [Collection("broker")]
 public class SettingsTests(Broker broker)
 {
-    private const string Desc = "{\"Timestamp\":\"2024-05-13T10:15:30.123\",\"Online\":\"true\",\"Icon\":\"Gear\",\"PermittedUsers\":\"*\"}";
-
-    private static MainView Main => (MainView)((NavigationPage)Host.Window.Page).RootPage;
-
-    private static TwincatListViewModel List => (TwincatListViewModel)Main.Children[0].BindingContext;
-
     private static SettingsViewModel Page => (SettingsViewModel)Main.Children[1].BindingContext;
 
     private static bool Listed(TwincatListViewModel list, string name) => list.ListTwincat.Any(d => d.Name == name);

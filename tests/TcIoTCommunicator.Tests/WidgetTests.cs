@@ -8,6 +8,8 @@ using PhoneHost;
 using TcIoTCommunicator.Resources.Localization;
 using TcIoTCommunicator.Views;
 
+using static TcIoTCommunicator.Tests.Phone;
+
 namespace TcIoTCommunicator.Tests;
 
 /// <summary>
@@ -18,9 +20,6 @@ namespace TcIoTCommunicator.Tests;
 [Collection("broker")]
 public class WidgetTests(Broker broker)
 {
-    private const string Desc = "{\"Timestamp\":\"2024-05-13T10:15:30.123\",\"Online\":\"true\",\"Icon\":\"Gear\",\"PermittedUsers\":\"*\"}";
-
-    private static TwincatListViewModel List => (TwincatListViewModel)((MainView)((NavigationPage)Host.Window.Page).RootPage).Children[0].BindingContext;
 
     /// <summary>
     /// The device (its own name per test) publishes the payload, with metaData merged into its
@@ -38,20 +37,11 @@ public class WidgetTests(Broker broker)
         await row.Device.Publish($"{topic}/Desc", Desc, retain: true);
         await row.Device.Publish($"{topic}/Json/Tx/Data", json.ToJsonString(), retain: true);
 
-        Phone.Start(broker.Port);
-        await Phone.Until(() => List.ListTwincat.Any(d => d.Name == $"Dev{name}"), "the device is not listed");
-        await Host.RunOnMain(() => List.DeviceModelTappedCommand.ExecuteAsync(List.ListTwincat.First(d => d.Name == $"Dev{name}")));
-        await Phone.Until(() => Host.OnScreen.OfType<TwincatView>().Any(), "the device page is not shown");
-        await Host.RunOnMain(() => Host.OnScreen.OfType<TwincatView>().Single().CurrentPage = Host.OnScreen.OfType<TwincatView>().Single().Children[1]);
-        await Phone.Until(() => Phone.Top is DataView page && ((DataViewModel)page.BindingContext).Data.Any(d => d.Name == name), "the value is not on the data page");
-        await Host.RunOnMain(() =>
-        {
-            row.Page = (DataViewModel)Phone.Top.BindingContext;
-            row.Item = row.Page.Data.Single(d => d.Name == name);
-            var list = Phone.Top.GetVisualTreeDescendants().OfType<CollectionView>().Single();
-            row.View = (View)((DataTemplateSelector)list.ItemTemplate).SelectTemplate(row.Item, list).CreateContent();
-            row.View.BindingContext = row.Item;
-        });
+        var page = await DevicePage.Open(broker.Port, $"Dev{name}");
+        row.Page = await DevicePage.DataTab(page);
+        await Phone.Until(() => row.Page.Data.Any(d => d.Name == name), "the value is not on the data page");
+        row.Item = row.Page.Data.Single(d => d.Name == name);
+        row.View = DevicePage.Row(page.Children[1], row.Item);
         return row;
     }
 
