@@ -1158,15 +1158,15 @@ namespace TcIoTCommunicator
                         RequestOpenDataMonitoring = "";
                     }
 
-                    // The index is taken now and removed later on the main thread.
-                    int idx = ListTwincat.ToList().FindIndex(x => x.Name.Equals(deviceModel.Name) && x.StreamName.Equals(deviceModel.StreamName));
-                    if (idx != -1)
+                    // The list is read and written on the main thread only.
+                    MainThread.BeginInvokeOnMainThread(() =>
                     {
-                        MainThread.BeginInvokeOnMainThread(() =>
+                        int idx = ListTwincat.ToList().FindIndex(x => x.Name.Equals(deviceModel.Name) && x.StreamName.Equals(deviceModel.StreamName));
+                        if (idx != -1)
                         {
                             ListTwincat.RemoveAt(idx);
-                        });
-                    }
+                        }
+                    });
 
                     return;
                 }
@@ -1190,7 +1190,7 @@ namespace TcIoTCommunicator
                 }
 
                 //Update all properties for this device if it is already in the list, otherwise add as is
-                DeviceModel device = ListTwincat.FirstOrDefault(x => x.Name.Equals(deviceModel.Name) && x.StreamName.Equals(deviceModel.StreamName));
+                DeviceModel device = await MainThread.InvokeOnMainThreadAsync(() => ListTwincat.FirstOrDefault(x => x.Name.Equals(deviceModel.Name) && x.StreamName.Equals(deviceModel.StreamName)));
 
                 if (device != null)
                 {

@@ -61,6 +61,33 @@ public class AppStartTests(Broker broker)
     }
 
     [Fact]
+    public async Task ManyDevicesAreAllListedOnEachConnect()
+    {
+        await using var device = await broker.Connect();
+        for (int i = 0; i < 40; i++)
+            await device.Publish($"Many/Unit{i:00}/Main/Desc", Desc, retain: true);
+        Phone.Start(broker.Port, false, ("BrokerTopic", "Many"));
+
+        for (int connect = 1; connect <= 10; connect++)
+        {
+            if (connect > 1)
+                await Host.RunOnMain(() => List.RefreshCommand.ExecuteAsync(null));
+            await Phone.Until(() => Toasts.Count(t => t.Text == LocalizationV2.LOCTcListConnectionSuccess) >= connect && List.ListTwincat.Count == 40, $"not all devices are listed on connect {connect}");
+        }
+        Assert.DoesNotContain(Toasts, t => t.Text == LocalizationV2.LOCTcListAddDeviceFailed);
+    }
+
+    [Fact]
+    public async Task AWrongPasswordShowsTheAuthorizationError()
+    {
+        int port = Broker.FreePort();
+        using var guarded = new Broker(port, "app", "secret");
+        Phone.Start(port, false, ("BrokerUserName", "app"), ("BrokerUserPassword", "wrong"));
+
+        await Phone.Until(() => List.IsDisconnected && List.IsDisconnectedErrorMessage == LocalizationV2.LOCTcListMqttAuthorizationError, "the refusal is not shown");
+    }
+
+    [Fact]
     public async Task ABrokerThatIsDownShowsTheErrorAndIsReachedOnceItIsUp()
     {
         int port = Broker.FreePort();
