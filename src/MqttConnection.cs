@@ -42,10 +42,15 @@ namespace TcIoTCommunicator
             try
             {
                 var connack = await mqtt.ConnectAsync(options);
-                // Returns the broker's CONNACK result code as a byte; zero means accepted.
+                // MQTTnet returns a refused CONNACK instead of throwing. It is thrown the way the
+                // callers' error text expects a refusal (an aggregate holding the connecting
+                // failure with its result code) and passes the catch below unchanged; zero,
+                // accepted, is returned.
+                if (connack.ResultCode != MqttClientConnectResultCode.Success)
+                    throw new AggregateException(new MQTTnet.Adapter.MqttConnectingFailedException($"Connecting with MQTT server failed ({connack.ResultCode}).", null));
                 return (byte)connack.ResultCode;
             }
-            catch (Exception ex)
+            catch (Exception ex) when (ex is not AggregateException)
             {
                 // The useful cause usually sits in the inner exceptions, so up to two inner
                 // messages are joined, for example "outer cause: inner cause", and only that text

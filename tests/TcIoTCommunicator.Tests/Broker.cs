@@ -20,15 +20,25 @@ public sealed class Broker : IDisposable
     {
     }
 
-    /// <summary>A broker on a given port, e.g. one that comes up after the app tried it.</summary>
-    internal Broker(int port)
+    /// <summary>
+    /// A broker on a given port, e.g. one that comes up after the app tried it; with a user, only
+    /// that user and password are let in.
+    /// </summary>
+    internal Broker(int port, string user = null, string password = null)
     {
         string mosquitto = new[] { "/usr/sbin/mosquitto", "/usr/bin/mosquitto" }.FirstOrDefault(File.Exists)
             ?? throw new InvalidOperationException("mosquitto is not installed: apt-get install mosquitto");
 
         Port = port;
         string config = Path.Combine(folder, "mosquitto.conf");
-        File.WriteAllText(config, $"listener {Port} 127.0.0.1\nallow_anonymous true\npersistence false\n");
+        File.WriteAllText(config, $"listener {Port} 127.0.0.1\nallow_anonymous {(user == null ? "true" : "false")}\npersistence false\n");
+        if (user != null)
+        {
+            // Run as root, mosquitto would read the password file as its own user, which cannot
+            // enter this folder.
+            Process.Start("mosquitto_passwd", ["-b", "-c", Path.Combine(folder, "passwd"), user, password]).WaitForExit();
+            File.AppendAllText(config, $"password_file {Path.Combine(folder, "passwd")}\nuser root\n");
+        }
         process = Process.Start(new ProcessStartInfo(mosquitto, $"-c {config}") { RedirectStandardError = true, RedirectStandardOutput = true });
 
         var deadline = DateTime.UtcNow.AddSeconds(10);
