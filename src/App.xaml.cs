@@ -52,6 +52,14 @@ namespace TcIoTCommunicator
 
         protected override Window CreateWindow(IActivationState activationState)
         {
+            // Created once per install. The client id starts equal to the device id.
+            if (!Settings.DeviceIdGenerated)
+            {
+                Settings.DeviceId = Guid.NewGuid().ToString();
+                Settings.ClientId = Settings.DeviceId;
+                Settings.DeviceIdGenerated = true;
+            }
+
             // Built up front even when fingerprint login shows first, so that OpenMainView can
             // place it later without creating a new view.
             mainView = Constants.TabletMode ? new MainViewTablet() : (Page)new MainView();
@@ -102,14 +110,6 @@ namespace TcIoTCommunicator
             if (Settings.FirstStart)
             {
                 Settings.FirstStart = false;
-            }
-
-            // Created once per install. The client id starts equal to the device id.
-            if (!Settings.DeviceIdGenerated)
-            {
-                Settings.DeviceId = Guid.NewGuid().ToString();
-                Settings.ClientId = Settings.DeviceId;
-                Settings.DeviceIdGenerated = true;
             }
 
             // Needed for using certificates on iOS
@@ -293,8 +293,8 @@ namespace TcIoTCommunicator
                                 settingsViewModel.LoadRecentConnection(connection);
 
                             // Automatically refresh TreeView
-                            if ((Windows[0].Page as MainViewTablet).Detail.Navigation.NavigationStack.Count > 0 &&
-                                (Windows[0].Page as MainViewTablet).Detail.Navigation.NavigationStack[0].BindingContext is TwincatListViewModel twincatListViewModel && twincatListViewModel.RefreshCommand.CanExecute(null))
+                            if ((Windows[0].Page as MainViewTablet).Flyout.Navigation.NavigationStack.Count > 0 &&
+                                (Windows[0].Page as MainViewTablet).Flyout.Navigation.NavigationStack[0].BindingContext is TwincatListViewModel twincatListViewModel && twincatListViewModel.RefreshCommand.CanExecute(null))
                             {
                                 twincatListViewModel.RefreshCommand.Execute(null);
                             }

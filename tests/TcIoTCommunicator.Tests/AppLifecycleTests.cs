@@ -8,6 +8,7 @@ using Plugin.Firebase.CloudMessaging;
 using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
 using TcIoTCommunicator.Resources.Localization;
+using TcIoTCommunicator.Views;
 
 using static TcIoTCommunicator.Tests.Phone;
 
@@ -74,6 +75,21 @@ public class AppLifecycleTests(Broker broker)
         Assert.True(Host.FireAppAction(named.FavoriteIdentifier));
         await Phone.Until(() => Listed("Kiln") != null, "the favourite's device is not listed");
         Assert.Equal("Hall2", Settings.BrokerTopic);
+    }
+
+    [Fact]
+    public async Task OnATabletAFavouriteShortcutLoadsItsConnectionAndRefreshesTheList()
+    {
+        await using var device = await broker.Connect();
+        await device.Publish("Hall4/Oven/Main/Desc", Desc, retain: true);
+        var named = new ConnectionDetailsModel("127.0.0.1", broker.Port, "", "Hall4", "", "", "None", "", "", "", false) { IsFavorite = true, CustomConnectionName = "Hall 4" };
+        int seen = Connections;
+        Phone.Start(broker.Port, true, ("RecentConnections", JsonConvert.SerializeObject(new[] { named })));
+        await Phone.Until(() => Connections > seen, "the list did not connect");
+        var list = (TwincatListViewModel)((NavigationPage)((MainViewTablet)Host.Window.Page).Flyout).RootPage.BindingContext;
+
+        Assert.True(Host.FireAppAction(named.FavoriteIdentifier));
+        await Phone.Until(() => list.ListTwincat.Any(d => d.Name == "Oven"), "the favourite's device is not listed");
     }
 
     [Fact]

@@ -58,6 +58,11 @@ public class AppStartTests(Broker broker)
 
         await Phone.Until(() => Main.CurrentPage == Main.Children[1], "the settings tab is not selected");
         Assert.True(List.ShowConnectionDetailsMissing);
+
+        // A fresh install has its ids before its first page shows them.
+        string id = Settings.DeviceId;
+        Assert.NotEmpty(id);
+        Assert.Contains(id, await Host.RunOnMain(() => Main.Children[1].GetVisualTreeDescendants().OfType<Entry>().Select(e => e.Placeholder).ToList()));
     }
 
     [Fact]
