@@ -2,7 +2,7 @@
 // one device stream the way the app expects it:
 //   <topic>/<device>/<stream>/Desc                  retained device description (DeviceModel JSON)
 //   <topic>/<device>/<stream>/Json/Tx/Data          retained full data structure (DataModelJson)
-//   <topic>/<device>/<stream>/Messages/<guid>       one retained message (MessageModel JSON)
+//   <topic>/<device>/<stream>/Messages/1            one retained message (MessageModel JSON)
 // and listens to
 //   <topic>/<device>/<stream>/Json/Rx/Data          commands {"Values":{"<dotted.path>":value}}
 //   <topic>/<device>/<stream>/Communicator/#        what the app sends (push infos, active, heartbeat)
@@ -10,7 +10,6 @@
 // Usage: Plc [--host 127.0.0.1] [--port 1883] [--topic IotApp] [--device DemoPlc] [--stream Stream1] [--seconds N]
 
 using System.Globalization;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Channels;
 using MQTTnet;
@@ -183,9 +182,9 @@ static class Program
 
     static async Task PublishMessage()
     {
-        // The guid is made from the device and stream names, so a restart replaces the message
-        // instead of adding another one.
-        var guid = new Guid(MD5.HashData(Encoding.UTF8.GetBytes($"{device}/{stream}/demo-message")));
+        // Devices number their messages 1 to 255; the demo message is always number 1, so a
+        // restart replaces it and removing the device clears it.
+        const int number = 1;
         var message = new JObject
         {
             ["Timestamp"] = Now(),
@@ -194,7 +193,7 @@ static class Program
             ["sent"] = false,
             ["Acknowledgement"] = "None",
         };
-        await Publish($"{baseTopic}/Messages/{guid}", message.ToString(Formatting.None), true, $"Type={DemoData.MessageType}");
+        await Publish($"{baseTopic}/Messages/{number}", message.ToString(Formatting.None), true, $"Type={DemoData.MessageType}");
     }
 
     static async Task Publish(string topic, string payload, bool retain, string summary)
