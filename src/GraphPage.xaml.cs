@@ -63,6 +63,7 @@ namespace TcIoTCommunicator
             this.mqttService = mqttService;
             _observableValues = [];
             DeviceName = deviceName;
+            Title = string.Format(Resources.Localization.LocalizationV2.LOCGraphTitle, deviceName);
             StreamName = streamName;
             MonitoredData = values;
             NestedStructName = nestedStructName;

@@ -53,7 +53,7 @@ $@"
 12345 Musterstadt
 {LocalizationV2.LOCLegalNoticeGermany}
 
-{LocalizationV2.LOCLegalNoticePhone} 	+ 49 (0) 12 34 / 5 67 - 0
+{string.Format(LocalizationV2.LOCLegalNoticePhone, "+ 49 (0) 12 34 / 5 67 - 0")}
 Fax:	+ 49 (0) 12 34 / 5 67 - 1 99
 info@company.example 
 www.company.example 
@@ -64,7 +64,7 @@ www.company.example
     </ul>
     <pre>
 {LocalizationV2.LOCLegalNoticeRegisterCourt} Musterstadt HRA 1234 
-{LocalizationV2.LOCLegalNoticeVatId} DE 123456789
+{string.Format(LocalizationV2.LOCLegalNoticeVatId, "DE 123456789")}
     </pre>
 
     <ul>
@@ -117,7 +117,7 @@ $@"
 12345 Musterstadt
 {LocalizationV2.LOCLegalNoticeGermany}
 
-{LocalizationV2.LOCLegalNoticePhone} 	+ 49 (0) 12 34 / 5 67 - 0
+{string.Format(LocalizationV2.LOCLegalNoticePhone, "+ 49 (0) 12 34 / 5 67 - 0")}
 Fax:	+ 49 (0) 12 34 / 5 67 - 1 99
 info@company.example 
 www.company.example 
@@ -128,7 +128,7 @@ www.company.example
     </ul>
     <pre>
 {LocalizationV2.LOCLegalNoticeRegisterCourt} Musterstadt HRA 1234 
-{LocalizationV2.LOCLegalNoticeVatId} DE 123456789
+{string.Format(LocalizationV2.LOCLegalNoticeVatId, "DE 123456789")}
     </pre>
 
     <ul>

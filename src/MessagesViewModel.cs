@@ -585,7 +585,7 @@ namespace TcIoTCommunicator
                 await MainThread.InvokeOnMainThreadAsync(async () =>
                 {
                     var deleteAll = await NavigationService.GetInstance().ShowAlert(LocalizationV2.LOCDeleteAllTitle,
-                                                                                    LocalizationV2.LOCMessagesDeleteAllMessages, 
+                                                                                    string.Format(LocalizationV2.LOCMessagesDeleteAllMessages, deleteThese.Count), 
                                                                                     LocalizationV2.LOCOkButton, 
                                                                                     LocalizationV2.LOCCancelButton);
                     if (deleteAll)

@@ -63,6 +63,10 @@ public class MqttServiceTests(Broker broker)
         MessageModel arrived = await message;
         Assert.Equal(("4f7c", "Door open"), (arrived.Guid, arrived.Message));
 
+        var corrupt = Next<MessageModel>(h => service.MessageAdded += h);
+        await device.Publish($"{Topic}/Press/Main/Messages/5", "{oops");
+        Assert.StartsWith(string.Format(Resources.Localization.LocalizationV2.LOCMessagesCorruptMessage, $"{Topic}/Press/Main/Messages/5", "{oops", ""), (await corrupt).Message);
+
         await service.Disconnect();
     }
 
