@@ -11,14 +11,6 @@ using Microsoft.Maui.Graphics;
 public partial class DataView : ContentPage
 {
 	/// <summary>
-	/// Bound to QrCodeButtonIsVisible: a ToolbarItem has no IsVisible, so the QR item is added to or
-	/// removed from ToolbarItems when this changes.
-	/// </summary>
-	private static readonly BindableProperty QrCodeToolbarItemVisibleProperty = BindableProperty.Create("QrCodeToolbarItemVisible", typeof(bool), typeof(DataView), false, propertyChanged: OnQrCodeToolbarItemVisibleChanged);
-
-	private ToolbarItem qrCodeToolbarItem;
-
-	/// <summary>
 	/// Builds the page in code. The page's name scope holds "root" (the widget templates bind the
 	/// tap command to root's BindingContext), and the template selector picks one template per
 	/// DataModel by ValueType, then WidgetType.
@@ -99,12 +91,6 @@ public partial class DataView : ContentPage
 		selectToolbarItem.SetBinding(MenuItem.CommandProperty, "SelectToolbarItemCommand");
 		ToolbarItems.Add(selectToolbarItem);
 
-		qrCodeToolbarItem = new ToolbarItem();
-		qrCodeToolbarItem.SetValue(MenuItem.TextProperty, ProvideTranslation("LOCGraphToolbarGenerateQr"));
-		qrCodeToolbarItem.SetBinding(MenuItem.IconImageSourceProperty, "QrCodeToolbarIcon");
-		qrCodeToolbarItem.SetBinding(MenuItem.CommandProperty, "QrCodeToolbarItemCommand");
-		this.SetBinding(QrCodeToolbarItemVisibleProperty, "QrCodeButtonIsVisible");
-
 		// ViewEnabled is false while a popup is open (the view model follows the popup messages).
 		var pageGrid = new Grid();
 		pageGrid.SetBinding(VisualElement.IsEnabledProperty, "ViewEnabled");
@@ -161,6 +147,22 @@ public partial class DataView : ContentPage
 		collectionView.Footer = footerLabel;
 
 		listGrid.Children.Add(collectionView);
+
+		// The QR code button floats over the list, at the edge the view model places it; a swipe
+		// on it moves it to that edge.
+		var qrCodeButton = new Button { Margin = new Thickness(10), WidthRequest = 50, HeightRequest = 50, CornerRadius = 25, BackgroundColor = new Color(0.9372549f, 0f, 0f, 1f) };
+		qrCodeButton.SetBinding(Microsoft.Maui.Controls.Button.ImageSourceProperty, "QrCodeToolbarIcon");
+		qrCodeButton.SetBinding(Microsoft.Maui.Controls.Button.CommandProperty, "QrCodeToolbarItemCommand");
+		qrCodeButton.SetBinding(VisualElement.IsVisibleProperty, "QrCodeButtonIsVisible");
+		qrCodeButton.SetBinding(View.HorizontalOptionsProperty, "QrCodeButtonHorizontalOptions");
+		qrCodeButton.SetBinding(View.VerticalOptionsProperty, "QrCodeButtonVerticalOptions");
+		foreach (var direction in new[] { SwipeDirection.Left, SwipeDirection.Right, SwipeDirection.Up, SwipeDirection.Down })
+		{
+			var swipe = new SwipeGestureRecognizer { Direction = direction, CommandParameter = direction.ToString() };
+			swipe.SetBinding(SwipeGestureRecognizer.CommandProperty, "SwipeGestureCommand");
+			qrCodeButton.GestureRecognizers.Add(swipe);
+		}
+		listGrid.Children.Add(qrCodeButton);
 		pageGrid.Children.Add(listGrid);
 
 		var disconnectedGrid = new Grid();
@@ -197,14 +199,6 @@ public partial class DataView : ContentPage
 			selectionSwitch.Behaviors.Add(toggledBehavior);
 		}
 		return view;
-	}
-
-	private static void OnQrCodeToolbarItemVisibleChanged(BindableObject bindable, object oldValue, object newValue) {
-		var page = (DataView)bindable;
-		if ((bool)newValue)
-			page.ToolbarItems.Add(page.qrCodeToolbarItem);
-		else
-			page.ToolbarItems.Remove(page.qrCodeToolbarItem);
 	}
 
 	/// <summary>

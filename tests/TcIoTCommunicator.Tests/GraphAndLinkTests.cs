@@ -51,9 +51,12 @@ public class GraphAndLinkTests(Broker broker)
         return (DataView)Phone.Top;
     }
 
+    /// <summary>The data page's floating QR button.</summary>
+    private static Button QrButton(Page page) => page.GetVisualTreeDescendants().OfType<Button>().Single(b => b.Command == ((DataViewModel)page.BindingContext).QrCodeToolbarItemCommand);
+
     private static async Task<QrPreviewPopup> TapQrAndCopy(Page page)
     {
-        await Host.RunOnMain(() => page.ToolbarItems.Single(t => t.Text == LocalizationV2.LOCGraphToolbarGenerateQr).Command.Execute(null));
+        await Host.RunOnMain(() => (page is DataView ? QrButton(page).Command : page.ToolbarItems.Single(t => t.Text == LocalizationV2.LOCGraphToolbarGenerateQr).Command).Execute(null));
         await Phone.Until(() => OpenPopups.All.OfType<QrPreviewPopup>().Any(), "no QR preview");
         var popup = OpenPopups.All.OfType<QrPreviewPopup>().Single();
         await Host.RunOnMain(() => popup.GetVisualTreeDescendants().OfType<Button>().Last().SendClicked());
@@ -79,6 +82,7 @@ public class GraphAndLinkTests(Broker broker)
         });
         await Phone.Until(() => Phone.Top is GraphView, "the graph is not shown");
         var graph = (GraphView)Phone.Top;
+        Assert.Equal(string.Format(LocalizationV2.LOCGraphTitle, "Press"), graph.Title);
         var chart = graph.GetVisualTreeDescendants().OfType<CartesianChart>().Single();
         var series = chart.Series.Cast<LineSeries<double>>().ToList();
         Assert.Equal(new[] { "nCounter", "fTemperature" }, series.Select(s => s.Name));
@@ -131,6 +135,15 @@ public class GraphAndLinkTests(Broker broker)
         await Phone.Until(() => Phone.Top is DataView d && d != data && Item(d, "stAxis") != null, "the nested page is not shown");
         await Host.RunOnMain(() => ((DataViewModel)Phone.Top.BindingContext).DataModelTappedCommand.ExecuteAsync(Item(Phone.Top, "stAxis")));
         await Phone.Until(() => Stack == "MainView Device Data:stMotor Data:stMotor.stAxis", "the nested page is not shown");
+
+        // Swiping the QR button left and up moves it to the top left corner.
+        var button = QrButton(Phone.Top);
+        await Host.RunOnMain(() =>
+        {
+            foreach (var direction in new[] { SwipeDirection.Left, SwipeDirection.Up })
+                button.GestureRecognizers.OfType<SwipeGestureRecognizer>().Single(s => s.Direction == direction).SendSwiped(button, direction);
+        });
+        Assert.Equal((LayoutAlignment.Start, LayoutAlignment.Start), (button.HorizontalOptions.Alignment, button.VerticalOptions.Alignment));
 
         var popup = await TapQrAndCopy(Phone.Top);
         await Host.RunOnMain(() => popup.GetVisualTreeDescendants().OfType<Button>().First().SendClicked());
