@@ -304,7 +304,7 @@ public class MessagesTabTests(Broker broker)
     }
 
     [Fact]
-    public async Task SwipingDeletesOneMessageAndDeleteAllAsksFirst()
+    public async Task TheSwipeMenuDeletesOneMessageAndDeleteAllAsksFirst()
     {
         await using var device = await Device("Loom");
         var page = await DevicePage.Open(broker.Port, "Loom");
@@ -313,8 +313,9 @@ public class MessagesTabTests(Broker broker)
 
         // Delete all, cancelled: nothing goes.
         await Host.RunOnMain(() => page.Children[0].ToolbarItems.Single().Command.Execute(null));
-        await Phone.UntilPrinted($"ALERT {LocalizationV2.LOCDeleteAllTitle}");
+        await Phone.UntilPrinted($"ALERT {LocalizationV2.LOCDeleteAllTitle}: {string.Format(LocalizationV2.LOCMessagesDeleteAllMessages, 3)}");
 
+        Host.Answers.Enqueue(LocalizationV2.LOCDeleteTitle);
         Host.Answers.Enqueue(true);
         var swipe = DevicePage.Row(page.Children[0], vm.FilteredMessages[0]).GetVisualTreeDescendants().OfType<SwipeView>().Single().RightItems.OfType<SwipeItem>().Single();
         await Host.RunOnMain(() => swipe.Command.Execute(swipe.CommandParameter));
