@@ -133,7 +133,7 @@ public partial class DataView
 
     private DataTemplate CreateChartWidgetTemplate() => new(() =>
     {
-        var row = WidgetRow("Value.IconSource", null, false, out var body);
+        var row = WidgetRow(null, null, false, out var body);
         var chart = new CartesianChart();
         chart.SetBinding(CartesianChart.SeriesProperty, "Value.Series");
         chart.SetBinding(CartesianChart.XAxesProperty, "Value.XAxisList");
@@ -261,12 +261,13 @@ public partial class DataView
     private static Slider WidgetSlider(Grid row, double minimum, double maximum, string value, string dragStarted, string dragCompleted) =>
         WidgetSlider(row, (object)minimum, maximum, value, dragStarted, dragCompleted);
 
-    /// <summary>The mode text; a tap offers the modes (the command acts when the mode is changeable).</summary>
+    /// <summary>The mode text, with ▾ while the mode is changeable; a tap offers the modes (the command acts when the mode is changeable).</summary>
     private static View ModeLine(Grid row, string visiblePath, string modePath, string command)
     {
         var mode = Text(modePath);
         mode.TextColor = MutedTextColor;
-        var line = Line(new Label { Text = "▾", TextColor = MutedTextColor }, mode);
+        var arrow = Visible(new Label { Text = "▾", TextColor = MutedTextColor }, visiblePath.Replace("Visible", "Changeable"));
+        var line = Line(arrow, mode);
         line.Behaviors.Add(Touch(row, command));
         return Visible(line, visiblePath);
     }

@@ -274,6 +274,14 @@ public class WidgetTests(Broker broker)
     }
 
     [Fact]
+    public async Task OnlyChangeableModesShowTheirArrow()
+    {
+        await using var row = await Open("p6_all_other_widgets.json", "stAc", "{'stAc':{'iot.ACModeChangeable':'true'}}");
+
+        Assert.Equal(1, All<Label>(row.View).Count(l => l.Text == "▾" && l.IsVisible));
+    }
+
+    [Fact]
     public async Task TimeSwitchWidget()
     {
         await using var row = await Open("p6_all_other_widgets.json", "stTimer", "{'stTimer':{'iot.TimeSwitchModeChangeable':'true'}}");
