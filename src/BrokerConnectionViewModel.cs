@@ -435,8 +435,8 @@ namespace TcIoTCommunicator
                         {
                             if (Settings.RecentConnections.Count(x => x.IsFavorite) < 3)
                             {
-                                ConnectionDetailsModel temp = new ConnectionDetailsModel(Settings.BrokerAddress, Settings.BrokerPort, Settings.ClientId, Settings.BrokerTopic,
-                                    Settings.BrokerUserName, Settings.BrokerUserPassword, Settings.Encryption, Settings.CAFilePath, Settings.PfxFilePath, Settings.PfxPassword, Settings.AllowUntrustedCertificate);
+                                ConnectionDetailsModel temp = new ConnectionDetailsModel(aeBroker, int.TryParse(aePort, out int favoritePort) ? favoritePort : 1883, aeClientId, aeTopic,
+                                    aeUser, aePassword, Encryption, aeCert, "", "", aeSkipCertCheck);
                                 temp.IsFavorite = true;
                                 temp.CustomConnectionName = aeFavorite;
 

@@ -221,6 +221,35 @@ public class SettingsTests(Broker broker)
     }
 
     [Fact]
+    public async Task AConnectionScannedOnTheFallbackPageIsTheFallbackAndItsFavourite()
+    {
+        Start(broker.Port);
+        await Host.RunOnMain(() => Page.OpenFallbackConnectionCommand.Execute(null));
+        await Phone.Until(() => Phone.Top is FallbackConnectionView, "the fallback page is not shown");
+
+        await Host.RunOnMain(() => ((FallbackConnectionViewModel)Phone.Top.BindingContext).ScanQrCommand.Execute(null));
+        var camera = await Camera();
+        await Host.RunOnMain(() => camera.Detect($"broker=127.0.0.1&port={broker.Port}&topic=Spare&favoriteName=Spare"));
+        await Phone.Until(() => Phone.Top is FallbackConnectionView, "the scanner stays open");
+
+        var favorite = Settings.RecentConnections.Single(c => c.IsFavorite);
+        Assert.Equal(("Spare", "Spare", "Spare"), (favorite.CustomConnectionName, favorite.BrokerTopic, Settings.BrokerTopic_Fallback));
+        Assert.Equal(Phone.Topic, Settings.BrokerTopic);
+    }
+
+    [Fact]
+    public async Task TheLegalNoticeShowsItsNumbers()
+    {
+        Start();
+        await Host.RunOnMain(() => Page.OpenLegalNoticeCommand.Execute(null));
+        await Phone.Until(() => Phone.Top is LegalNoticeView, "the legal notice is not shown");
+
+        string html = ((HtmlWebViewSource)Phone.Top.GetVisualTreeDescendants().OfType<WebView>().Single().Source).Html;
+        Assert.Contains(string.Format(LocalizationV2.LOCLegalNoticePhone, "+ 49 (0) 12 34 / 5 67 - 0"), html);
+        Assert.DoesNotContain("{0}", html);
+    }
+
+    [Fact]
     public async Task WithFallbackEnabledAndThePrimaryBrokerDownTheFallbackBrokerIsUsed()
     {
         await using var device = await Device("Spare", "Pump");
