@@ -329,12 +329,6 @@ namespace TcIoTCommunicator
 			set => Preferences.Set(nameof(PrivalixToken), value);
 		}
 
-		public static string PushServerAddress
-		{
-			get => Preferences.Get(nameof(PushServerAddress), string.Empty);
-			set => Preferences.Set(nameof(PushServerAddress), value);
-		}
-
 
 		public static bool KeepScreenOn
 		{

@@ -1,4 +1,3 @@
-using System.Net;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using BarcodeScanning;
@@ -93,34 +92,17 @@ public class AppLifecycleTests(Broker broker)
     }
 
     [Fact]
-    public async Task APushTokenReachesThePushInfosAndThePushServerAndAReceivedNotificationOpensTheMessages()
+    public async Task APushTokenReachesThePushInfosAndAReceivedNotificationOpensTheMessages()
     {
-        int port = Broker.FreePort();
-        using var server = new HttpListener();
-        server.Prefixes.Add($"http://127.0.0.1:{port}/");
-        server.Start();
-        var posts = new List<(string Path, JsonNode Body)>();
-        _ = Task.Run(async () =>
-        {
-            while (server.IsListening)
-            {
-                var context = await server.GetContextAsync();
-                var body = JsonNode.Parse(await new StreamReader(context.Request.InputStream).ReadToEndAsync());
-                lock (posts)
-                    posts.Add((context.Request.Url.AbsolutePath, body));
-                context.Response.Close();
-            }
-        });
         await using var device = await broker.Connect();
         await device.Publish($"{Phone.Topic}/Boiler/Main/Desc", Desc, retain: true);
-        await StartConnected(broker.Port, ("PushServerAddress", $"http://127.0.0.1:{port}"));
+        await StartConnected(broker.Port);
         await Phone.Until(() => Listed("Boiler") != null, "the device is not listed");
 
         CrossFirebaseCloudMessaging.Current.RaiseTokenChanged("token-1");
         await Host.RunOnMain(() => List.RefreshCommand.ExecuteAsync(null));
 
         string id = Settings.DeviceId;
-        await Phone.Until(() => { lock (posts) return posts.Any(p => p.Path == $"/devices/{id}" && (string)p.Body["fcm"] == "token-1" && (string)p.Body["ba"] == Settings.PrivalixToken); }, "the push server was not told");
         await using var later = await broker.Connect($"{Phone.Topic}/Boiler/Main/Communicator/{id}");
         await later.WaitFor($"{Phone.Topic}/Boiler/Main/Communicator/{id}", p => (string)JsonNode.Parse(p)["fcm"] == "token-1");
 
