@@ -25,6 +25,12 @@ namespace TcIoTCommunicator
         /// </summary>
         private string AppActionIdRequest = "";
 
+        /// <summary>
+        /// Holds a navigation link received while login is showing; CheckForAppLinkRequest hands
+        /// it on once Authorized has opened the main view.
+        /// </summary>
+        private string[] AppLinkRequest;
+
         public App()
         {
             InitializeComponent();
@@ -83,6 +89,7 @@ namespace TcIoTCommunicator
                     // because CheckForAppActionRequest inspects that page.
                     OpenMainView();
                     CheckForAppActionRequest();
+                    CheckForAppLinkRequest();
                 };
                 return new Window(fingerprintPage);
             }
@@ -210,15 +217,22 @@ namespace TcIoTCommunicator
         /// <summary>
         /// The app is opened with a link of its scheme (Constants.CustomUrlAppScheme). A navigation
         /// link is handed on like a scanned one: the device list opens the device, data path or
-        /// graph once the device is listed.
+        /// graph once the device is listed. While login is showing, the link waits for Authorized.
         /// </summary>
         protected override void OnAppLinkRequestReceived(Uri uri)
         {
             base.OnAppLinkRequestReceived(uri);
 
-            string[] navigation = AppOpenedByUrlMessage.ParseNavigationLink(uri.OriginalString);
-            if (navigation != null)
-                WeakReferenceMessenger.Default.Send(new AppOpenedByUrlMessage(navigation));
+            AppLinkRequest = AppOpenedByUrlMessage.ParseNavigationLink(uri.OriginalString);
+            if (!isAuthenticating)
+                CheckForAppLinkRequest();
+        }
+
+        private void CheckForAppLinkRequest()
+        {
+            if (AppLinkRequest != null)
+                WeakReferenceMessenger.Default.Send(new AppOpenedByUrlMessage(AppLinkRequest));
+            AppLinkRequest = null;
         }
 
         /// <summary>

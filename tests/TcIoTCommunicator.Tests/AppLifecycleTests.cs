@@ -60,6 +60,37 @@ public class AppLifecycleTests(Broker broker)
     }
 
     [Fact]
+    public async Task ALinkOpenedWhileLockedOpensItsPageOnlyOnceTheFingerprintIsAccepted()
+    {
+        await using var device = await broker.Connect($"{Phone.Topic}/Vault/Main/Communicator/#");
+        await device.Publish($"{Phone.Topic}/Vault/Main/Desc", Desc, retain: true);
+        CrossFingerprint.Current.Answer = FingerprintAuthenticationResultStatus.Denied;
+        try
+        {
+            Phone.Start(broker.Port, false, ("UseFingerprint", true));
+            var view = Assert.IsType<FingerprintView>(Phone.Top);
+            var tryAgain = view.FindByName<Button>("TryAgainButton");
+            await Phone.Until(() => tryAgain.IsVisible, "no Try again after the failure");
+
+            // Back from the background, the list reconnects behind the lock screen.
+            Host.Sleep();
+            Host.Resume();
+            await device.WaitFor($"{Phone.Topic}/Vault/Main/Communicator/{Settings.DeviceId}");
+            Host.OpenLink("tciotcommunicator://v1/navigate&device=Vault");
+            await Task.Delay(1000);
+            Assert.Same(view, Phone.Top);
+
+            CrossFingerprint.Current.Answer = FingerprintAuthenticationResultStatus.Succeeded;
+            await Host.RunOnMain(() => tryAgain.SendClicked());
+            await Phone.Until(() => Host.OnScreen.Any(p => p is TwincatView { Title: "Vault" }), "the link's device did not open");
+        }
+        finally
+        {
+            CrossFingerprint.Current.Answer = FingerprintAuthenticationResultStatus.NotAvailable;
+        }
+    }
+
+    [Fact]
     public async Task NamedFavouritesBecomeShortcutsAndOneLoadsItsConnectionAndRefreshesTheList()
     {
         await using var device = await broker.Connect();
