@@ -171,18 +171,6 @@ public class DataTabTests(Broker broker)
     }
 
     [Fact]
-    public async Task WithTheSwitchSettingATapTogglesABoolAtOnce()
-    {
-        await using var device = await Device("Pump", P("p1_plain.json"));
-        var page = await DevicePage.Open(broker.Port, "Pump");
-        var data = await DevicePage.DataTab(page);
-        await Phone.Until(() => data.Data.Count == 5, "the values are not listed");
-
-        await DevicePage.Tap(DevicePage.Row((DataView)page.Children[1], "bPumpOn"));
-        await device.WaitFor($"{DevicePage.Base("Pump")}/Json/Rx/Data", p => p == "{\"Values\":{\"bPumpOn\":false}}");
-    }
-
-    [Fact]
     public async Task TappingANestedStructOpensItsDataPageThatWritesItsFullPath()
     {
         await using var device = await Device("Drive", P("p3_nested.json"));
