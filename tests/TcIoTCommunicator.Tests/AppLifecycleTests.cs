@@ -31,16 +31,23 @@ public class AppLifecycleTests(Broker broker)
         await Phone.Until(() => Connections > seen, "the list did not connect");
     }
 
+    /// <summary>A launch with the fingerprint lock on and the fingerprint refused, until Try again shows.</summary>
+    private async Task<(FingerprintView View, Button TryAgain)> StartLocked()
+    {
+        CrossFingerprint.Current.Answer = FingerprintAuthenticationResultStatus.Denied;
+        Phone.Start(broker.Port, false, ("UseFingerprint", true));
+        var view = Assert.IsType<FingerprintView>(Phone.Top);
+        var tryAgain = view.FindByName<Button>("TryAgainButton");
+        await Phone.Until(() => tryAgain.IsVisible, "no Try again after the failure");
+        return (view, tryAgain);
+    }
+
     [Fact]
     public async Task AFailedFingerprintShowsItsTextAndTryAgainOpensTheMainViewThenThePendingShortcut()
     {
-        CrossFingerprint.Current.Answer = FingerprintAuthenticationResultStatus.Denied;
         try
         {
-            Phone.Start(broker.Port, false, ("UseFingerprint", true));
-            var view = Assert.IsType<FingerprintView>(Phone.Top);
-            var tryAgain = view.FindByName<Button>("TryAgainButton");
-            await Phone.Until(() => tryAgain.IsVisible, "no Try again after the failure");
+            var (view, tryAgain) = await StartLocked();
             Assert.Equal(LocalizationV2.LOCFingerprintErrorAccessDenied, view.FindByName<Label>("StatusLabel").Text);
 
             // A shortcut tapped while locked waits for the login.
@@ -64,13 +71,9 @@ public class AppLifecycleTests(Broker broker)
     {
         await using var device = await broker.Connect($"{Phone.Topic}/Vault/Main/Communicator/#");
         await device.Publish($"{Phone.Topic}/Vault/Main/Desc", Desc, retain: true);
-        CrossFingerprint.Current.Answer = FingerprintAuthenticationResultStatus.Denied;
         try
         {
-            Phone.Start(broker.Port, false, ("UseFingerprint", true));
-            var view = Assert.IsType<FingerprintView>(Phone.Top);
-            var tryAgain = view.FindByName<Button>("TryAgainButton");
-            await Phone.Until(() => tryAgain.IsVisible, "no Try again after the failure");
+            var (view, tryAgain) = await StartLocked();
 
             // Back from the background, the list reconnects behind the lock screen.
             Host.Sleep();
