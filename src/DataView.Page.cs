@@ -150,7 +150,7 @@ public partial class DataView : ContentPage
 
 		// The QR code button floats over the list, at the edge the view model places it; a swipe
 		// on it moves it to that edge.
-		var qrCodeButton = new Button { Margin = new Thickness(10), WidthRequest = 50, HeightRequest = 50, CornerRadius = 25, BackgroundColor = new Color(0.9372549f, 0f, 0f, 1f) };
+		var qrCodeButton = new Button { Margin = new Thickness(10), WidthRequest = 50, HeightRequest = 50, CornerRadius = 25, BackgroundColor = Constants.Color_PrivalixRed };
 		qrCodeButton.SetBinding(Microsoft.Maui.Controls.Button.ImageSourceProperty, "QrCodeToolbarIcon");
 		qrCodeButton.SetBinding(Microsoft.Maui.Controls.Button.CommandProperty, "QrCodeToolbarItemCommand");
 		qrCodeButton.SetBinding(VisualElement.IsVisibleProperty, "QrCodeButtonIsVisible");

@@ -55,8 +55,8 @@ public static class MauiProgram
 			WeakReferenceMessenger.Default.Send(new NotificationReceivedMessage([e.Notification.Title, e.Notification.Body]));
 		};
 
-		// The push token is kept in Settings.FCMToken, which the push infos and the push server
-		// update read on every connect.
+		// The push token is kept in Settings.FCMToken, which the push infos read on every
+		// connect.
 		CrossFirebaseCloudMessaging.Current.TokenChanged += (s, e) =>
 		{
 			Settings.FCMToken = e.Token;
