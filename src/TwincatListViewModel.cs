@@ -1218,11 +1218,11 @@ namespace TcIoTCommunicator
             }
         }
 
-        private void MqttService_DeviceIconUpdated(object sender, string[] e)
+        private async void MqttService_DeviceIconUpdated(object sender, string[] e)
         {
             try
             {
-                DeviceModel device = ListTwincat.FirstOrDefault(x => x.Name.Equals(e[0]) && x.StreamName.Equals(e[1]));
+                DeviceModel device = await MainThread.InvokeOnMainThreadAsync(() => ListTwincat.FirstOrDefault(x => x.Name.Equals(e[0]) && x.StreamName.Equals(e[1])));
 
                 if (device != null)
                 {
@@ -1244,12 +1244,12 @@ namespace TcIoTCommunicator
             }
         }
 
-        private void MqttService_DeviceDeleted(object sender, DeviceModel e)
+        private async void MqttService_DeviceDeleted(object sender, DeviceModel e)
         {
             try
             {
                 //Find Device in List
-                DeviceModel model = ListTwincat.FirstOrDefault(x => x.Name.Equals(e.Name) && x.StreamName.Equals(e.StreamName));
+                DeviceModel model = await MainThread.InvokeOnMainThreadAsync(() => ListTwincat.FirstOrDefault(x => x.Name.Equals(e.Name) && x.StreamName.Equals(e.StreamName)));
                 if (model != null)
                 {
                     //Remove Device from GUI
@@ -1265,17 +1265,12 @@ namespace TcIoTCommunicator
             }
         }
 
-        private void MqttService_UnreadAlarmsUpdated(object sender, string[] e)
+        private async void MqttService_UnreadAlarmsUpdated(object sender, string[] e)
         {
             try
             {
                 //Cancel if device is not in list
-                if (!ListTwincat.Any(x => x.Name.Equals(e[0])))
-                {
-                    return;
-                }
-
-                DeviceModel device = ListTwincat.First(x => x.Name.Equals(e[0]));
+                DeviceModel device = await MainThread.InvokeOnMainThreadAsync(() => ListTwincat.FirstOrDefault(x => x.Name.Equals(e[0])));
 
                 //Update GUI
                 if (device == null || device.UnreadAlarms == Convert.ToInt32(e[1]))

@@ -70,14 +70,19 @@ public class AppStartTests(Broker broker)
     {
         await using var device = await broker.Connect();
         for (int i = 0; i < 40; i++)
+        {
             await device.Publish($"Many/Unit{i:00}/Main/Desc", Desc, retain: true);
-        Phone.Start(broker.Port, false, ("BrokerTopic", "Many"));
+            await device.Publish($"Many/Unit{i:00}/Main/Desc/Icon", "false,RmFu", retain: true);
+            await device.Publish($"Many/Unit{i:00}/Main/Communicator/many/unreadMessages", $"{i + 1}", retain: true);
+        }
+        Phone.Start(broker.Port, false, ("BrokerTopic", "Many"), ("DeviceId", "many"), ("DeviceIdGenerated", true));
 
-        for (int connect = 1; connect <= 10; connect++)
+        for (int connect = 1; connect <= 15; connect++)
         {
             if (connect > 1)
                 await Host.RunOnMain(() => List.RefreshCommand.ExecuteAsync(null));
-            await Phone.Until(() => Toasts.Count(t => t.Text == LocalizationV2.LOCTcListConnectionSuccess) >= connect && List.ListTwincat.Count == 40, $"not all devices are listed on connect {connect}");
+            await Phone.Until(() => Toasts.Count(t => t.Text == LocalizationV2.LOCTcListConnectionSuccess) >= connect && List.ListTwincat.Count == 40
+                && List.ListTwincat.All(d => d.UnreadAlarms == int.Parse(d.Name[4..]) + 1 && d.CustomIcon == "RmFu"), $"not all devices are listed with their unread count and icon on connect {connect}");
         }
         Assert.DoesNotContain(Toasts, t => t.Text == LocalizationV2.LOCTcListAddDeviceFailed);
     }
