@@ -58,10 +58,11 @@ public class MqttService
     /// </summary>
     private async void Mqtt_ConnectionOpened(object sender, EventArgs e)
     {
-        // The wildcards match every device and stream Desc, so retained descriptions arrive as
-        // DeviceAdded events once connected.
-        await mqtt.Subscribe(rootTopic + "/+/+/Desc", 1);
+        // Subscribers hear of the connection first, so the device list is emptied before the
+        // retained descriptions arrive. The wildcards match every device and stream Desc, so
+        // retained descriptions arrive as DeviceAdded events once connected.
         ConnectionOpened?.Invoke(sender, e);
+        await mqtt.Subscribe(rootTopic + "/+/+/Desc", 1);
     }
 
     /// <summary>
