@@ -702,8 +702,14 @@ namespace TcIoTCommunicator
             {
                 try
                 {
-                    IsBusy = true;
-                    isRefreshing = true;
+                    // Set on the main thread and awaited: the list's RefreshView runs the Refresh
+                    // command when the IsBusy binding turns it on, and isRefreshing, set first,
+                    // keeps that from starting a second connect.
+                    await MainThread.InvokeOnMainThreadAsync(() =>
+                    {
+                        isRefreshing = true;
+                        IsBusy = true;
+                    });
 
                     if (await TryLoadingMachinesAsync(fallback))
                     {

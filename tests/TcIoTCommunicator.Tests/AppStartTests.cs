@@ -84,6 +84,9 @@ public class AppStartTests(Broker broker)
             await Phone.Until(() => Toasts.Count(t => t.Text == LocalizationV2.LOCTcListConnectionSuccess) >= connect && List.ListTwincat.Count == 40
                 && List.ListTwincat.All(d => d.UnreadAlarms == int.Parse(d.Name[4..]) + 1 && d.CustomIcon == "RmFu"), $"not all devices are listed with their unread count and icon on connect {connect}");
         }
+        // One connect for each refresh.
+        await Task.Delay(300);
+        Assert.Equal(15, Toasts.Count(t => t.Text == LocalizationV2.LOCTcListConnectionSuccess));
         Assert.DoesNotContain(Toasts, t => t.Text == LocalizationV2.LOCTcListAddDeviceFailed);
     }
 
