@@ -1,5 +1,8 @@
+using System.Reflection;
 using System.Text.Json.Nodes;
+using CommunityToolkit.Mvvm.Messaging;
 using PhoneHost;
+using TcIoTCommunicator.Views;
 
 namespace TcIoTCommunicator.Tests;
 
@@ -48,11 +51,32 @@ public static class Phone
                 if (Host.Window.Page is NavigationPage navigation)
                     await navigation.PopToRootAsync(false);
             }).GetAwaiter().GetResult();
+            object previousList = Host.Window.Page switch
+            {
+                NavigationPage { RootPage: MainView main } => main.Children[0].BindingContext,
+                MainViewTablet flyout => ((NavigationPage)flyout.Flyout).RootPage.BindingContext,
+                _ => null,
+            };
             Host.Back();
+
+            // On a phone its process would end with it. Here it stays in this process, so it gets
+            // no more messages, and a reconnect loop it still runs (its broker went away while it
+            // was in front) is ended the way a refresh ends it; else it would connect with the
+            // next app's settings and client id.
+            WeakReferenceMessenger.Default.Reset();
+            if (previousList != null && Field("isCyclicReconnect").GetValue(previousList) is true)
+            {
+                Field("abortCyclicReconnect").SetValue(previousList, true);
+                ((CancellationTokenSource)Field("cyclicReconnectCancellationToken").GetValue(previousList)).Cancel();
+                for (int i = 0; Field("isCyclicReconnect").GetValue(previousList) is true && i < 200; i++)
+                    Thread.Sleep(50);
+            }
         }
         firstToast = Host.Toasts.Count;
         Host.Start(new HostOptions { DataFolder = folder, Tablet = tablet, Echo = false });
     }
+
+    private static FieldInfo Field(string name) => typeof(TwincatListViewModel).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
 
     /// <summary>Waits until the condition, read on the main thread, holds.</summary>
     public static async Task Until(Func<bool> condition, string what, int seconds = 15)
