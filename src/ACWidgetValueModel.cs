@@ -385,8 +385,8 @@ public class ACWidgetValueModel : INotifyPropertyChanged
 	#endregion
 
 	/// <summary>
-	/// The lambda captures this model, so the helper's event keeps the model referenced for as long
-	/// as the helper lives.
+	/// The lambda captures this model; the helper holds its listeners weakly, so the model can still
+	/// be collected.
 	/// </summary>
 	public ACWidgetValueModel()
 	{

@@ -274,8 +274,7 @@ public class ChargingStationWidgetValueModel : INotifyPropertyChanged
 
 	public ChargingStationWidgetValueModel()
 	{
-		// The handler captures this instance, so the singleton helper keeps it reachable while the
-		// subscription exists. IconSource itself never changes, and the notice only makes bindings
+		// The handler captures this instance; the singleton helper holds it weakly. IconSource itself never changes, and the notice only makes bindings
 		// read it again.
 		AppThemeHelper.Instance.ThemeChanged += (_, _) => OnPropertyChanged(nameof(IconSource));
 	}

@@ -455,7 +455,7 @@ namespace TcIoTCommunicator
 
             // ValueTextColor depends on AppInfo.RequestedTheme, which raises nothing on this
             // object. The theme event re-evaluates bound colours. The singleton's event holds this
-            // handler, and through it this instance.
+            // handler, and through it this instance, weakly.
             AppThemeHelper.Instance.ThemeChanged += (_, _) => OnPropertyChanged(nameof(ValueTextColor));
         }
 

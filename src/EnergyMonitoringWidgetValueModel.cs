@@ -364,7 +364,7 @@ namespace TcIoTCommunicator
         // Constructor
         public EnergyMonitoringWidgetValueModel()
         {
-            // The handler captures this instance and is never removed here.
+            // The handler captures this instance; the helper holds it weakly.
             AppThemeHelper.Instance.ThemeChanged += (sender, args) =>
             {
                 OnPropertyChanged(nameof(IconSource));

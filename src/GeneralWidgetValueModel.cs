@@ -236,7 +236,7 @@ namespace TcIoTCommunicator
         public GeneralWidgetValueModel()
         {
             // The handler captures this instance and is attached to the shared AppThemeHelper
-            // instance. Each model created adds one more handler there.
+            // instance, which holds it weakly.
             AppThemeHelper.Instance.ThemeChanged += (_, _) =>
             {
                 // IconSource and the out-of-bounds flags do not read any theme state in this

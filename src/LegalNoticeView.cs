@@ -150,8 +150,8 @@ Muster Verwaltungs GmbH
             // Update content if theme has changed
             AppThemeHelper.Instance.ThemeChanged += (_, _) =>
             {
-                // The handler captures this page and is never removed, so the singleton keeps
-                // every constructed page alive and rebuilds each one on every theme change.
+                // The handler captures this page; the singleton holds it weakly, so closed pages
+                // can be collected.
                 InitContent();
             };
         }

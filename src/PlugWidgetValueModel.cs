@@ -86,8 +86,8 @@ public class PlugWidgetValueModel : INotifyPropertyChanged
     #endregion
     public PlugWidgetValueModel()
     {
-        // Re-raises IconSource on a theme change so bindings read it again. The handler ties this
-        // instance to the shared helper.
+        // Re-raises IconSource on a theme change so bindings read it again. The shared helper holds
+        // the handler weakly.
         AppThemeHelper.Instance.ThemeChanged += (_, _) => 
         {
             OnPropertyChanged(nameof(IconSource));

@@ -420,8 +420,7 @@ public class RGBWidgetValueModel : INotifyPropertyChanged
     #endregion
     public RGBWidgetValueModel() 
     {
-        // Through this handler the shared helper holds a reference to this instance for as long as
-        // the subscription lasts.
+        // The shared helper holds this handler, and through it this instance, weakly.
         AppThemeHelper.Instance.ThemeChanged += (_, _) => 
         {
             OnPropertyChanged(nameof(IconSource));

@@ -3,6 +3,7 @@ namespace TcIoTCommunicator.Helpers;
 /// <summary>
 /// Holds the app's current theme and tells listeners when it changes. It follows
 /// Application.RequestedThemeChanged itself; the first use may come from the MQTT thread.
+/// Listeners are held weakly, so models and pages that subscribe can still be collected.
 /// </summary>
 public class AppThemeHelper
 {
@@ -10,7 +11,13 @@ public class AppThemeHelper
 
     public static AppThemeHelper Instance => instance.Value;
 
-    public event EventHandler ThemeChanged;
+    private readonly WeakEventManager themeChangedManager = new();
+
+    public event EventHandler ThemeChanged
+    {
+        add => themeChangedManager.AddEventHandler(value);
+        remove => themeChangedManager.RemoveEventHandler(value);
+    }
 
     public AppTheme CurrentTheme { get; private set; }
 
@@ -23,7 +30,7 @@ public class AppThemeHelper
             Application.Current.RequestedThemeChanged += (_, e) =>
             {
                 CurrentTheme = e.RequestedTheme;
-                ThemeChanged?.Invoke(this, EventArgs.Empty);
+                themeChangedManager.HandleEvent(this, EventArgs.Empty, nameof(ThemeChanged));
             };
         }
     }

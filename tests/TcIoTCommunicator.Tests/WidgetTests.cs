@@ -358,4 +358,26 @@ public class WidgetTests(Broker broker)
 
         await row.Do(v => Tap(v, row.Page.DataModelTappedCommand), Switched(false), ["'bPumpOn':false"]);
     }
+
+    /// <summary>Models and notice pages listen to the theme; one nothing else holds is freed.</summary>
+    [Fact]
+    public async Task ThemeListenersDoNotKeepModelsAlive()
+    {
+        Phone.Start(broker.Port);
+        var created = await Host.RunOnMain(() => ThemeListeners());
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        GC.Collect();
+
+        Assert.Empty(created.Where(w => w.IsAlive).Select(w => w.Target.GetType().Name));
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static WeakReference[] ThemeListeners() => new object[]
+    {
+        new DataModel("n", 1, "n", "n"), new ACWidgetValueModel(), new BlindsWidgetValueModel(), new ChargingStationWidgetValueModel(),
+        new ChartWidgetValueModel(), new EnergyMonitoringWidgetValueModel(), new GeneralWidgetValueModel(), new LightingWidgetValueModel(),
+        new PlugWidgetValueModel(), new RGBWidgetValueModel(), new SimpleBlindsWidgetValueModel(), new TimeSwitchWidgetValueModel(),
+        new VentilationWidgetValueModel(), new LegalNoticeView(), new PrivacyNoticeView(),
+    }.Select(o => new WeakReference(o)).ToArray();
 }
