@@ -99,10 +99,10 @@ namespace TcIoTCommunicator
             get => value;
             set
             {
-                // A change is detected by comparing hash codes, not Equals. A null current value
-                // always accepts the new one. Reassigning the same object instance, such as the
-                // same widget value model, raises no notification.
-                if (Value == null || Value.GetHashCode() != value.GetHashCode())
+                // A change is detected with Equals. A null current value always accepts the new
+                // one. Reassigning the same object instance, such as the same widget value model,
+                // raises no notification.
+                if (Value == null || !Value.Equals(value))
                 {
                     this.value = value;
                     // The check reads the new value through the property. An empty string is
@@ -603,9 +603,9 @@ namespace TcIoTCommunicator
                         double lum = (e as ColorPickerEventArgs).NewColor.GetLuminosity();
 
                         // 100 × (lum − 1) / −0.5 is the same as 200 × (1 − lum). Luminosity 1
-                        // gives 0, 0.75 gives 50 and 0.5 gives 100. Below 0.5 the result exceeds
-                        // 100. The hue message is sent before this one.
-                        WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nSaturation", (int)Math.Round(100 * ((lum - 1) / -0.5)))));
+                        // gives 0, 0.75 gives 50 and 0.5 gives 100. A darker colour counts as 0.5,
+                        // so 100 is the most sent. The hue message is sent before this one.
+                        WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nSaturation", (int)Math.Round(100 * ((Math.Max(lum, 0.5) - 1) / -0.5)))));
                     };
                 }
 

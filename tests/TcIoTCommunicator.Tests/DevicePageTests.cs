@@ -130,6 +130,13 @@ public class DataTabTests(Broker broker)
         Assert.Equal(["nCounter", "fTemperature", "bPumpOn", "aRecipes", "xUnknown"], data.Data.Select(d => d.Name));
         Assert.NotSame(counter, data.Data[0]);
         Assert.Equal(43L, Convert.ToInt64(data.Data[0].Value));
+
+        // -1 and 0 have the same hash code; the change between them is still shown.
+        foreach (long n in new[] { -1L, 0L })
+        {
+            await device.Publish($"{DevicePage.Base("Mill")}/Json/Tx/Data", $"{{\"Values\":{{\"nCounter\":{n}}}}}");
+            await Phone.Until(() => Equals(data.Data[0].Value, n), $"{n} is not shown");
+        }
     }
 
     [Fact]
