@@ -2,6 +2,7 @@ using Microsoft.Maui.Graphics;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using TcIoTCommunicator.Helpers;
 using TcIoTCommunicator.Models;
 using TcIoTCommunicator.Models.WidgetModels;
@@ -136,11 +137,10 @@ namespace TcIoTCommunicator
                     }
 
                     // Looks up the display name of the requested sub-struct under its full dotted
-                    // path. The null-conditional yields null when that entry is null, but a
-                    // present entry without "iot.DisplayName" throws KeyNotFoundException.
+                    // path. A null entry leaves it empty, an entry without "iot.DisplayName" null.
                     if (!string.IsNullOrEmpty(nestedStructName) && deserialized.internalMetaData.ContainsKey(nestedStructName))
                     {
-                        nestedDisplayName = deserialized.internalMetaData[nestedStructName]?["iot.DisplayName"];
+                        deserialized.internalMetaData[nestedStructName]?.TryGetValue("iot.DisplayName", out nestedDisplayName);
                     }
 
                     // Meta data is supported, parse widget specific metadata
@@ -215,10 +215,10 @@ namespace TcIoTCommunicator
                                 dataModel.Last().ReadOnly = readOnly.Equals("true", StringComparison.CurrentCultureIgnoreCase);
                                 dataModel.Last().ShowReadOnly = dataModel.Last().ReadOnly && !Settings.HideReadOnlyIcons;
                             }
-                            else
+                            else if (dataModel.Last().Value as string != LocalizationV2.LOCDataSerializeArrayError)
                             {
-                                // Without the key the item is writable, which also clears the
-                                // ReadOnly flag the array-error rows set when created.
+                                // Without the key the item is writable; the array-error rows keep
+                                // the ReadOnly flag they were created with.
                                 dataModel.Last().ReadOnly = false;
                             }
 
@@ -228,11 +228,11 @@ namespace TcIoTCommunicator
                             {
                                 try
                                 {
-                                    // double.TryParse uses the current culture, so "0.5" and "0,5"
-                                    // are read differently depending on the device locale. Text
-                                    // that does not parse simply disables the progress bar.
-                                    if (double.TryParse(minValue, out double minValueDouble) &&
-                                        double.TryParse(maxValue, out double maxValueDouble))
+                                    // The limits are read with a dot as the decimal separator,
+                                    // whatever the phone's locale. Text that does not parse simply
+                                    // disables the progress bar.
+                                    if (double.TryParse(minValue, CultureInfo.InvariantCulture, out double minValueDouble) &&
+                                        double.TryParse(maxValue, CultureInfo.InvariantCulture, out double maxValueDouble))
                                     {
                                         if (!Double.IsNaN(minValueDouble) && !Double.IsNaN(maxValueDouble))
                                         {
@@ -572,11 +572,11 @@ namespace TcIoTCommunicator
                         // Double.Parse uses the current culture and throws on bad text, so
                         // malformed limits abort the whole Serialize call rather than just this
                         // widget.
-                        widgetValue.DataMinimum = Double.Parse(minValue);
+                        widgetValue.DataMinimum = Double.Parse(minValue, CultureInfo.InvariantCulture);
                     }
                     if (nLightMetadata.TryGetValue("iot.MaxValue", out string maxValue))
                     {
-                        widgetValue.DataMaximum = Double.Parse(maxValue);
+                        widgetValue.DataMaximum = Double.Parse(maxValue, CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -656,11 +656,11 @@ namespace TcIoTCommunicator
                     }
                     if (nLightMetadata.TryGetValue("iot.MinValue", out string minValue))
                     {
-                        widgetValue.DimmedPercent_DataMinimum = Double.Parse(minValue);
+                        widgetValue.DimmedPercent_DataMinimum = Double.Parse(minValue, CultureInfo.InvariantCulture);
                     }
                     if (nLightMetadata.TryGetValue("iot.MaxValue", out string maxValue))
                     {
-                        widgetValue.DimmedPercent_DataMaximum = Double.Parse(maxValue);
+                        widgetValue.DimmedPercent_DataMaximum = Double.Parse(maxValue, CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -697,11 +697,11 @@ namespace TcIoTCommunicator
                 {
                     if (nKelvinMetadata.TryGetValue("iot.MinValue", out string minValue))
                     {
-                        widgetValue.ColorTemperature_DataMinimum = Double.Parse(minValue);
+                        widgetValue.ColorTemperature_DataMinimum = Double.Parse(minValue, CultureInfo.InvariantCulture);
                     }
                     if (nKelvinMetadata.TryGetValue("iot.MaxValue", out string maxValue))
                     {
-                        widgetValue.ColorTemperature_DataMaximum = Double.Parse(maxValue);
+                        widgetValue.ColorTemperature_DataMaximum = Double.Parse(maxValue, CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -914,11 +914,11 @@ namespace TcIoTCommunicator
                     }
                     if (nPositionMetadata.TryGetValue("iot.MinValue", out string minValue))
                     {
-                        widgetValue.PositionDataMinimum = Double.Parse(minValue);
+                        widgetValue.PositionDataMinimum = Double.Parse(minValue, CultureInfo.InvariantCulture);
                     }
                     if (nPositionMetadata.TryGetValue("iot.MaxValue", out string maxValue))
                     {
-                        widgetValue.PositionDataMaximum = Double.Parse(maxValue);
+                        widgetValue.PositionDataMaximum = Double.Parse(maxValue, CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -935,11 +935,11 @@ namespace TcIoTCommunicator
                     }
                     if (nAngleMetadata.TryGetValue("iot.MinValue", out string minValue))
                     {
-                        widgetValue.AngleDataMinimum = Double.Parse(minValue);
+                        widgetValue.AngleDataMinimum = Double.Parse(minValue, CultureInfo.InvariantCulture);
                     }
                     if (nAngleMetadata.TryGetValue("iot.MaxValue", out string maxValue))
                     {
-                        widgetValue.AngleDataMaximum = Double.Parse(maxValue);
+                        widgetValue.AngleDataMaximum = Double.Parse(maxValue, CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -1022,11 +1022,11 @@ namespace TcIoTCommunicator
                 {
                     if (nPositionMetadata.TryGetValue("iot.MinValue", out string minValue))
                     {
-                        widgetValue.PositionDataMinimum = Double.Parse(minValue);
+                        widgetValue.PositionDataMinimum = Double.Parse(minValue, CultureInfo.InvariantCulture);
                     }
                     if (nPositionMetadata.TryGetValue("iot.MaxValue", out string maxValue))
                     {
-                        widgetValue.PositionDataMaximum = Double.Parse(maxValue);
+                        widgetValue.PositionDataMaximum = Double.Parse(maxValue, CultureInfo.InvariantCulture);
                     }
                     // Progress is (value - min) / (max - min). For example, value 30, min 0 and
                     // max 120 give 0.25. The result is null when the position is null; a missing
@@ -1128,11 +1128,11 @@ namespace TcIoTCommunicator
                     }
                     if (nTemperatureMetadata.TryGetValue("iot.MinValue", out string minValue))
                     {
-                        widgetValue.DataMinimum = Double.Parse(minValue);
+                        widgetValue.DataMinimum = Double.Parse(minValue, CultureInfo.InvariantCulture);
                     }
                     if (nTemperatureMetadata.TryGetValue("iot.MaxValue", out string maxValue))
                     {
-                        widgetValue.DataMaximum = Double.Parse(maxValue);
+                        widgetValue.DataMaximum = Double.Parse(maxValue, CultureInfo.InvariantCulture);
                     }
                     // Precision from the temperature child entry is applied first. The widget
                     // entry below overrides it, but only with a parsable non-zero value.
@@ -1265,11 +1265,11 @@ namespace TcIoTCommunicator
                     }
                     if (nValueMetadata.TryGetValue("iot.MinValue", out string minValue))
                     {
-                        widgetValue.DataMinimum = Double.Parse(minValue);
+                        widgetValue.DataMinimum = Double.Parse(minValue, CultureInfo.InvariantCulture);
                     }
                     if (nValueMetadata.TryGetValue("iot.MaxValue", out string maxValue))
                     {
-                        widgetValue.DataMaximum = Double.Parse(maxValue);
+                        widgetValue.DataMaximum = Double.Parse(maxValue, CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -1821,9 +1821,11 @@ namespace TcIoTCommunicator
                 if (widgetValue.ThreePhaseCurrentPower.Length > i && widgetValue.ThreePhasePowerUnits.Length > i && Enum.TryParse(widgetValue.ThreePhasePowerUnits[i], out PowerUnit powerUnit))
                 {
                     // Current and maximum power for a phase are converted together, so both share
-                    // one unit. This indexes ThreePhaseMaxPower[i] without checking its length, so
-                    // a shorter max-power array throws IndexOutOfRangeException.
-                    ElectricalUnitsConverter.ConvertPower(ref widgetValue.ThreePhaseCurrentPower[i], ref widgetValue.ThreePhaseMaxPower[i], ref powerUnit, 3);
+                    // one unit. A phase missing from a shorter max-power array converts with 0.
+                    double maxPower = widgetValue.ThreePhaseMaxPower.Length > i ? widgetValue.ThreePhaseMaxPower[i] : 0;
+                    ElectricalUnitsConverter.ConvertPower(ref widgetValue.ThreePhaseCurrentPower[i], ref maxPower, ref powerUnit, 3);
+                    if (widgetValue.ThreePhaseMaxPower.Length > i)
+                        widgetValue.ThreePhaseMaxPower[i] = maxPower;
                     widgetValue.ThreePhasePowerUnits[i] = powerUnit.ToString();
                 }
                 else if (widgetValue.ThreePhaseCurrentPower.Length > i && widgetValue.ThreePhasePowerUnits.Length > i)
@@ -1880,11 +1882,11 @@ namespace TcIoTCommunicator
                     }
                     if (nValue2Metadata.TryGetValue("iot.MinValue", out string minValue))
                     {
-                        widgetValue.Value2DataMinimum = Double.Parse(minValue);
+                        widgetValue.Value2DataMinimum = Double.Parse(minValue, CultureInfo.InvariantCulture);
                     }
                     if (nValue2Metadata.TryGetValue("iot.MaxValue", out string maxValue))
                     {
-                        widgetValue.Value2DataMaximum = Double.Parse(maxValue);
+                        widgetValue.Value2DataMaximum = Double.Parse(maxValue, CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -1913,11 +1915,11 @@ namespace TcIoTCommunicator
                     }
                     if (nValue3Metadata.TryGetValue("iot.MinValue", out string minValue))
                     {
-                        widgetValue.Value3DataMinimum = Double.Parse(minValue);
+                        widgetValue.Value3DataMinimum = Double.Parse(minValue, CultureInfo.InvariantCulture);
                     }
                     if (nValue3Metadata.TryGetValue("iot.MaxValue", out string maxValue))
                     {
-                        widgetValue.Value3DataMaximum = Double.Parse(maxValue);
+                        widgetValue.Value3DataMaximum = Double.Parse(maxValue, CultureInfo.InvariantCulture);
                     }
                 }
             }

@@ -51,6 +51,10 @@ public class DataModelSerializerTests
         Assert.Equal(("stMotor.nSpeed", "rpm", false), (members["nSpeed"].FullyQualifiedName, members["nSpeed"].Unit, members["nSpeed"].ReadOnly));
         Assert.True(members["fCurrent"].ReadOnly);
         Assert.Equal(DataModelValueType.NestedStruct, members["stAxis"].ValueType);
+
+        // A struct whose metadata has no display name, only an icon, still opens.
+        string iconOnly = "{\"Values\":{\"stAxis\":{\"fPosition\":1.5}},\"MetaData\":{\"stAxis\":{\"iot.NestedStructIcon\":\"Gear\"}}}";
+        Assert.Equal("fPosition", Assert.Single(DataModelSerializer.Serialize(iconOnly, out _, out _, out _, out title, "stAxis")).Name);
     }
 
     [Fact]
@@ -102,5 +106,10 @@ public class DataModelSerializerTests
         // 1200 W of 5000 W maximum: both shown in kW.
         Assert.Equal(("kW", 1.2, 5d), (energy.ThreePhasePowerUnits[0], energy.ThreePhaseCurrentPower[0], energy.ThreePhaseMaxPower[0]));
         Assert.Equal(("A", 5.2), (energy.ThreePhaseAmperageUnits[0], energy.ThreePhaseAmperage[0]));
+
+        // A max-power array shorter than the phases: the other phases are still converted.
+        string shortMax = "{\"Values\":{\"stEnergy\":{\"aThreePhaseMaxPower\":[5000.0],\"aThreePhaseCurrentPower\":[1200.0,1100.0],\"aThreePhasePowerUnits\":[\"W\",\"W\"]}},\"MetaData\":{\"stEnergy\":{\"iot.WidgetType\":\"EnergyMonitoring\"}}}";
+        energy = (EnergyMonitoringWidgetValueModel)Assert.Single(DataModelSerializer.Serialize(shortMax, out _, out _, out _, out _)).Value;
+        Assert.Equal(("kW", 1.1), (energy.ThreePhasePowerUnits[1], energy.ThreePhaseCurrentPower[1]));
     }
 }
