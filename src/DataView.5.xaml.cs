@@ -17,7 +17,7 @@ public partial class DataView : ContentPage
 		/// This builds the station card in code. The layout is a 40-unit icon column next to a star
 		/// column, with seven auto rows. Rows 0–2 hold the name, read-only mark and status. Row 3
 		/// holds the three phase gauges, row 4 time and battery, row 5 energy and power, and row 6
-		/// the action labels. Each gauge is a partial pie. MaxAngle 250 with rotation −35 leaves a
+		/// the action labels. Each gauge is a partial pie. MaxAngle 250 with rotation −215 leaves a
 		/// gap at the bottom, and MaxValue is bound to that phase's maximum power so the arc shows
 		/// the share of the limit. The negative margin of −14 enlarges the pie under the three
 		/// value lines stacked on top of it. Only the first phase has a transparent fourth-row
@@ -121,7 +121,7 @@ public partial class DataView : ContentPage
 									{
 										At(Bound(Bound(new PieChart
 										{
-											InitialRotation = -35,
+											InitialRotation = -215,
 											MaxAngle = 250,
 											Margin = new Thickness (-14),
 											MinValue = 0
@@ -194,7 +194,7 @@ public partial class DataView : ContentPage
 									{
 										At(Bound(Bound(new PieChart
 										{
-											InitialRotation = -35,
+											InitialRotation = -215,
 											MaxAngle = 250,
 											Margin = new Thickness (-14),
 											MinValue = 0
@@ -262,7 +262,7 @@ public partial class DataView : ContentPage
 									{
 										At(Bound(Bound(new PieChart
 										{
-											InitialRotation = -35,
+											InitialRotation = -215,
 											MaxAngle = 250,
 											Margin = new Thickness (-14),
 											MinValue = 0

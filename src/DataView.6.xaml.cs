@@ -247,10 +247,10 @@ namespace TcIoTCommunicator
                 var chart = new PieChart();
                 Grid.SetRowSpan(chart, 4);
                 chart.SetBinding(PieChart.SeriesProperty, new Binding(seriesPath));
-                // A start rotation of -35 degrees with a 250-degree sweep leaves a 110-degree gap,
+                // A start rotation of -215 degrees with a 250-degree sweep leaves a 110-degree gap,
                 // centred at the bottom when angles run clockwise from the right, which gives the
                 // open half-circle gauge shape.
-                chart.SetValue(PieChart.InitialRotationProperty, -35d);
+                chart.SetValue(PieChart.InitialRotationProperty, -215d);
                 chart.SetValue(PieChart.MaxAngleProperty, 250d);
                 // The negative margin lets the chart spill 14 units past its cell on each side, so
                 // the gauge fills the area behind the value labels instead of leaving the chart's
