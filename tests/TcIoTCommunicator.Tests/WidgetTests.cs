@@ -126,15 +126,15 @@ public class WidgetTests(Broker broker)
         Tap(v, command);
     };
 
-    /// <summary>Opens the colour picker through the command and picks red there.</summary>
-    private static async Task PickRed(Row row, ICommand openPicker, string[] sent, string answer = null)
+    /// <summary>Opens the colour picker through the command and picks the colour (red unless given) there.</summary>
+    private static async Task PickRed(Row row, ICommand openPicker, string[] sent, string answer = null, Color color = null)
     {
         await Host.RunOnMain(() => Tap(row.View, openPicker));
         await Phone.Until(() => OpenPopups.All.OfType<ColorPickerPopup>().Any(), "the colour picker is not open");
         await row.Do(_ =>
         {
             var popup = OpenPopups.All.OfType<ColorPickerPopup>().Single();
-            popup.FindByName<Maui.ColorPicker.ColorPicker>("ColorPalette").PickedColor = Colors.Red;
+            popup.FindByName<Maui.ColorPicker.ColorPicker>("ColorPalette").PickedColor = color ?? Colors.Red;
             ((IButton)popup.GetVisualTreeDescendants().OfType<Button>().Single()).Clicked();
         }, Colored("#FFFF0000"), sent, answer);
     }
@@ -219,6 +219,8 @@ public class WidgetTests(Broker broker)
         await row.Do(v => Drag(v, rgb.RGBWidgetWhiteSliderDragCompleteCommand, 20), Shows("20"), ["'stRgb.nWhite':20"]);
         await row.Do(Mode(rgb.RGBWidgetModeClickedCommand, "Manual"), Shows("Manual"), ["'stRgb.sMode':'Manual'"]);
         await PickRed(row, rgb.RGBWidgetOpenColorPickerCommand, ["'stRgb.nHueValue':360", "'stRgb.nSaturation':100"]);
+        // A dark red is sent as the full red, not past 100.
+        await PickRed(row, rgb.RGBWidgetOpenColorPickerCommand, ["'stRgb.nHueValue':360", "'stRgb.nSaturation':100"], color: Colors.DarkRed);
         await row.Do(v => Tap(v, row.Page.DataModelTappedCommand), Switched(false), ["'stRgb.bLight':false"]);
     }
 
