@@ -61,13 +61,12 @@ public partial class FingerprintView : ContentPage
 
     private void TryAgainButton_Clicked(object? sender, EventArgs e)
     {
-        // Authenticate is async void and returns at its first await, so the reset lines below run
-        // while the prompt is still open. A result that arrives synchronously would have its error
-        // text and visible button overwritten here.
-        Authenticate();
-
+        // The page is reset before the prompt opens: a result that comes back inside the call
+        // (no biometrics available) then keeps its error text and the visible button.
         TryAgainButton.IsVisible = false;
         StatusLabel.Text = LocalizationV2.LOCFingerprintSubtitle;
         StatusLabel.TextColor = Colors.Black;
+
+        Authenticate();
     }
 }

@@ -19,6 +19,11 @@ public class FingerprintSensor
     {
         ArgumentNullException.ThrowIfNull(authRequestConfig);
 
+        // Like the plugin, which checks availability first, no prompt opens without a sensor:
+        // NotAvailable comes back inside the call.
+        if (Answer == FingerprintAuthenticationResultStatus.NotAvailable)
+            return new FingerprintAuthenticationResult { Status = Answer };
+
         // A real prompt answers later, never inside the call that opened it.
         await Task.Yield();
 

@@ -67,6 +67,25 @@ public class AppLifecycleTests(Broker broker)
     }
 
     [Fact]
+    public async Task TryAgainWithoutBiometricsShowsThatFailureAndKeepsTryAgain()
+    {
+        try
+        {
+            var (view, tryAgain) = await StartLocked();
+
+            // Without biometrics the answer comes back inside the tap.
+            CrossFingerprint.Current.Answer = FingerprintAuthenticationResultStatus.NotAvailable;
+            await Host.RunOnMain(() => tryAgain.SendClicked());
+            Assert.Equal((LocalizationV2.LOCFingerprintErrorNotAvailable, true), await Host.RunOnMain(() => (view.FindByName<Label>("StatusLabel").Text, tryAgain.IsVisible)));
+            Assert.Same(view, Phone.Top);
+        }
+        finally
+        {
+            CrossFingerprint.Current.Answer = FingerprintAuthenticationResultStatus.NotAvailable;
+        }
+    }
+
+    [Fact]
     public async Task ALinkOpenedWhileLockedOpensItsPageOnlyOnceTheFingerprintIsAccepted()
     {
         await using var device = await broker.Connect($"{Phone.Topic}/Vault/Main/Communicator/#");
