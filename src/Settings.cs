@@ -7,10 +7,40 @@ namespace TcIoTCommunicator
 {
 	/// <summary>
 	/// Every value lives in MAUI Preferences under a key, and each getter supplies the default used
-	/// until a value is first set.
+	/// until a value is first set. The passwords, and the recent connections that hold them, live
+	/// in SecureStorage instead (see GetSecret).
 	/// </summary>
 	public static class Settings
 	{
+		/// <summary>
+		/// Reads a value kept in SecureStorage; empty while none is stored. A value an older version
+		/// kept in Preferences under the same key is moved to SecureStorage on its first read.
+		/// </summary>
+		static string GetSecret(string key)
+		{
+			var value = SecureStorage.Default.GetAsync(key).GetAwaiter().GetResult();
+			if (value == null && Preferences.ContainsKey(key))
+			{
+				value = Preferences.Get(key, "");
+				SetSecret(key, value);
+				Preferences.Remove(key);
+			}
+			return value ?? "";
+		}
+
+		/// <summary>Stores a value in SecureStorage; null removes it, as Preferences does.</summary>
+		static void SetSecret(string key, string value)
+		{
+			if (value == null)
+			{
+				SecureStorage.Default.Remove(key);
+			}
+			else
+			{
+				SecureStorage.Default.SetAsync(key, value).GetAwaiter().GetResult();
+			}
+		}
+
 		public static List<AppAction> DefaultAppActions => [new AppAction("scan_qr_code_quick_action", TcIoTCommunicator.Resources.Localization.LocalizationV2.LOCAppActionsQrCodeTitle, TcIoTCommunicator.Resources.Localization.LocalizationV2.LOCAppActionsQrCodeSubTitle, "ic_qrcode_appaction.png")];
 
 		public static List<ConnectionDetailsModel> RecentConnections
@@ -19,7 +49,7 @@ namespace TcIoTCommunicator
 			{
 				// An unset key yields the empty string, handled below as an empty list instead of
 				// deserializing.
-				var jsonString = Preferences.Get(nameof(RecentConnections), "");
+				var jsonString = GetSecret(nameof(RecentConnections));
 				if (jsonString == "")
 				{
 					return [];
@@ -32,7 +62,7 @@ namespace TcIoTCommunicator
 			{
 				// The whole list is rewritten on every assignment.
 				var jsonString = JsonConvert.SerializeObject(value, Formatting.Indented);
-				Preferences.Set(nameof(RecentConnections), jsonString);
+				SetSecret(nameof(RecentConnections), jsonString);
 			}
 		}
 
@@ -114,8 +144,8 @@ namespace TcIoTCommunicator
 
 		public static string BrokerUserPassword
 		{
-			get => Preferences.Get(nameof(BrokerUserPassword), "");
-			set => Preferences.Set(nameof(BrokerUserPassword), value);
+			get => GetSecret(nameof(BrokerUserPassword));
+			set => SetSecret(nameof(BrokerUserPassword), value);
 		}
 
 		public static string Encryption
@@ -141,8 +171,8 @@ namespace TcIoTCommunicator
 
 		public static string PfxPassword
 		{
-			get => Preferences.Get(nameof(PfxPassword), "");
-			set => Preferences.Set(nameof(PfxPassword), value);
+			get => GetSecret(nameof(PfxPassword));
+			set => SetSecret(nameof(PfxPassword), value);
 		}
 
 		public static bool AllowUntrustedCertificate
@@ -186,8 +216,8 @@ namespace TcIoTCommunicator
 
 		public static string BrokerUserPassword_Fallback
 		{
-			get => Preferences.Get(nameof(BrokerUserPassword_Fallback), "");
-			set => Preferences.Set(nameof(BrokerUserPassword_Fallback), value);
+			get => GetSecret(nameof(BrokerUserPassword_Fallback));
+			set => SetSecret(nameof(BrokerUserPassword_Fallback), value);
 		}
 
 		public static string Encryption_Fallback
@@ -211,8 +241,8 @@ namespace TcIoTCommunicator
 
 		public static string PfxPassword_Fallback
 		{
-			get => Preferences.Get(nameof(PfxPassword_Fallback), "");
-			set => Preferences.Set(nameof(PfxPassword_Fallback), value);
+			get => GetSecret(nameof(PfxPassword_Fallback));
+			set => SetSecret(nameof(PfxPassword_Fallback), value);
 		}
 
 		public static bool AllowUntrustedCertificate_Fallback

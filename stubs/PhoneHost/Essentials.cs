@@ -1,11 +1,12 @@
 // Stand-in for the phone platform: the device services MAUI Essentials leaves to the platform
 // (on plain net10.0 they throw NotImplementedInReferenceAssemblyException). Only what the app uses:
-// Preferences (a JSON file, saved on every change), FileSystem (folders of the host), AppActions
+// Preferences (a JSON file, saved on every change), SecureStorage (its own JSON file, not
+// encrypted), FileSystem (folders of the host), AppActions
 // (shortcut list kept and printed; the host fires them), Share, Clipboard, FilePicker (answers
 // with a path the host was given), Vibration, HapticFeedback (printed), DeviceInfo (phone or
 // tablet), AppInfo (light theme) and the named font sizes (Device.GetNamedSize).
-// Reflection: the slots are internal in MAUI 10.0.100: Preferences/Share/Clipboard/FilePicker/
-// Vibration/HapticFeedback.SetDefault and FileSystem/AppActions/DeviceInfo/AppInfo.SetCurrent;
+// Reflection: the slots are internal in MAUI 10.0.100: Preferences/SecureStorage/Share/Clipboard/
+// FilePicker/Vibration/HapticFeedback.SetDefault and FileSystem/AppActions/DeviceInfo/AppInfo.SetCurrent;
 // Install() calls them by reflection.
 
 using System.Reflection;
@@ -20,10 +21,11 @@ namespace PhoneHost;
 
 public static class Essentials
 {
-	public static void Install(HostPreferences preferences, HostFileSystem fileSystem, HostAppActions appActions,
+	public static void Install(HostPreferences preferences, HostSecureStorage secureStorage, HostFileSystem fileSystem, HostAppActions appActions,
 		HostClipboard clipboard, HostFilePicker filePicker, HostDeviceInfo deviceInfo)
 	{
 		Set(typeof(Preferences), "SetDefault", preferences);
+		Set(typeof(SecureStorage), "SetDefault", secureStorage);
 		Set(typeof(FileSystem), "SetCurrent", fileSystem);
 		Set(typeof(AppActions), "SetCurrent", appActions);
 		Set(typeof(Share), "SetDefault", new HostShare());
@@ -116,6 +118,36 @@ public class HostPreferences(string file) : IPreferences
 		System.IO.File.WriteAllText(file + ".tmp", values.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
 		System.IO.File.Move(file + ".tmp", file, true);
 	}
+}
+
+/// <summary>
+/// Stand-in for the platform's secure storage (Android Keystore, iOS Keychain): the values are kept
+/// in their own JSON file beside the preferences, NOT encrypted; only the app's use of it is real.
+/// Like the platform, a null value is refused and a missing key reads as null.
+/// </summary>
+public class HostSecureStorage(string file) : ISecureStorage
+{
+	readonly HostPreferences values = new(file);
+
+	public string FilePath => file;
+
+	public Task<string> GetAsync(string key) => Task.FromResult(values.Get<string>(key, null));
+
+	public Task SetAsync(string key, string value)
+	{
+		ArgumentNullException.ThrowIfNull(value);
+		values.Set(key, value);
+		return Task.CompletedTask;
+	}
+
+	public bool Remove(string key)
+	{
+		bool found = values.ContainsKey(key);
+		values.Remove(key);
+		return found;
+	}
+
+	public void RemoveAll() => values.Clear();
 }
 
 /// <summary>App data and cache folders under the host's data folder; package files from a folder.</summary>

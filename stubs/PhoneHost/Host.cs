@@ -18,7 +18,7 @@ namespace PhoneHost;
 
 public class HostOptions
 {
-	/// <summary>The phone's storage: AppData and Cache folders, and the preferences file by default.</summary>
+	/// <summary>The phone's storage: AppData and Cache folders, the secure storage file (securestorage.json), and the preferences file by default.</summary>
 	public string DataFolder { get; set; } = "phone-data";
 
 	/// <summary>The preferences JSON file; default DataFolder/preferences.json.</summary>
@@ -47,6 +47,7 @@ public static class Host
 
 	public static HostOptions Options { get; private set; }
 	public static HostPreferences Preferences { get; private set; }
+	public static HostSecureStorage SecureStorage { get; private set; }
 	public static HostFileSystem FileSystem { get; private set; }
 	public static HostAppActions AppActions { get; private set; }
 	public static HostClipboard Clipboard { get; } = new();
@@ -109,11 +110,12 @@ public static class Host
 	{
 		Options = options ??= new HostOptions();
 		Preferences = new HostPreferences(options.PrefsFile ?? Path.Combine(options.DataFolder, "preferences.json"));
+		SecureStorage = new HostSecureStorage(Path.Combine(options.DataFolder, "securestorage.json"));
 		FileSystem = new HostFileSystem(options.DataFolder, options.PackageFolder);
 		AppActions = new HostAppActions();
 		DeviceInfo = new HostDeviceInfo(options.Tablet);
 		Loop.Install();
-		Essentials.Install(Preferences, FileSystem, AppActions, Clipboard, FilePicker, DeviceInfo);
+		Essentials.Install(Preferences, SecureStorage, FileSystem, AppActions, Clipboard, FilePicker, DeviceInfo);
 		Loop.UnhandledException -= OnUnhandled;
 		Loop.UnhandledException += OnUnhandled;
 		Loop.AfterEachAction = Refresh;

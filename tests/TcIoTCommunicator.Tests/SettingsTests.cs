@@ -91,6 +91,22 @@ public class SettingsTests(Broker broker)
     }
 
     [Fact]
+    public async Task PasswordsStayOutOfThePreferencesFileAndAreReadBackAfterARestart()
+    {
+        // The broker password as an older version saved it, in the preferences.
+        Start(preferences: ("BrokerUserPassword", "saved-before"));
+        await Host.RunOnMain(() => Type(Main.Children[1], LocalizationV2.LOCSettingsPfxPassword, "typed-now"));
+        Assert.Equal("saved-before", await Host.RunOnMain(() => Page.BrokerUserPassword));
+
+        Host.Back();
+        Host.Start(new HostOptions { DataFolder = Host.Options.DataFolder, Echo = false });
+        string preferences = File.ReadAllText(Host.Preferences.FilePath);
+        Assert.DoesNotContain("saved-before", preferences);
+        Assert.DoesNotContain("typed-now", preferences);
+        Assert.Equal(("saved-before", "typed-now"), (Settings.BrokerUserPassword, Settings.PfxPassword));
+    }
+
+    [Fact]
     public async Task ARecentConnectionIsLoadedFromTheRecentConnectionsPage()
     {
         await using var device = await Device("Recent", "Drill");
