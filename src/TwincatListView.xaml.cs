@@ -17,7 +17,8 @@ public partial class TwincatListView : ContentPage
     }
 
     /// <summary>
-    /// Flips when the margin animation finishes, so both lambdas see the pre-tap state.
+    /// Flips when the margin animation finishes, so both lambdas see the pre-tap state. A tap
+    /// during the animation aborts it without a flip and runs it again from the same state.
     /// </summary>
     bool rotated = false;
 
@@ -32,6 +33,6 @@ public partial class TwincatListView : ContentPage
                 return new Thickness(0, 0, target, 0);
             },
             newThickness => exFabButtonList.Margin = newThickness,
-                finished: (t, canceled) => rotated = !rotated);
+                finished: (t, canceled) => { if (!canceled) rotated = !rotated; });
     }
 }
