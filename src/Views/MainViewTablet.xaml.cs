@@ -65,6 +65,13 @@ public partial class MainViewTablet : FlyoutPage
 
     protected override bool OnBackButtonPressed()
     {
+        // A back press the flyout page handles itself (closing the flyout or popping a detail
+        // page) leaves the app open, so the connection and settings handling stay.
+        if (base.OnBackButtonPressed())
+        {
+            return true;
+        }
+
         // Detach the settings handler before tearing down the service so a late settings change
         // cannot reach a list view model whose broker connection is closing.
         _settingsVM.SettingsChanged -= SettingsVM_SettingsChanged;
@@ -76,6 +83,6 @@ public partial class MainViewTablet : FlyoutPage
             await _mqttService.Disconnect();
         });
 
-        return base.OnBackButtonPressed();
+        return false;
     }
 }

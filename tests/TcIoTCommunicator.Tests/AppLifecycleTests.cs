@@ -145,6 +145,24 @@ public class AppLifecycleTests(Broker broker)
     }
 
     [Fact]
+    public async Task OnATabletBackFromADevicePageKeepsTheListConnected()
+    {
+        await using var device = await broker.Connect();
+        await device.Publish($"{Phone.Topic}/Lathe/Main/Desc", Desc, retain: true);
+        Phone.Start(broker.Port, tablet: true);
+        var tablet = (MainViewTablet)Host.Window.Page;
+        var list = (TwincatListViewModel)((NavigationPage)tablet.Flyout).RootPage.BindingContext;
+        await Phone.Until(() => list.ListTwincat.Any(d => d.Name == "Lathe"), "the device is not listed");
+        await Host.RunOnMain(() => list.DeviceModelTappedCommand.ExecuteAsync(list.ListTwincat.First(d => d.Name == "Lathe")));
+        await Phone.Until(() => tablet.Detail.Navigation.NavigationStack.Count == 2, "the device page is not shown");
+
+        Host.Back();
+        await Phone.Until(() => tablet.Detail.Navigation.NavigationStack.Count == 1, "back did not close the device page");
+        await device.Publish($"{Phone.Topic}/Mixer/Main/Desc", Desc, retain: true);
+        await Phone.Until(() => list.ListTwincat.Any(d => d.Name == "Mixer"), "a device announced after back is not listed");
+    }
+
+    [Fact]
     public async Task APushTokenReachesThePushInfosAndAReceivedNotificationOpensTheMessages()
     {
         await using var device = await broker.Connect();

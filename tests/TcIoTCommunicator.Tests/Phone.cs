@@ -50,6 +50,8 @@ public static class Phone
             {
                 if (Host.Window.Page is NavigationPage navigation)
                     await navigation.PopToRootAsync(false);
+                else if (Host.Window.Page is MainViewTablet { Detail: NavigationPage detail })
+                    await detail.PopToRootAsync(false);
             }).GetAwaiter().GetResult();
             object previousList = Host.Window.Page switch
             {
