@@ -1064,13 +1064,13 @@ namespace TcIoTCommunicator
         public void OpenGraphView(DeviceModel device, string dataPath, string monitoringData)
         {
             List<DataModel> dataList = [];
-            // monitoringData is "name?value" pairs joined by "~". An element without "?" throws
-            // here, before any page opens.
+            // monitoringData is "name?display name" pairs joined by "~". An element without "?"
+            // shows its name as display name, as a value without one does on the data page.
             string[] subset = monitoringData.Split("~");
             foreach (string element in subset)
             {
                 string[] subelement = element.Split("?");
-                dataList.Add(new DataModel(subelement[0], string.Empty, subelement[1], subelement[0]));
+                dataList.Add(new DataModel(subelement[0], string.Empty, subelement.Length > 1 ? subelement[1] : subelement[0], subelement[0]));
             }
 
             MainThread.BeginInvokeOnMainThread(async () =>

@@ -159,6 +159,7 @@ public class GraphAndLinkTests(Broker broker)
     [InlineData("device=Line%201", "MainView Device")]
     [InlineData("device=Line%201&data=stMotor-stAxis", "MainView Device Data:stMotor Data:stMotor.stAxis")]
     [InlineData("device=Line%201&monitoring=nCount?Count", "MainView Device Graph")]
+    [InlineData("device=Line%201&monitoring=nCount", "MainView Device Graph")]
     public async Task ALinkTheAppIsStartedWithOpensItsPageOnceConnected(string query, string stack)
     {
         await using var device = await Device("Line 1", Nested);
