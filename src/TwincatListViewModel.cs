@@ -1157,7 +1157,9 @@ namespace TcIoTCommunicator
                 if (!deviceModel.PermittedUsers.Equals("*") && (string.IsNullOrWhiteSpace(Settings.BrokerUserName) || string.IsNullOrWhiteSpace(deviceModel.PermittedUsers) || !deviceModel.PermittedUsers.Split(",").Contains(Settings.BrokerUserName)))
                 {
                     //Remove device from GUI if it was there but now removed from mqtt payload
-                    if (RequestOpenDevicePage.Equals(deviceModel.Name))
+                    // The payload carries no name or stream, so they are taken from the event
+                    // arguments here too.
+                    if (RequestOpenDevicePage.Equals(e[0]))
                     {
                         RequestOpenDevicePage = "";
                         RequestOpenDataPath = "";
@@ -1167,7 +1169,7 @@ namespace TcIoTCommunicator
                     // The list is read and written on the main thread only.
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
-                        int idx = ListTwincat.ToList().FindIndex(x => x.Name.Equals(deviceModel.Name) && x.StreamName.Equals(deviceModel.StreamName));
+                        int idx = ListTwincat.ToList().FindIndex(x => x.Name.Equals(e[0]) && x.StreamName.Equals(e[1]));
                         if (idx != -1)
                         {
                             ListTwincat.RemoveAt(idx);

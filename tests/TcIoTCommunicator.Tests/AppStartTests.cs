@@ -35,6 +35,18 @@ public class AppStartTests(Broker broker)
     }
 
     [Fact]
+    public async Task ADeviceThatNoLongerPermitsTheUserIsDropped()
+    {
+        await using var device = await broker.Connect();
+        await device.Publish($"{Phone.Topic}/Safe/Main/Desc", Desc, retain: true);
+        Phone.Start(broker.Port);
+        await Phone.Until(() => Listed("Safe") != null, "the device is not listed");
+
+        await device.Publish($"{Phone.Topic}/Safe/Main/Desc", Desc.Replace("\"*\"", "\"operator\""));
+        await Phone.Until(() => Listed("Safe") == null, "the device is still listed");
+    }
+
+    [Fact]
     public async Task SwipingADeviceAwayDeletesItsDataOnTheBroker()
     {
         await using var device = await broker.Connect($"{Phone.Topic}/Line/Main/#");
