@@ -115,10 +115,10 @@ public class DeviceModel : ObservableObject
         {
             if (customIcon != value)
             {
-                customIcon = value;
                 // The decoded bytes are cached once here; a string that is not valid Base64 throws
-                // a FormatException from this setter, before any change notification.
+                // a FormatException from this setter before either field changes.
                 _customIcon = value != null ? Convert.FromBase64String(value) : null;
+                customIcon = value;
                 OnPropertyChanged(nameof(CustomIcon));
                 OnPropertyChanged(nameof(IconSource1));
                 OnPropertyChanged(nameof(IconSource2));
