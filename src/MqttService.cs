@@ -159,11 +159,12 @@ public class MqttService
                             // corrupt-message text and time zero.
                             message = new MessageModel(new DateTime(0), string.Format(Resources.Localization.LocalizationV2.LOCMessagesCorruptMessage, e.Topic, Encoding.UTF8.GetString(e.Message), ex.Message), topicParts[3]);
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            // Any other failure (a "null" body, for example) shows the same
+                            // placeholder.
+                            message = new MessageModel(new DateTime(0), string.Format(Resources.Localization.LocalizationV2.LOCMessagesCorruptMessage, e.Topic, Encoding.UTF8.GetString(e.Message), ex.Message), topicParts[3]);
                         }
-                        // Any other failure leaves message null, and the message is dropped
-                        // without notice.
                         if (message != null)
                         {
                             MessageAdded?.Invoke(this, message);
