@@ -68,14 +68,15 @@ public class ChartWidgetValueModel : INotifyPropertyChanged
         get => firstDataSeries;
         set
         {
-            // When a series already exists, only the values at index 0 are swapped, and its name,
-            // fill and label formatter stay as they were built. Otherwise the whole chart is
+            // When the first series is already in the chart, only its values at index 0 are
+            // swapped, and its name, fill and label formatter stay as they were built. Otherwise,
+            // with no series or only the comparison series (then at index 0), the whole chart is
             // rebuilt.
             if (value != firstDataSeries)
             {
                 firstDataSeries = value;
                 OnPropertyChanged(nameof(FirstDataSeries));
-                if (Series.Count >= 1)
+                if (Series.Count >= 1 && Series[0].Values != ComparismDataSeries)
                 {
                     Series[0].Values = value;
                 }

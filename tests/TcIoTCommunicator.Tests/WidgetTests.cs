@@ -23,15 +23,14 @@ public class WidgetTests(Broker broker)
 
     /// <summary>
     /// The device (its own name per test) publishes the payload, with metaData merged into its
-    /// MetaData; the app starts, the user opens the device and its data tab, and the row of the
-    /// value is made from the list's template as the list would.
+    /// MetaData and values into its Values; the app starts, the user opens the device and its data
+    /// tab, and the row of the value is made from the list's template as the list would.
     /// </summary>
-    private async Task<Row> Open(string payload, string name, string metaData = "{}")
+    private async Task<Row> Open(string payload, string name, string metaData = "{}", string values = "{}")
     {
         var json = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Payloads", payload))).AsObject();
-        foreach (var (key, entry) in JsonNode.Parse(metaData.Replace('\'', '"')).AsObject())
-            foreach (var (metaKey, value) in entry.AsObject())
-                (json["MetaData"][key] ??= new JsonObject())[metaKey] = value.DeepClone();
+        Merge(json, "MetaData", metaData);
+        Merge(json, "Values", values);
         string topic = $"{Phone.Topic}/Dev{name}/Main";
         var row = new Row { Device = await broker.Connect($"{topic}/Json/Rx/Data"), Payload = json, Topic = topic };
         await row.Device.Publish($"{topic}/Desc", Desc, retain: true);
@@ -43,6 +42,14 @@ public class WidgetTests(Broker broker)
         row.Item = row.Page.Data.Single(d => d.Name == name);
         row.View = DevicePage.Row(page.Children[1], row.Item);
         return row;
+    }
+
+    /// <summary>Merges changes ('key':{'member':value}) into a part (MetaData, Values) of the payload.</summary>
+    private static void Merge(JsonObject json, string part, string changes)
+    {
+        foreach (var (key, entry) in JsonNode.Parse(changes.Replace('\'', '"')).AsObject())
+            foreach (var (member, value) in entry.AsObject())
+                (json[part][key] ??= new JsonObject())[member] = value.DeepClone();
     }
 
     private sealed class Row : IAsyncDisposable
@@ -342,6 +349,18 @@ public class WidgetTests(Broker broker)
         Assert.Same(((ChartWidgetValueModel)row.Item.Value).XAxisList, chart.XAxes);
 
         await row.Do(_ => { }, bars(5, 25, 35), [], "'stChart.aDataSeries':[5,25,35]");
+    }
+
+    /// <summary>The chart shown with the comparison bars alone keeps them when the first series comes.</summary>
+    [Fact]
+    public async Task BarChartKeepsTheComparisonWhenTheFirstSeriesComes()
+    {
+        await using var row = await Open("p6_all_other_widgets.json", "stChart", values: "{'stChart':{'aDataSeries':[]}}");
+        var chart = await Host.RunOnMain(() => All<CartesianChart>(row.View).Single());
+        Func<View, bool> bars(params string[] series) => _ => chart.Series.Select(s => string.Join(",", s.Values.Cast<object>())).SequenceEqual(series);
+        Assert.True(bars("12,18,33")(row.View));
+
+        await row.Do(_ => { }, bars("5,25,35", "12,18,33"), [], "'stChart.aDataSeries':[5,25,35]");
     }
 
     [Fact]
