@@ -179,7 +179,7 @@ public class SimpleBlindsWidgetValueModel : INotifyPropertyChanged
                 other.PositionDown.Equals(PositionDown) &&
                 other.PositionUp.Equals(PositionUp) &&
                 other.PositionValue.Equals(PositionValue) &&
-                other.IconSource.Equals(IconSource) &&
+                string.Equals(other.IconSource, IconSource) &&
                 other.IsPositionSliderVisible.Equals(IsPositionSliderVisible)
             ;
         }

@@ -588,7 +588,7 @@ public class TimeSwitchWidgetValueModel : INotifyPropertyChanged
                 other.IsStartDateVisible.Equals(IsStartDateVisible) &&
                 other.IsEndDateVisible.Equals(IsEndDateVisible) &&
                 other.IsDaysVisible.Equals(IsDaysVisible) &&
-                other.Mode.Equals(Mode) &&
+                string.Equals(other.Mode, Mode) &&
                 other.IsModeVisible.Equals(IsModeVisible) &&
                 other.IsModeChangeable.Equals(IsModeChangeable)
             ;

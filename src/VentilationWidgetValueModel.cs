@@ -284,8 +284,8 @@ public class VentilationWidgetValueModel : INotifyPropertyChanged
                 other.CurrentValue.Equals(CurrentValue) &&
                 other.ValueRequest_SliderValue.Equals(ValueRequest_SliderValue) &&
                 other.ValueRequest.Equals(ValueRequest) &&
-                other.Mode.Equals(Mode) &&
-                other.Unit.Equals(Unit) &&
+                string.Equals(other.Mode, Mode) &&
+                string.Equals(other.Unit, Unit) &&
                 other.OutOfBounds.Equals(OutOfBounds) &&
                 other.IsOnSwitchVisible.Equals(IsOnSwitchVisible) &&
                 other.IsValueRequestVisible.Equals(IsValueRequestVisible) &&

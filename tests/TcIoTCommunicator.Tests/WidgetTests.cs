@@ -363,6 +363,27 @@ public class WidgetTests(Broker broker)
         await row.Do(_ => { }, bars("5,25,35", "12,18,33"), [], "'stChart.aDataSeries':[5,25,35]");
     }
 
+    /// <summary>
+    /// The page compares a widget of new data with the one it shows; a device that sends no mode
+    /// and no metadata for the widget's members gives widgets that compare equal.
+    /// </summary>
+    [Theory]
+    [InlineData("p5_more_widgets.json", "stVent")]
+    [InlineData("p5_more_widgets.json", "stShade")]
+    [InlineData("p6_all_other_widgets.json", "stTimer")]
+    public void WidgetsWithoutModeOrMemberMetadataCompareEqual(string payload, string name)
+    {
+        if (Host.Window == null)
+            Phone.Start();
+        var json = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Payloads", payload))).AsObject();
+        json["Values"][name].AsObject().Remove("sMode");
+        foreach (string key in json["MetaData"].AsObject().Select(m => m.Key).Where(k => k.StartsWith(name + ".")).ToList())
+            json["MetaData"].AsObject().Remove(key);
+        object widget() => DataModelSerializer.Serialize(json.ToJsonString(), out _, out _, out _, out _).Single(d => d.Name == name).Value;
+
+        Assert.Equal(widget(), widget());
+    }
+
     [Fact]
     public async Task AnUnknownWidgetTypeIsNamedSo()
     {
