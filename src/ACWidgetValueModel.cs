@@ -253,6 +253,8 @@ public class ACWidgetValueModel : INotifyPropertyChanged
 			if (DecimalPrecision != value) {
 				decimalPrecision = value;
 				OnPropertyChanged();
+				OnPropertyChanged(nameof(CurrentTemperatureAndPrecision));
+				OnPropertyChanged(nameof(TemperatureRequestAndPrecision));
 			}
 		}
 	}

@@ -238,6 +238,7 @@ public class BlindsWidgetValueModel : INotifyPropertyChanged
 			if (positionDataMinimum != value) {
 				positionDataMinimum = value;
 				OnPropertyChanged();
+				OnPropertyChanged(nameof(IconSource));
 				OnPropertyChanged(nameof(PositionOutOfBounds));
 			}
 		}
@@ -249,6 +250,7 @@ public class BlindsWidgetValueModel : INotifyPropertyChanged
 			if (positionDataMaximum != value) {
 				positionDataMaximum = value;
 				OnPropertyChanged();
+				OnPropertyChanged(nameof(IconSource));
 				OnPropertyChanged(nameof(PositionOutOfBounds));
 			}
 		}

@@ -57,6 +57,7 @@ public class RGBWidgetValueModel : INotifyPropertyChanged
             {
                 isTurnedOn = value;
                 OnPropertyChanged(nameof(IsTurnedOn));
+                OnPropertyChanged(nameof(RGBDisplayColor));
             }
         }
     }

@@ -37,6 +37,7 @@ public class WidgetTests(Broker broker)
         await row.Device.Publish($"{topic}/Json/Tx/Data", json.ToJsonString(), retain: true);
 
         var page = await DevicePage.Open(broker.Port, $"Dev{name}");
+        row.Tabs = page;
         row.Page = await DevicePage.DataTab(page);
         await Phone.Until(() => row.Page.Data.Any(d => d.Name == name), "the value is not on the data page");
         row.Item = row.Page.Data.Single(d => d.Name == name);
@@ -57,6 +58,7 @@ public class WidgetTests(Broker broker)
         public Broker.Peer Device;
         public JsonObject Payload;
         public string Topic;
+        public TwincatView Tabs;
         public DataViewModel Page;
         public DataModel Item;
         public View View;
@@ -82,6 +84,20 @@ public class WidgetTests(Broker broker)
             await Phone.Until(() => shows(View), $"the row does not show {answer ?? string.Join(",", sent)}");
         }
 
+        /// <summary>
+        /// The device publishes its data with the metadata changed ('key':{'member':value}); the
+        /// user leaves the data tab and comes back, so the app takes the retained data whole
+        /// again, and the row shows it.
+        /// </summary>
+        public async Task Reopen(string metaData, Func<View, bool> shows)
+        {
+            Merge(Payload, "MetaData", metaData);
+            await Device.Publish($"{Topic}/Json/Tx/Data", Payload.ToJsonString(), retain: true);
+            await Host.RunOnMain(() => Tabs.CurrentPage = Tabs.Children[0]);
+            await Host.RunOnMain(() => Tabs.CurrentPage = Tabs.Children[1]);
+            await Phone.Until(() => shows(View), $"the row does not show {metaData}");
+        }
+
         public async ValueTask DisposeAsync()
         {
             await Device.Publish($"{Topic}/Desc", "", retain: true);
@@ -100,6 +116,8 @@ public class WidgetTests(Broker broker)
     private static Func<View, bool> Switched(bool on) => v => All<Switch>(v).First().IsToggled == on;
 
     private static Func<View, bool> Colored(string argb) => v => All<BoxView>(v).Single().Color.ToArgbHex(true) == argb;
+
+    private static Func<View, bool> Icon(string name) => v => All<Image>(v).First().Source is FileImageSource f && f.File == Constants.SupportedDeviceIcons[name];
 
     /// <summary>Taps the view whose touch runs the command (its tap recognizer, with its parameter).</summary>
     private static void Tap(View row, ICommand command)
@@ -229,6 +247,9 @@ public class WidgetTests(Broker broker)
         // A dark red is sent as the full red, not past 100.
         await PickRed(row, rgb.RGBWidgetOpenColorPickerCommand, ["'stRgb.nHueValue':360", "'stRgb.nSaturation':100"], color: Colors.DarkRed);
         await row.Do(v => Tap(v, row.Page.DataModelTappedCommand), Switched(false), ["'stRgb.bLight':false"]);
+        // A message with the on state alone: the box shows the colour again.
+        await row.Device.Publish($"{row.Topic}/Json/Tx/Data", "{\"Values\":{\"stRgb\":{\"bLight\":true}},\"MetaData\":{\"stRgb\":{\"iot.WidgetType\":\"RGBW\"}}}");
+        await Phone.Until(() => Switched(true)(row.View) && Colored("#FFFF0000")(row.View), "the box does not show the colour again");
     }
 
     [Fact]
@@ -246,6 +267,9 @@ public class WidgetTests(Broker broker)
         }
         await row.Do(Mode(led.LedWidgetModeClickedCommand, "Manual"), Shows("Manual"), ["'stLed.sMode':'Manual'"]);
         await PickRed(row, led.LedWidgetOpenColorPickerCommand, ["'stLed.nRed':32767", "'stLed.nGreen':0", "'stLed.nBlue':0", "'stLed.nWhite':0"]);
+        // Red, green and blue off, then white on: the box turns black, then white.
+        await row.Do(_ => { }, Colored("#FF000000"), [], "'stLed.nRed':0");
+        await row.Do(_ => { }, Colored("#FFFFFFFF"), [], "'stLed.nWhite':1000");
         await row.Do(v => Tap(v, row.Page.DataModelTappedCommand), Switched(false), ["'stLed.bOn':false"]);
     }
 
@@ -266,6 +290,8 @@ public class WidgetTests(Broker broker)
         await row.Do(v => Tap(v, blinds.BlindsWidgetAngleDownClickedCommand), Shows("35"), ["'stBlinds.bAngleUp':false", "'stBlinds.bAngleDown':true"], "'stBlinds.bAngleUp':false,'stBlinds.nAngleValue':35");
         await row.Do(Mode(blinds.BlindsWidgetModeClickedCommand, "Manual"), Shows("Manual"), ["'stBlinds.sMode':'Manual'"]);
         await row.Do(v => Tap(v, row.Page.DataModelTappedCommand), Switched(false), ["'stBlinds.bActive':false"]);
+        // New position limits: 15 of 0..20 shows the half-closed icon.
+        await row.Reopen("{'stBlinds.nPositionValue':{'iot.MaxValue':'20'}}", Icon("Blinds_50"));
     }
 
     [Fact]
@@ -280,6 +306,8 @@ public class WidgetTests(Broker broker)
         await row.Do(Mode(ac.AcWidgetModeClickedCommand, "Heat"), Shows("Heat"), ["'stAc.sMode':'Heat'"]);
         await row.Do(Mode(ac.AcWidgetModeStrengthClickedCommand, "High"), Shows("High"), ["'stAc.sMode_Strength':'High'"]);
         await row.Do(Mode(ac.AcWidgetModeLamellaClickedCommand, "Swing"), Shows("Swing"), ["'stAc.sMode_Lamella':'Swing'"]);
+        // A new precision: 22.4 shows as 22.
+        await row.Reopen("{'stAc.nTemperature':{'iot.DecimalPrecision':'0'}}", Shows("22"));
     }
 
     [Fact]

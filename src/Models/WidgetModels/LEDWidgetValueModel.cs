@@ -378,8 +378,9 @@ public class LEDWidgetValueModel : INotifyPropertyChanged
                     White_SliderValue = value;
                 }
                 OnPropertyChanged();
-                // White feeds the alpha of RGBDisplayColorWhite, so that binding has to be
-                // refreshed along with White itself.
+                // White feeds the alpha of RGBDisplayColorWhite, and RGBDisplayColor while the
+                // three channels are zero, so both bindings have to be refreshed along with White.
+                OnPropertyChanged(nameof(RGBDisplayColor));
                 OnPropertyChanged(nameof(RGBDisplayColorWhite));
             }
         }
