@@ -339,6 +339,7 @@ public class ChargingStationWidgetValueModel : INotifyPropertyChanged
 			valuesCharger.ChargingEnergy.Equals(ChargingEnergy) &&
 			valuesCharger.StartCharging.Equals(StartCharging) &&
 			valuesCharger.StopCharging.Equals(StopCharging) &&
+			valuesCharger.ReserveCharging.Equals(ReserveCharging) &&
 			valuesCharger.IsPhase2Visible.Equals(IsPhase2Visible) &&
 			valuesCharger.IsPhase3Visible.Equals(IsPhase3Visible) &&
 			valuesCharger.IsReserveButtonVisible.Equals(IsReserveButtonVisible);
@@ -363,6 +364,7 @@ public class ChargingStationWidgetValueModel : INotifyPropertyChanged
 		hash.Add(ChargingEnergy);
 		hash.Add(StartCharging);
 		hash.Add(StopCharging);
+		hash.Add(ReserveCharging);
 		hash.Add(IsReserveButtonVisible);
 		hash.Add(IsPhase2Visible);
 		hash.Add(IsPhase3Visible);

@@ -789,6 +789,7 @@ namespace TcIoTCommunicator
                 {
                     isValue2Visible = value;
                     OnPropertyChanged();
+                    OnPropertyChanged(nameof(DisplayNameAlignment));
                 }
             }
         }
@@ -805,6 +806,7 @@ namespace TcIoTCommunicator
                 {
                     isValue3Visible = value;
                     OnPropertyChanged();
+                    OnPropertyChanged(nameof(DisplayNameAlignment));
                 }
             }
         }
@@ -821,6 +823,7 @@ namespace TcIoTCommunicator
                 {
                     isValue2SliderVisible = value;
                     OnPropertyChanged();
+                    OnPropertyChanged(nameof(DisplayNameAlignment));
                 }
             }
         }
@@ -837,6 +840,7 @@ namespace TcIoTCommunicator
                 {
                     isValue3SliderVisible = value;
                     OnPropertyChanged();
+                    OnPropertyChanged(nameof(DisplayNameAlignment));
                 }
             }
         }
@@ -979,6 +983,7 @@ namespace TcIoTCommunicator
                 {
                     isMode1Visible = value;
                     OnPropertyChanged();
+                    OnPropertyChanged(nameof(DisplayNameAlignment));
                 }
             }
         }
@@ -1011,6 +1016,7 @@ namespace TcIoTCommunicator
                 {
                     isMode2Visible = value;
                     OnPropertyChanged();
+                    OnPropertyChanged(nameof(DisplayNameAlignment));
                 }
             }
         }
@@ -1043,6 +1049,7 @@ namespace TcIoTCommunicator
                 {
                     isMode3Visible = value;
                     OnPropertyChanged();
+                    OnPropertyChanged(nameof(DisplayNameAlignment));
                 }
             }
         }

@@ -573,6 +573,7 @@ public class TimeSwitchWidgetValueModel : INotifyPropertyChanged
                 other.EndDate.Equals(EndDate) &&
                 other.EndDate_PickerValue.Equals(EndDate_PickerValue) &&
                 other.Yearly.Equals(Yearly) &&
+                other.StartTime.Equals(StartTime) &&
                 other.StartTime_PickerValue.Equals(StartTime_PickerValue) &&
                 other.EndTime.Equals(EndTime) &&
                 other.EndTime_PickerValue.Equals(EndTime_PickerValue) &&
@@ -609,6 +610,7 @@ public class TimeSwitchWidgetValueModel : INotifyPropertyChanged
         hashCode.Add(EndDate);
         hashCode.Add(EndDate_PickerValue);
         hashCode.Add(Yearly);
+        hashCode.Add(StartTime);
         hashCode.Add(StartTime_PickerValue);
         hashCode.Add(EndTime);
         hashCode.Add(EndTime_PickerValue);
