@@ -485,14 +485,21 @@ namespace TcIoTCommunicator
         [RelayCommand]
         public async Task PageAppearing()
         {
-            // Handlers are attached and the subscription made only when a connection exists at
-            // this point. Otherwise ConnectionOpened does both when the connection comes up.
+            // The connection handlers are attached on every appearance and detached in
+            // PageDisappearing. The connection may have closed or opened while the page was
+            // hidden, so its state is taken from it here.
+            mqttService.ConnectionOpened += MqttService_ConnectionOpened;
+            mqttService.ConnectionClosed += MqttService_ConnectionClosed;
+            IsDisconnected = !mqttService.IsConnected;
+            IsBusy = IsDisconnected;
+
+            // The message handlers are attached and the subscription made only when a connection
+            // exists at this point. Otherwise ConnectionOpened does both when the connection comes
+            // up.
             if (mqttService.IsConnected)
             {
                 mqttService.MessageAdded += MqttService_MessageAdded;
                 mqttService.MessageDeleted += MqttService_MessageDeleted;
-                mqttService.ConnectionOpened += MqttService_ConnectionOpened;
-                mqttService.ConnectionClosed += MqttService_ConnectionClosed;
 
                 try
                 {
@@ -515,10 +522,11 @@ namespace TcIoTCommunicator
             }
             catch (Exception ex) { }
 
-            // Only the message handlers are detached here. The connection handlers attached in
-            // PageAppearing stay attached.
+            // The connection handlers are attached again by PageAppearing.
             mqttService.MessageAdded -= MqttService_MessageAdded;
             mqttService.MessageDeleted -= MqttService_MessageDeleted;
+            mqttService.ConnectionOpened -= MqttService_ConnectionOpened;
+            mqttService.ConnectionClosed -= MqttService_ConnectionClosed;
         }
 
         /// <summary>
@@ -539,6 +547,10 @@ namespace TcIoTCommunicator
             IsDisconnected = false;
             IsBusy = false;
             
+            // A reconnect after a close the app made itself (entering the background) comes with
+            // no ConnectionClosed, so the handlers are detached first to stay attached once.
+            mqttService.MessageAdded -= MqttService_MessageAdded;
+            mqttService.MessageDeleted -= MqttService_MessageDeleted;
             mqttService.MessageAdded += MqttService_MessageAdded;
             mqttService.MessageDeleted += MqttService_MessageDeleted;
                                                    
