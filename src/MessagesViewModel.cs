@@ -297,58 +297,63 @@ namespace TcIoTCommunicator
             try
             {
                 MessageModel alarm;
-                // A message already shown is matched by Guid. If its text or timestamp differs it
-                // is treated as a new message: the old entry is removed here and the new one goes
-                // through the buffer below. Otherwise only the acknowledgement or, failing that,
-                // the sent flag is copied over in place, and nothing is buffered.
-                if ((alarm = ListMessages.FirstOrDefault(x => x.Guid.Equals(e.Guid))) != null)
+                // The lookups and the buffering run under the buffer's lock, which the merge also
+                // holds, so a message arriving on the MQTT thread is neither lost nor doubled.
+                lock (receivedTcAlarms)
                 {
-                    if (alarm.Message != e.Message || alarm.Timestamp != e.Timestamp)
+                    // A message already shown is matched by Guid. If its text or timestamp differs
+                    // it is treated as a new message: the old entry is removed here and the new one
+                    // goes through the buffer below. Otherwise only the acknowledgement or, failing
+                    // that, the sent flag is copied over in place, and nothing is buffered.
+                    if ((alarm = ListMessages.FirstOrDefault(x => x.Guid.Equals(e.Guid))) != null)
                     {
-                        MainThread.BeginInvokeOnMainThread(() => { ListMessages.Remove(alarm); });
-                    }
-                    else
-                    {
-                        if (alarm.Acknowledgement != e.Acknowledgement)
-                            alarm.Acknowledgement = e.Acknowledgement;
+                        if (alarm.Message != e.Message || alarm.Timestamp != e.Timestamp)
+                        {
+                            MainThread.BeginInvokeOnMainThread(() => { ListMessages.Remove(alarm); });
+                        }
                         else
                         {
-                            if (alarm.Sent != e.Sent)
+                            if (alarm.Acknowledgement != e.Acknowledgement)
+                                alarm.Acknowledgement = e.Acknowledgement;
+                            else
                             {
-                                alarm.Sent = e.Sent;
+                                if (alarm.Sent != e.Sent)
+                                {
+                                    alarm.Sent = e.Sent;
+                                }
                             }
+
+                            return;
                         }
-
-                        return;
                     }
-                }
 
-                // The same matching runs against messages still waiting in the buffer, so a repeat
-                // that arrives before the timer fires updates the pending entry instead of being
-                // added twice.
-                if ((alarm = receivedTcAlarms.FirstOrDefault(x => x.Guid.Equals(e.Guid))) != null)
-                {
-                    if (alarm.Message != e.Message || alarm.Timestamp != e.Timestamp)
+                    // The same matching runs against messages still waiting in the buffer, so a
+                    // repeat that arrives before the timer fires updates the pending entry instead
+                    // of being added twice.
+                    if ((alarm = receivedTcAlarms.FirstOrDefault(x => x.Guid.Equals(e.Guid))) != null)
                     {
-                        receivedTcAlarms.Remove(alarm);
-                    }
-                    else
-                    {
-                        if (alarm.Acknowledgement != e.Acknowledgement)
-                            alarm.Acknowledgement = e.Acknowledgement;
+                        if (alarm.Message != e.Message || alarm.Timestamp != e.Timestamp)
+                        {
+                            receivedTcAlarms.Remove(alarm);
+                        }
                         else
                         {
-                            if (alarm.Sent != e.Sent)
+                            if (alarm.Acknowledgement != e.Acknowledgement)
+                                alarm.Acknowledgement = e.Acknowledgement;
+                            else
                             {
-                                alarm.Sent = e.Sent;
+                                if (alarm.Sent != e.Sent)
+                                {
+                                    alarm.Sent = e.Sent;
+                                }
                             }
-                        }
 
-                        return;
-                    }                    
+                            return;
+                        }                    
+                    }
+
+                    receivedTcAlarms?.Add(e);
                 }
-
-                receivedTcAlarms?.Add(e);
 
                 // Each arrival cancels and restarts the timer, so the batch is flushed only once
                 // 500 ms pass with no new message. For example, twenty messages 100 ms apart are
@@ -375,20 +380,23 @@ namespace TcIoTCommunicator
                 // Builds a new collection sorted newest first and assigns it in one step. This
                 // raises one change for ListMessages and FilteredMessages rather than one per
                 // item, and keeps the order by Timestamp no matter when each message arrived.
-                var concat = ListMessages.ToList();
-                concat.AddRange(receivedTcAlarms);
+                lock (receivedTcAlarms)
+                {
+                    var concat = ListMessages.ToList();
+                    concat.AddRange(receivedTcAlarms);
 
-                var addMessages = new ObservableRangeCollectionEx<MessageModel>();
-                var ordered = concat.OrderByDescending(x => x.Timestamp);
+                    var addMessages = new ObservableRangeCollectionEx<MessageModel>();
+                    var ordered = concat.OrderByDescending(x => x.Timestamp);
 
-                foreach (MessageModel alarm in ordered)
-                    addMessages.Add(alarm);
+                    foreach (MessageModel alarm in ordered)
+                        addMessages.Add(alarm);
 
-                ListMessages = addMessages;
+                    ListMessages = addMessages;
 
-                // The buffer is cleared in the same main-thread block as the merge, after its
-                // items have been copied into the new list.
-                receivedTcAlarms.Clear();
+                    // The buffer is cleared in the same main-thread block as the merge, after its
+                    // items have been copied into the new list.
+                    receivedTcAlarms.Clear();
+                }
 
                 IsBusy = false;
                 HasMessages = true;
@@ -412,11 +420,16 @@ namespace TcIoTCommunicator
         {
             try
             {
-                MessageModel message = ListMessages.FirstOrDefault(x => x.Guid.Equals(e));
-                if (message == null)
-                    return;
+                // The lookup and the batch run under the batch's lock, which the removal also
+                // holds, so a deletion arriving on the MQTT thread is not lost.
+                lock (deletedAlarms)
+                {
+                    MessageModel message = ListMessages.FirstOrDefault(x => x.Guid.Equals(e));
+                    if (message == null)
+                        return;
                 
-                deletedAlarms.Add(message);
+                    deletedAlarms.Add(message);
+                }
 
                 // Uses the same debounce as additions but with a 1000 ms window. The collected
                 // messages are removed together once 1000 ms pass with no further deletion.
@@ -437,9 +450,12 @@ namespace TcIoTCommunicator
             {
                 // Removes the whole batch with a single Reset notification. FilteredMessages is
                 // raised explicitly because it is a separate list computed from ListMessages.
-                ListMessages.RemoveRange(deletedAlarms, NotifyCollectionChangedAction.Reset);
-                OnPropertyChanged(nameof(FilteredMessages));
-                deletedAlarms.Clear();
+                lock (deletedAlarms)
+                {
+                    ListMessages.RemoveRange(deletedAlarms, NotifyCollectionChangedAction.Reset);
+                    OnPropertyChanged(nameof(FilteredMessages));
+                    deletedAlarms.Clear();
+                }
 
 
                 IsBusy = false;
