@@ -413,13 +413,16 @@ namespace TcIoTCommunicator
 
         readonly List<MessageModel> deletedAlarms = new List<MessageModel>();
         /// <summary>
-        /// Deletions are matched by Guid. An id that is not in ListMessages is ignored, including
-        /// one for a message still waiting in the add buffer.
+        /// Deletions are matched by Guid. A message still waiting in the add buffer is dropped from
+        /// it; any other id that is not in ListMessages is ignored.
         /// </summary>
         private void MqttService_MessageDeleted(object sender, string e)
         {
             try
             {
+                lock (receivedTcAlarms)
+                    receivedTcAlarms.RemoveAll(x => x.Guid.Equals(e));
+
                 // The lookup and the batch run under the batch's lock, which the removal also
                 // holds, so a deletion arriving on the MQTT thread is not lost.
                 lock (deletedAlarms)
