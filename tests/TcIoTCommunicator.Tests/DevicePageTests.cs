@@ -1,3 +1,5 @@
+using System.Collections.Specialized;
+using System.Reflection;
 using CommunityToolkit.Maui.Core.Primitives;
 using Newtonsoft.Json.Linq;
 using PhoneHost;
@@ -248,6 +250,13 @@ public class MessagesTabTests(Broker broker)
 
     private static MessagesViewModel Vm(TwincatView page) => (MessagesViewModel)page.Children[0].BindingContext;
 
+    /// <summary>Shows the tab and waits until its Appearing and Disappearing commands have run.</summary>
+    private static async Task Show(TwincatView page, int tab)
+    {
+        await Host.RunOnMain(() => page.CurrentPage = page.Children[tab]);
+        await Phone.Until(() => !Vm(page).PageAppearingCommand.IsRunning && !Vm(page).PageDisappearingCommand.IsRunning, "the tab did not settle");
+    }
+
     [Fact]
     public async Task TheMessagesTabListsTheMessagesNewestFirstAndResetsTheUnreadCount()
     {
@@ -321,5 +330,107 @@ public class MessagesTabTests(Broker broker)
         await Host.RunOnMain(() => page.Children[0].ToolbarItems.Single().Command.Execute(null));
         await Phone.Until(() => vm.FilteredMessages.Count == 0, "the messages are still listed");
         await device.WaitFor($"{DevicePage.Base("Loom")}/Messages/a3", string.IsNullOrEmpty);
+    }
+
+    [Fact]
+    public async Task ShownWhileDisconnectedTheTabListsNewMessagesOnceConnected()
+    {
+        int port = Broker.FreePort();
+        var own = new Broker(port);
+        try
+        {
+            await using (var device = await own.Connect())
+                await device.Publish($"{DevicePage.Base("Forge")}/Desc", Phone.Desc, retain: true);
+            var page = await DevicePage.Open(port, "Forge");
+            var vm = Vm(page);
+            await Show(page, 1);
+
+            // The messages tab is shown while the broker is away, and the broker comes back.
+            own.Dispose();
+            own = null;
+            await Phone.Until(() => Phone.List.IsDisconnected, "the list is still connected");
+            await Show(page, 0);
+            Assert.True(vm.IsDisconnected);
+            own = new Broker(port);
+            await Phone.Until(() => !vm.IsDisconnected, "still disconnected", 30);
+            await using var again = await own.Connect();
+            await again.Publish($"{DevicePage.Base("Forge")}/Messages/b1", Message("10:00:00", "Door open", "Info"), retain: true);
+            await Phone.Until(() => vm.FilteredMessages.Count == 1, "the message is not listed");
+
+            // The broker goes away while the tab is shown and comes back while it is hidden.
+            own.Dispose();
+            own = null;
+            await Phone.Until(() => vm.IsDisconnected, "the disconnected banner is not shown");
+            await Show(page, 1);
+            own = new Broker(port);
+            await Phone.Until(() => !Phone.List.IsDisconnected, "still disconnected", 30);
+            await Show(page, 0);
+            Assert.False(vm.IsDisconnected || vm.IsBusy, "the tab still shows the connection as down");
+        }
+        finally
+        {
+            own?.Dispose();
+        }
+    }
+
+    [Fact]
+    public async Task ALeftMessagesTabHoldsNoHandlerOfTheConnection()
+    {
+        await using var device = await Device("Mixer");
+        var page = await DevicePage.Open(broker.Port, "Mixer");
+        var vm = Vm(page);
+        var mqtt = (MqttService)typeof(MessagesViewModel).GetField("mqttService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vm);
+        bool Hooked() => typeof(MqttService).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Select(f => f.GetValue(mqtt)).OfType<Delegate>()
+            .SelectMany(d => d.GetInvocationList()).Any(h => h.Target == vm);
+
+        // Shown again twice, then back from the background while shown.
+        await Show(page, 1);
+        await Show(page, 0);
+        await Show(page, 1);
+        await Show(page, 0);
+        Host.Sleep();
+        await Phone.Until(() => !mqtt.IsConnected, "still connected in the background");
+        Host.Resume();
+        await Phone.Until(() => Phone.Listed("Mixer") != null, "the list did not reconnect");
+        await Phone.Until(() => vm.FilteredMessages.Count == 3, "the messages are not listed");
+
+        Host.Back();
+        await Phone.Until(() => Phone.Top is TwincatListView, "the device page is still shown");
+        await Phone.Until(() => !Hooked(), "the left tab still handles the connection's events");
+    }
+
+    [Fact]
+    public async Task AMessageDeletedRightAfterItArrivedIsNotListed()
+    {
+        await using var device = await Device("Drill");
+        var page = await DevicePage.Open(broker.Port, "Drill");
+        var vm = Vm(page);
+        await Phone.Until(() => vm.FilteredMessages.Count == 3, "the messages are not listed");
+
+        await device.Publish($"{DevicePage.Base("Drill")}/Messages/a4", Message("10:00:00", "Short alarm", "Info"), retain: true);
+        await device.Publish($"{DevicePage.Base("Drill")}/Messages/a4", "", retain: true);
+        await device.Publish($"{DevicePage.Base("Drill")}/Messages/a5", Message("11:00:00", "Later", "Info"), retain: true);
+        await Phone.Until(() => vm.FilteredMessages.Any(m => m.Message == "Later"), "the later message is not listed");
+        Assert.Equal(["Later", "Motor stopped", "Oil low", "Hello"], vm.FilteredMessages.Select(m => m.Message));
+    }
+
+    [Fact]
+    public void AfterAResetTheMessageListForwardsTheEditsOfTheItemsItHoldsOnly()
+    {
+        MessageModel a = new(default, "a", "1"), b = new(default, "b", "2"), c = new(default, "c", "3");
+        var list = new ObservableRangeCollectionEx<MessageModel>([a]);
+        var replaced = new List<MessageModel>();
+        list.CollectionChanged += (s, e) => { if (e.Action == NotifyCollectionChangedAction.Replace) replaced.Add((MessageModel)e.NewItems[0]); };
+
+        list.ReplaceRange([b, c]);
+        list.RemoveRange([c]);
+        foreach (var item in new[] { a, b, c })
+            item.Acknowledgement = "Max";
+        Assert.Equal([b], replaced.Distinct());
+
+        list.Clear();
+        replaced.Clear();
+        b.Acknowledgement = "Eve";
+        Assert.Empty(replaced);
     }
 }
