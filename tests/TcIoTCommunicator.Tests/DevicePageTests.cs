@@ -415,6 +415,38 @@ public class MessagesTabTests(Broker broker)
     }
 
     [Fact]
+    public async Task AMessageOrDeletionArrivingWhileTheListIsUpdatedIsNotLost()
+    {
+        await using var device = await Device("Press");
+        var page = await DevicePage.Open(broker.Port, "Press");
+        var vm = Vm(page);
+        await Phone.Until(() => vm.FilteredMessages.Count == 3, "the messages are not listed");
+
+        // A view slow to take the updated list: meanwhile the device sends the next change.
+        void Meanwhile(string property, string topic, string payload) => Host.RunOnMain(() =>
+        {
+            System.ComponentModel.PropertyChangedEventHandler slow = null;
+            slow = (s, e) =>
+            {
+                if (e.PropertyName != property)
+                    return;
+                vm.PropertyChanged -= slow;
+                Task.Run(() => device.Publish(topic, payload, retain: true));
+                Thread.Sleep(500);
+            };
+            vm.PropertyChanged += slow;
+        }).GetAwaiter().GetResult();
+
+        Meanwhile(nameof(vm.ListMessages), $"{DevicePage.Base("Press")}/Messages/a5", Message("11:00:00", "Later", "Info"));
+        await device.Publish($"{DevicePage.Base("Press")}/Messages/a4", Message("10:00:00", "Door open", "Info"), retain: true);
+        await Phone.Until(() => vm.FilteredMessages.Count == 5, "the message that arrived meanwhile is not listed");
+
+        Meanwhile(nameof(vm.FilteredMessages), $"{DevicePage.Base("Press")}/Messages/a5", "");
+        await device.Publish($"{DevicePage.Base("Press")}/Messages/a4", "", retain: true);
+        await Phone.Until(() => vm.FilteredMessages.Count == 3, "the message deleted meanwhile is still listed");
+    }
+
+    [Fact]
     public void AfterAResetTheMessageListForwardsTheEditsOfTheItemsItHoldsOnly()
     {
         MessageModel a = new(default, "a", "1"), b = new(default, "b", "2"), c = new(default, "c", "3");
