@@ -966,6 +966,9 @@ namespace TcIoTCommunicator
             mqttService.DataReceived += MqttService_DataReceived;
             mqttService.ConnectionClosed += MqttService_ConnectionClosed;
             mqttService.ConnectionOpened += MqttService_ConnectionOpened;
+            // The connection may have closed or opened while the page was hidden.
+            IsDisconnected = !mqttService.IsConnected;
+            IsBusy = IsDisconnected;
             // The heartbeat fires at once and then every 1000 ms. A new timer is created on each
             // appearance.
             timerHeartbeat = new Timer(TimerHeartbeat_elapsed, null, 0, 1000);

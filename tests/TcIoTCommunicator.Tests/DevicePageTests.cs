@@ -224,6 +224,17 @@ public class DataTabTests(Broker broker)
             await using var again = await own.Connect();
             await again.Publish($"{DevicePage.Base("Tank")}/Json/Tx/Data", "{\"Values\":{\"nLevel\":2}}", retain: true);
             await Phone.Until(() => Convert.ToInt64(data.Data[0].Value) == 2, "the data is not subscribed again");
+
+            // Down while shown, back while the messages tab is shown: the data tab, shown again,
+            // no longer shows the connection as down.
+            own.Dispose();
+            own = null;
+            await Phone.Until(() => data.IsDisconnected, "the disconnected banner is not shown");
+            await Host.RunOnMain(() => page.CurrentPage = page.Children[0]);
+            own = new Broker(port);
+            await Phone.Until(() => !Phone.List.IsDisconnected, "still disconnected", 30);
+            await Host.RunOnMain(() => page.CurrentPage = page.Children[1]);
+            Assert.False(data.IsDisconnected || data.IsBusy, "the data tab still shows the connection as down");
         }
         finally
         {
