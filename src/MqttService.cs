@@ -153,16 +153,11 @@ public class MqttService
                             message = JsonConvert.DeserializeObject<MessageModel>(Encoding.UTF8.GetString(e.Message));
                             message.Guid = topicParts[3];
                         }
-                        catch (JsonReaderException ex)
-                        {
-                            // Unreadable JSON still shows up as a placeholder message with the
-                            // corrupt-message text and time zero.
-                            message = new MessageModel(new DateTime(0), string.Format(Resources.Localization.LocalizationV2.LOCMessagesCorruptMessage, e.Topic, Encoding.UTF8.GetString(e.Message), ex.Message), topicParts[3]);
-                        }
                         catch (Exception ex)
                         {
-                            // Any other failure (a "null" body, for example) shows the same
-                            // placeholder.
+                            // Unreadable JSON, or any other failure (a "null" body, for example),
+                            // still shows up as a placeholder message with the corrupt-message
+                            // text and time zero.
                             message = new MessageModel(new DateTime(0), string.Format(Resources.Localization.LocalizationV2.LOCMessagesCorruptMessage, e.Topic, Encoding.UTF8.GetString(e.Message), ex.Message), topicParts[3]);
                         }
                         if (message != null)
