@@ -32,7 +32,7 @@ namespace TcIoTCommunicator
         public abstract string CACertificate { get; set; }
         public abstract string PFXCertificate { get; set; }
         public abstract string PfxPassword { get; set; }
-        public abstract bool AllowUntrustedCertifcate { get; set; }
+        public abstract bool AllowUntrustedCertificate { get; set; }
 
         /// <summary>
         /// True while the connection came from a QR code with lock=true (a private connection) and
@@ -258,10 +258,10 @@ namespace TcIoTCommunicator
                 PfxPassword = connection.PfxPassword;
                 OnPropertyChanged("PfxPassword");
             }
-            if (AllowUntrustedCertifcate != connection.AllowUntrusted)
+            if (AllowUntrustedCertificate != connection.AllowUntrusted)
             {
-                AllowUntrustedCertifcate = connection.AllowUntrusted;
-                OnPropertyChanged("AllowUntrustedCertifcate");
+                AllowUntrustedCertificate = connection.AllowUntrusted;
+                OnPropertyChanged("AllowUntrustedCertificate");
             }
         }
 
@@ -428,8 +428,8 @@ namespace TcIoTCommunicator
                         OnPropertyChanged("PFXCertificate");
                         PfxPassword = "";
                         OnPropertyChanged("PfxPassword");
-                        AllowUntrustedCertifcate = aeSkipCertCheck;
-                        OnPropertyChanged("AllowUntrustedCertifcate");
+                        AllowUntrustedCertificate = aeSkipCertCheck;
+                        OnPropertyChanged("AllowUntrustedCertificate");
 
                         if (!string.IsNullOrWhiteSpace(aeFavorite) && lockSettings == false)
                         {

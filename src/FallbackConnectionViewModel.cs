@@ -193,7 +193,7 @@ namespace TcIoTCommunicator
             }
         }
 
-        public override bool AllowUntrustedCertifcate
+        public override bool AllowUntrustedCertificate
         {
             get => Settings.AllowUntrustedCertificate_Fallback;
             set => Settings.AllowUntrustedCertificate_Fallback = value;

@@ -84,7 +84,7 @@ public partial class SettingsViewModel : BrokerConnectionViewModel
 
     public override string PfxPassword { get => Settings.PfxPassword; set => Store(Settings.PfxPassword, value, v => Settings.PfxPassword = v); }
 
-    public override bool AllowUntrustedCertifcate { get => Settings.AllowUntrustedCertificate; set => Store(Settings.AllowUntrustedCertificate, value, v => Settings.AllowUntrustedCertificate = v); }
+    public override bool AllowUntrustedCertificate { get => Settings.AllowUntrustedCertificate; set => Store(Settings.AllowUntrustedCertificate, value, v => Settings.AllowUntrustedCertificate = v); }
 
     /// <summary>
     /// Set by a QR code's lock= (private connection); the page then shows the connection fields
