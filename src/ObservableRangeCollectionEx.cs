@@ -15,7 +15,7 @@ public sealed class ObservableRangeCollectionEx<T> : ObservableRangeCollection<T
     {
         // Subscribing here means every add, including those from the item constructor, hooks the
         // item's PropertyChanged.
-        CollectionChanged += FullObservableCollectionCollectionChanged;
+        CollectionChanged += UpdateItemHooks;
     }
 
     public ObservableRangeCollectionEx(IEnumerable<T> pItems) : this()
@@ -30,7 +30,7 @@ public sealed class ObservableRangeCollectionEx<T> : ObservableRangeCollection<T
     // default mode) names no items, so on a Reset these are unhooked and the items held are hooked.
     private readonly List<T> hookedItems = new List<T>();
 
-    private void FullObservableCollectionCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+    private void UpdateItemHooks(object sender, NotifyCollectionChangedEventArgs e)
     {
         // An item's own edit comes back as a Replace of the item by itself, which changes no hook;
         // it may come on another thread, so the list of hooked items is left alone.
