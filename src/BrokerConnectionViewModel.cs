@@ -17,7 +17,7 @@ namespace TcIoTCommunicator
         Command clearCAFilePathCommand = null;
 
         Command openPFXFilePickerCommand = null;
-        Command clearpfxFilePathCommand = null;
+        Command clearPFXFilePathCommand = null;
 
         Command openRecentConnectionCommand = null;
 
@@ -90,8 +90,8 @@ namespace TcIoTCommunicator
         {
             get
             {
-                return clearpfxFilePathCommand ??
-                (clearpfxFilePathCommand = new Command(() =>
+                return clearPFXFilePathCommand ??
+                (clearPFXFilePathCommand = new Command(() =>
                 {
                     PFXCertificate = "";
                     OnPropertyChanged("PFXCertificate");
@@ -197,8 +197,8 @@ namespace TcIoTCommunicator
             {
                 await NavigationService.GetInstance().PopAsync();
             });
-            var sendingview = (RecentConnectionsViewModel)sender;
-            sendingview.ConnectionModelSelected -= RecentConnectionsViewModel_ConnectionModelSelected;
+            var viewModel = (RecentConnectionsViewModel)sender;
+            viewModel.ConnectionModelSelected -= RecentConnectionsViewModel_ConnectionModelSelected;
             LoadRecentConnection(e);
         }
 
@@ -287,7 +287,7 @@ namespace TcIoTCommunicator
                 {
                     scanView.CameraEnabled = false;
 
-                    if (barcodeDetected == true)
+                    if (barcodeDetected)
                     {
                         return;
                     }
@@ -304,13 +304,12 @@ namespace TcIoTCommunicator
                         });
 
                         // Create Alert View for QR Code URI
-                        var weakReferenceMessenger = WeakReferenceMessenger.Default;
-                        weakReferenceMessenger.Send(new AppOpenedByUrlMessage(navigation));
+                        WeakReferenceMessenger.Default.Send(new AppOpenedByUrlMessage(navigation));
                         return;
                     }
 
                     // --- Check for connection settings ---
-                    string[] qrCodeData2 = result.RawValue.Split('&');
+                    string[] qrCodeData = result.RawValue.Split('&');
                     bool lockSettings = false;
                     string aeBroker = "";
                     string aePort = "";
@@ -324,7 +323,7 @@ namespace TcIoTCommunicator
 
                     string aeFavorite = "";
 
-                    foreach (string data in qrCodeData2)
+                    foreach (string data in qrCodeData)
                     {
                         if (data.Contains("lock=", StringComparison.CurrentCultureIgnoreCase))
                         {
@@ -431,23 +430,23 @@ namespace TcIoTCommunicator
                         AllowUntrustedCertificate = aeSkipCertCheck;
                         OnPropertyChanged("AllowUntrustedCertificate");
 
-                        if (!string.IsNullOrWhiteSpace(aeFavorite) && lockSettings == false)
+                        if (!string.IsNullOrWhiteSpace(aeFavorite) && !lockSettings)
                         {
                             if (Settings.RecentConnections.Count(x => x.IsFavorite) < 3)
                             {
-                                ConnectionDetailsModel temp = new ConnectionDetailsModel(aeBroker, int.TryParse(aePort, out int favoritePort) ? favoritePort : 1883, aeClientId, aeTopic,
+                                ConnectionDetailsModel favorite = new ConnectionDetailsModel(aeBroker, int.TryParse(aePort, out int favoritePort) ? favoritePort : 1883, aeClientId, aeTopic,
                                     aeUser, aePassword, Encryption, aeCert, "", "", aeSkipCertCheck);
-                                temp.IsFavorite = true;
-                                temp.CustomConnectionName = aeFavorite;
+                                favorite.IsFavorite = true;
+                                favorite.CustomConnectionName = aeFavorite;
 
-                                var model = Settings.RecentConnections;
-                                var exists = model.FirstOrDefault(x => x.Equals(temp));
+                                var recentConnections = Settings.RecentConnections;
+                                var exists = recentConnections.FirstOrDefault(x => x.Equals(favorite));
                                 if (exists != null)
                                 {
-                                    model.Remove(exists);
+                                    recentConnections.Remove(exists);
                                 }
-                                model.Insert(0, temp);
-                                Settings.RecentConnections = model;
+                                recentConnections.Insert(0, favorite);
+                                Settings.RecentConnections = recentConnections;
                             }
                             else
                             {
