@@ -136,7 +136,7 @@ namespace TcIoTCommunicator
                     && other.PfxPassword == PfxPassword
                     && other.AllowUntrusted == AllowUntrusted;
             }
-            catch(Exception ex)
+            catch(Exception)
             {
                 return false;
             }
