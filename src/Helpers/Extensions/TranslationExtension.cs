@@ -24,8 +24,6 @@ public class TranslationExtension : IMarkupExtension
         // A new ResourceManager is built on every lookup.
         ResourceManager resourceManager = new(ResourceId, typeof(TranslationExtension).GetTypeInfo().Assembly);
 
-        string translation = resourceManager.GetString(Text, System.Globalization.CultureInfo.CurrentCulture);
-
-        return translation;
+        return resourceManager.GetString(Text, System.Globalization.CultureInfo.CurrentCulture);
     }
 }
