@@ -40,10 +40,10 @@ namespace TcIoTCommunicator
         #region Command Functions
 
         [RelayCommand]
-        public void ConnectionTapped(ConnectionDetailsModel value)
+        public void ConnectionTapped(ConnectionDetailsModel connection)
         {
             // Does nothing when there are no subscribers.
-            ConnectionModelSelected?.Invoke(this, value);
+            ConnectionModelSelected?.Invoke(this, connection);
         }
 
         [RelayCommand]
