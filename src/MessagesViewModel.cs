@@ -352,7 +352,7 @@ namespace TcIoTCommunicator
                         }                    
                     }
 
-                    receivedTcAlarms?.Add(e);
+                    receivedTcAlarms.Add(e);
                 }
 
                 // Each arrival cancels and restarts the timer, so the batch is flushed only once
