@@ -12,7 +12,7 @@ namespace TcIoTCommunicator;
 
 public partial class DataView : ContentPage
 {
-    private sealed partial class jp
+    private sealed partial class VentilationWidgetTemplateLoader
     {
         internal object LoadDataTemplate()
         {

@@ -11,7 +11,7 @@ namespace TcIoTCommunicator;
 
 public partial class DataView : ContentPage
 {
-	private sealed partial class js
+	private sealed partial class ChargingStationWidgetTemplateLoader
 	{
 		/// <summary>
 		/// This builds the station card in code. The layout is a 40-unit icon column next to a star

@@ -11,7 +11,7 @@ namespace TcIoTCommunicator
 {
     public partial class DataView : ContentPage
     {
-        private sealed partial class jt
+        private sealed partial class EnergyMonitoringWidgetTemplateLoader
         {
             private static readonly Color SecondaryTextColor = Color.FromArgb("#AEB3B8");
 

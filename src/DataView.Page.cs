@@ -24,16 +24,16 @@ public partial class DataView : ContentPage
 		var valueTemplate = new DataTemplate();
 		valueTemplate.LoadTemplate = LoadValueTemplate;
 		var lightingWidgetTemplate = new DataTemplate();
-		lightingWidgetTemplate.LoadTemplate = new ji { parentValues = parentValues, _scope0 = pageScope }.LoadDataTemplate;
+		lightingWidgetTemplate.LoadTemplate = new LightingWidgetTemplateLoader { parentValues = parentValues, _scope0 = pageScope }.LoadDataTemplate;
 		var simpleBlindsWidgetTemplate = new DataTemplate();
 		simpleBlindsWidgetTemplate.LoadTemplate = CreateSimpleBlindsButtonsTemplate;
 		var plugWidgetTemplate = CreatePlugWidgetTemplate();
 		var ventilationWidgetTemplate = new DataTemplate();
-		ventilationWidgetTemplate.LoadTemplate = new jp { parentValues = parentValues, _scope0 = pageScope }.LoadDataTemplate;
+		ventilationWidgetTemplate.LoadTemplate = new VentilationWidgetTemplateLoader { parentValues = parentValues, _scope0 = pageScope }.LoadDataTemplate;
 		var chargingStationWidgetTemplate = new DataTemplate();
-		chargingStationWidgetTemplate.LoadTemplate = new js().LoadDataTemplate;
+		chargingStationWidgetTemplate.LoadTemplate = new ChargingStationWidgetTemplateLoader().LoadDataTemplate;
 		var energyMonitoringWidgetTemplate = new DataTemplate();
-		energyMonitoringWidgetTemplate.LoadTemplate = new jt { parentValues = parentValues }.LoadDataTemplate;
+		energyMonitoringWidgetTemplate.LoadTemplate = new EnergyMonitoringWidgetTemplateLoader { parentValues = parentValues }.LoadDataTemplate;
 		var templateSelector = new DataViewValue_DataTemplateSelector
 		{
 			ValueTemplate = valueTemplate,
@@ -214,7 +214,7 @@ public partial class DataView : ContentPage
 	/// scopes, innermost last: _scope0 is the page's, holding "root"; the page has no scopes
 	/// between it and the template, so the others stay null (skipped).
 	/// </summary>
-	private sealed partial class ji
+	private sealed partial class LightingWidgetTemplateLoader
 	{
 		internal object[] parentValues;
 		internal INameScope _scope0;
@@ -224,9 +224,9 @@ public partial class DataView : ContentPage
 	}
 
 	/// <summary>
-	/// What the Ventilation template reads; the same as ji's.
+	/// What the Ventilation template reads; the same as LightingWidgetTemplateLoader's.
 	/// </summary>
-	private sealed partial class jp
+	private sealed partial class VentilationWidgetTemplateLoader
 	{
 		internal object[] parentValues;
 		internal INameScope _scope0;
@@ -238,7 +238,7 @@ public partial class DataView : ContentPage
 	/// <summary>
 	/// What the EnergyMonitoring template reads: the resource parents (the page).
 	/// </summary>
-	private sealed partial class jt
+	private sealed partial class EnergyMonitoringWidgetTemplateLoader
 	{
 		internal object[] parentValues;
 	}

@@ -11,7 +11,7 @@ namespace TcIoTCommunicator
 {
     public partial class DataView : global::Microsoft.Maui.Controls.ContentPage
     {
-        private sealed partial class ji
+        private sealed partial class LightingWidgetTemplateLoader
         {
             internal object LoadDataTemplate()
             {
