@@ -406,7 +406,7 @@ public partial class DataView : ContentPage
         /// </summary>
         private object FindByName(INameScope templateScope, string name)
         {
-            foreach (INameScope scope in new INameScope[] { templateScope, _scope76, _scope55, _scope18, _scope0 })
+            foreach (INameScope scope in new INameScope[] { templateScope, _scope76, _scope55, _scope18, pageScope })
             {
                 var element = scope?.FindByName(name);
                 if (element != null)

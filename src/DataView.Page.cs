@@ -24,12 +24,12 @@ public partial class DataView : ContentPage
 		var valueTemplate = new DataTemplate();
 		valueTemplate.LoadTemplate = LoadValueTemplate;
 		var lightingWidgetTemplate = new DataTemplate();
-		lightingWidgetTemplate.LoadTemplate = new LightingWidgetTemplateLoader { parentValues = parentValues, _scope0 = pageScope }.LoadDataTemplate;
+		lightingWidgetTemplate.LoadTemplate = new LightingWidgetTemplateLoader { parentValues = parentValues, pageScope = pageScope }.LoadDataTemplate;
 		var simpleBlindsWidgetTemplate = new DataTemplate();
 		simpleBlindsWidgetTemplate.LoadTemplate = CreateSimpleBlindsButtonsTemplate;
 		var plugWidgetTemplate = CreatePlugWidgetTemplate();
 		var ventilationWidgetTemplate = new DataTemplate();
-		ventilationWidgetTemplate.LoadTemplate = new VentilationWidgetTemplateLoader { parentValues = parentValues, _scope0 = pageScope }.LoadDataTemplate;
+		ventilationWidgetTemplate.LoadTemplate = new VentilationWidgetTemplateLoader { parentValues = parentValues, pageScope = pageScope }.LoadDataTemplate;
 		var chargingStationWidgetTemplate = new DataTemplate();
 		chargingStationWidgetTemplate.LoadTemplate = new ChargingStationWidgetTemplateLoader().LoadDataTemplate;
 		var energyMonitoringWidgetTemplate = new DataTemplate();
@@ -211,13 +211,13 @@ public partial class DataView : ContentPage
 
 	/// <summary>
 	/// What the Lighting template reads: the resource parents (the page) and the enclosing name
-	/// scopes, innermost last: _scope0 is the page's, holding "root"; the page has no scopes
+	/// scopes, innermost last: pageScope is the page's, holding "root"; the page has no scopes
 	/// between it and the template, so the others stay null (skipped).
 	/// </summary>
 	private sealed partial class LightingWidgetTemplateLoader
 	{
 		internal object[] parentValues;
-		internal INameScope _scope0;
+		internal INameScope pageScope;
 		internal INameScope _scope18 = null;
 		internal INameScope _scope55 = null;
 		internal INameScope _scope62 = null;
@@ -229,7 +229,7 @@ public partial class DataView : ContentPage
 	private sealed partial class VentilationWidgetTemplateLoader
 	{
 		internal object[] parentValues;
-		internal INameScope _scope0;
+		internal INameScope pageScope;
 		internal INameScope _scope18 = null;
 		internal INameScope _scope55 = null;
 		internal INameScope _scope76 = null;

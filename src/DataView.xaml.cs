@@ -305,7 +305,7 @@ namespace TcIoTCommunicator
                 // Lookup order is innermost first: the template's own scope, then the enclosing
                 // scopes; a null scope is skipped, and the first non-null match wins, so a name
                 // registered in the template shadows the same name further out.
-                INameScope[] scopes = new INameScope[] { localScope, _scope62, _scope55, _scope18, _scope0 };
+                INameScope[] scopes = new INameScope[] { localScope, _scope62, _scope55, _scope18, pageScope };
                 foreach (INameScope scope in scopes)
                 {
                     object element = scope?.FindByName(name);
