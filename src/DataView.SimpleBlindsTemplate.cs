@@ -85,17 +85,17 @@ public partial class DataView : ContentPage
 
 		labelgrid.Children.Add(label);
 
-		var srLabel = new Label()
+		var readOnlyLabel = new Label()
 		{
 			VerticalOptions = LayoutOptions.Center,
 			Text = "🔒",
 			LineBreakMode = LineBreakMode.NoWrap,
 			FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
 		};
-		Grid.SetColumn(srLabel, 1);
-		srLabel.SetBinding(VisualElement.IsVisibleProperty, "ShowReadOnly");
+		Grid.SetColumn(readOnlyLabel, 1);
+		readOnlyLabel.SetBinding(VisualElement.IsVisibleProperty, "ShowReadOnly");
 
-		labelgrid.Children.Add(srLabel);
+		labelgrid.Children.Add(readOnlyLabel);
 
 		grid.Children.Add(labelgrid);
 

@@ -154,13 +154,13 @@ namespace TcIoTCommunicator
 
         public Command QrCodeToolbarItemCommand => qrCodeToolbarItemCommand ??= new Command(() =>
         {
-            List<string> tmp = [];
+            List<string> monitoredEntries = [];
             string monitoringValue = "";
 
             // Each entry is "Name?DisplayName", joined with "~"; for example two fields a and b
             // with display names A and B give "a?A~b?B".
-            MonitoredData.ToList().ForEach(x => tmp.Add($"{x.Name}?{x.DisplayName}"));
-            monitoringValue = string.Join("~", tmp);
+            MonitoredData.ToList().ForEach(x => monitoredEntries.Add($"{x.Name}?{x.DisplayName}"));
+            monitoringValue = string.Join("~", monitoredEntries);
 
             if (string.IsNullOrEmpty(NestedStructName))
             {
