@@ -221,7 +221,7 @@ public class ChargingStationWidgetValueModel : INotifyPropertyChanged
 	{
 		// Each call builds fresh gauge items from the current ThreePhasePower values. Call it only
 		// after those values are set, as the ThreePhaseCurrentPower setter does.
-		var gaugeItem = new GaugeItem(
+		var firstPhaseGauge = new GaugeItem(
 					this.ThreePhasePower0,
 					series =>
 					{
@@ -230,7 +230,7 @@ public class ChargingStationWidgetValueModel : INotifyPropertyChanged
 						series.DataLabelsPaint = new SolidColorPaint(SKColors.Transparent);
 					});
 				
-		var gaugeItem2 = new GaugeItem(
+		var secondPhaseGauge = new GaugeItem(
 					this.ThreePhasePower1,
 					series =>
 					{
@@ -240,7 +240,7 @@ public class ChargingStationWidgetValueModel : INotifyPropertyChanged
 						series.DataLabelsPaint = new SolidColorPaint(SKColors.Transparent);
 					});
 				
-		var gaugeItem3 = new GaugeItem(
+		var thirdPhaseGauge = new GaugeItem(
 					this.ThreePhasePower2,
 					series =>
 					{
@@ -261,9 +261,9 @@ public class ChargingStationWidgetValueModel : INotifyPropertyChanged
 
 		// These properties receive new collections rather than modified ones. The notices below
 		// are what make bound charts pick them up.
-		FirstPhaseSeries = GaugeGenerator.BuildSolidGauge(gaugeItem, gaugeBackground);
-		SecondPhaseSeries = GaugeGenerator.BuildSolidGauge(gaugeItem2, gaugeBackground);
-		ThirdPhaseSeries = GaugeGenerator.BuildSolidGauge(gaugeItem3, gaugeBackground);
+		FirstPhaseSeries = GaugeGenerator.BuildSolidGauge(firstPhaseGauge, gaugeBackground);
+		SecondPhaseSeries = GaugeGenerator.BuildSolidGauge(secondPhaseGauge, gaugeBackground);
+		ThirdPhaseSeries = GaugeGenerator.BuildSolidGauge(thirdPhaseGauge, gaugeBackground);
 		
 		OnPropertyChanged(nameof(FirstPhaseSeries));
 		OnPropertyChanged(nameof(SecondPhaseSeries));
