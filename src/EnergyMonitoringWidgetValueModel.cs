@@ -387,29 +387,29 @@ namespace TcIoTCommunicator
         public override bool Equals(object obj)
         {
             // Unit strings are not compared, so models differing only in units are equal.
-            if (obj is not EnergyMonitoringWidgetValueModel x)
+            if (obj is not EnergyMonitoringWidgetValueModel other)
                 return false;
-            if (!string.Equals(x.Status, Status))
+            if (!string.Equals(other.Status, Status))
                 return false;
             // Arrays compare by reference here, so two models holding separate arrays with equal
             // contents are not equal.
-            if (!x.ThreePhaseMaxPower.Equals(ThreePhaseMaxPower))
+            if (!other.ThreePhaseMaxPower.Equals(ThreePhaseMaxPower))
                 return false;
-            if (!x.ThreePhaseCurrentPower.Equals(ThreePhaseCurrentPower))
+            if (!other.ThreePhaseCurrentPower.Equals(ThreePhaseCurrentPower))
                 return false;
-            if (!x.ThreePhaseAmperage.Equals(ThreePhaseAmperage))
+            if (!other.ThreePhaseAmperage.Equals(ThreePhaseAmperage))
                 return false;
-            if (!x.ThreePhaseVoltage.Equals(ThreePhaseVoltage))
+            if (!other.ThreePhaseVoltage.Equals(ThreePhaseVoltage))
                 return false;
-            if (!x.PowerQualityFactor.Equals(PowerQualityFactor))
+            if (!other.PowerQualityFactor.Equals(PowerQualityFactor))
                 return false;
-            if (!x.CurrentPower.Equals(CurrentPower))
+            if (!other.CurrentPower.Equals(CurrentPower))
                 return false;
-            if (!x.Energy.Equals(Energy))
+            if (!other.Energy.Equals(Energy))
                 return false;
-            if (!x.IsPhase2Visible.Equals(IsPhase2Visible))
+            if (!other.IsPhase2Visible.Equals(IsPhase2Visible))
                 return false;
-            if (!x.IsPhase3Visible.Equals(IsPhase3Visible))
+            if (!other.IsPhase3Visible.Equals(IsPhase3Visible))
                 return false;
 
             return true;
