@@ -107,12 +107,11 @@ public class ACWidgetValueModel : INotifyPropertyChanged
 		set {
 			// Null is ignored, so receiving null never clears the last setpoint.
 			if (temperatureRequest != value && value != null) {
-				var temperatureRequestDouble = (double) value;
 				temperatureRequest = value;
 				// Skipped while the user is dragging, so a device update does not move the slider
 				// out from under the user.
 				if (!CurrentTemperatureSliderEditing) {
-					TemperatureRequest_SliderValue = (int) Math.Round(temperatureRequestDouble * 10, 0);
+					TemperatureRequest_SliderValue = (int) Math.Round(value.Value * 10, 0);
 				}
 				OnPropertyChanged();
 				OnPropertyChanged(nameof(TemperatureRequestAndPrecision));
