@@ -130,9 +130,7 @@ public class LEDWidgetValueModel : INotifyPropertyChanged
             // not checked here, so a null White still allows a coloured result.
             if (IsTurnedOn is null || Red is null || Green is null || Blue is null || !IsTurnedOn.Value)
             {
-                {
-                    return Colors.Gray;
-                }
+                return Colors.Gray;
             }
             else if (((Red + Green) + Blue == 0) && White > 0)
             {
