@@ -31,10 +31,10 @@ public class RGBWidgetValueModel : INotifyPropertyChanged
     /// until its bound is set. Only brightness and colour temperature carry limits; White has none.
     /// </summary>
     private double dimmedPercent_DataMinimum = double.NaN;
-    private double dimmedPercent_dataMaximum = double.NaN;
+    private double dimmedPercent_DataMaximum = double.NaN;
 
     private double colorTemperature_DataMinimum = double.NaN;
-    private double colorTemperature_dataMaximum = double.NaN;
+    private double colorTemperature_DataMaximum = double.NaN;
 
     private List<string> modes;
     private string mode;
@@ -267,12 +267,12 @@ public class RGBWidgetValueModel : INotifyPropertyChanged
     }
     public double DimmedPercent_DataMaximum
     {
-        get => dimmedPercent_dataMaximum;
+        get => dimmedPercent_DataMaximum;
         set
         {
-            if (dimmedPercent_dataMaximum != value)
+            if (dimmedPercent_DataMaximum != value)
             {
-                dimmedPercent_dataMaximum = value;
+                dimmedPercent_DataMaximum = value;
                 OnPropertyChanged(nameof(DimmedPercent_DataMaximum));
                 OnPropertyChanged(nameof(DimmedPercent_OutOfBounds));
             }
@@ -283,7 +283,7 @@ public class RGBWidgetValueModel : INotifyPropertyChanged
         get
         {
             // A null DimmedPercent gives false. Example: 120 with limits 0 and 100 gives true.
-            return ((DimmedPercent < DimmedPercent_DataMinimum) || (DimmedPercent > dimmedPercent_dataMaximum));
+            return ((DimmedPercent < DimmedPercent_DataMinimum) || (DimmedPercent > dimmedPercent_DataMaximum));
         }
     }
     public double ColorTemperature_DataMinimum
@@ -301,12 +301,12 @@ public class RGBWidgetValueModel : INotifyPropertyChanged
     }
     public double ColorTemperature_DataMaximum
     {
-        get => colorTemperature_dataMaximum;
+        get => colorTemperature_DataMaximum;
         set
         {
-            if (colorTemperature_dataMaximum != value)
+            if (colorTemperature_DataMaximum != value)
             {
-                colorTemperature_dataMaximum = value;
+                colorTemperature_DataMaximum = value;
                 OnPropertyChanged(nameof(ColorTemperature_DataMaximum));
                 OnPropertyChanged(nameof(ColorTemperature_OutOfBounds));
             }
@@ -318,7 +318,7 @@ public class RGBWidgetValueModel : INotifyPropertyChanged
         {
             // Same rule as for brightness. Example: 7000 with limits 2700 and 6500 gives true, and
             // 6500 gives false.
-            return ((ColorTemperature < ColorTemperature_DataMinimum) || (ColorTemperature > colorTemperature_dataMaximum));
+            return ((ColorTemperature < ColorTemperature_DataMinimum) || (ColorTemperature > colorTemperature_DataMaximum));
         }
     }
     public bool IsValueVisible
