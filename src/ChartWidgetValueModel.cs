@@ -414,7 +414,7 @@ public class ChartWidgetValueModel : INotifyPropertyChanged
 
         DrawMarginFrame.Stroke = (AppThemeHelper.Instance.CurrentTheme == AppTheme.Dark) ? new SolidColorPaint(SKColors.White) : new SolidColorPaint(SKColors.Black);
 
-        OnPropertyChanged("DrawMarginFrame");
+        OnPropertyChanged(nameof(DrawMarginFrame));
 
         LegendPaint.Color = AppThemeHelper.Instance.CurrentTheme == AppTheme.Dark ? SKColors.White : SKColors.Black;
 
