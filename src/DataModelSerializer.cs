@@ -39,34 +39,34 @@ namespace TcIoTCommunicator
             IEnumerable<KeyValuePair<string, object>> values = GetStructFromJson(deserialized, nestedStructName);
 
             // Iterate values
-            foreach (var v in values)
+            foreach (var entry in values)
             {
                 // Generate identifier path
-                string identifierPath = string.IsNullOrEmpty(nestedStructName) ? v.Key : $"{nestedStructName}.{v.Key}";
+                string identifierPath = string.IsNullOrEmpty(nestedStructName) ? entry.Key : $"{nestedStructName}.{entry.Key}";
 
                 // A null JSON value still produces a row, shown with the "undefined" text wrapped
                 // in CustomUndefinedObject. This keeps the item visible and lets metadata apply to
                 // it.
-                if (v.Value != null)
+                if (entry.Value != null)
                 {
                     // An object becomes a NestedStruct entry that holds the raw JObject. A widget
                     // type in the metadata can later turn it into a widget; the casts to JObject
                     // in the widget branches rely on this.
-                    if (v.Value is JObject)
+                    if (entry.Value is JObject)
                     {
-                        dataModel.Add(new DataModel(v.Key, v.Value, v.Key, identifierPath, DataModelValueType.NestedStruct));
+                        dataModel.Add(new DataModel(entry.Key, entry.Value, entry.Key, identifierPath, DataModelValueType.NestedStruct));
                     }
                     else
                     {
                         // Determine array values
-                        if (v.Value is JContainer && ((JToken)v.Value).Type == JTokenType.Array)
+                        if (entry.Value is JContainer && ((JToken)entry.Value).Type == JTokenType.Array)
                         {
                             // Only flat arrays of scalars are shown as string arrays. Arrays of
                             // arrays or objects, and arrays that fail here, show a read-only error
                             // text instead.
                             try
                             {
-                                var arrayValue = (JArray)v.Value;
+                                var arrayValue = (JArray)entry.Value;
                                 // First is null for an empty array, so "[]" throws here and falls
                                 // into the catch, where it is shown as the array error text.
                                 if (arrayValue.First.Type != JTokenType.Array && arrayValue.First.Type != JTokenType.Object)
@@ -74,43 +74,42 @@ namespace TcIoTCommunicator
                                     // Values<string>() converts each element to a string, so
                                     // numbers and booleans in the array are turned into text as
                                     // well.
-                                    dataModel.Add(new DataModel(v.Key, arrayValue.Values<string>().ToArray(), v.Key, identifierPath, DataModelValueType.Value));
+                                    dataModel.Add(new DataModel(entry.Key, arrayValue.Values<string>().ToArray(), entry.Key, identifierPath, DataModelValueType.Value));
                                 }
                                 else
                                 {
-                                    dataModel.Add(new DataModel(v.Key, LocalizationV2.LOCDataSerializeArrayError, v.Key, identifierPath, DataModelValueType.Value) { ReadOnly = true });
+                                    dataModel.Add(new DataModel(entry.Key, LocalizationV2.LOCDataSerializeArrayError, entry.Key, identifierPath, DataModelValueType.Value) { ReadOnly = true });
                                 }
                             }
                             catch (Exception) // For other types, some different struct definition is probably used, e.g. T_MaxString
                             {
                                 // Same read-only error row as the nested case, so a malformed
                                 // array never stops the whole snapshot from being parsed.
-                                var dataModelItem = new DataModel(v.Key, LocalizationV2.LOCDataSerializeArrayError, v.Key, identifierPath, DataModelValueType.Value) { ReadOnly = true };
-                                dataModel.Add(dataModelItem);
+                                dataModel.Add(new DataModel(entry.Key, LocalizationV2.LOCDataSerializeArrayError, entry.Key, identifierPath, DataModelValueType.Value) { ReadOnly = true });
                             }
                         }
                         else // Value is no array
                         {
                             DataModelValueType valueType = DataModelValueType.Value;
                             object dataValue;
-                            if (v.Value is JValue) // Determine known type
+                            if (entry.Value is JValue) // Determine known type
                             {
                                 // Booleans are shown as switches only when the
                                 // DisplayBooleansAsSwitch setting is on. The setting is read on
                                 // every parse, so a change takes effect on the next snapshot.
-                                if (((JValue)v.Value).Type == JTokenType.Boolean && Settings.DisplayBooleansAsSwitch)
+                                if (((JValue)entry.Value).Type == JTokenType.Boolean && Settings.DisplayBooleansAsSwitch)
                                     valueType = DataModelValueType.Value_BoolSwitch;
                                 // Stores the unwrapped CLR value (for example long, double, bool
                                 // or string) rather than the JValue token.
-                                dataValue = ((JValue)v.Value).Value;
+                                dataValue = ((JValue)entry.Value).Value;
                             }
                             else // Should never happen
                             {
-                                if (v.Value is bool && Settings.DisplayBooleansAsSwitch)
+                                if (entry.Value is bool && Settings.DisplayBooleansAsSwitch)
                                     valueType = DataModelValueType.Value_BoolSwitch;
-                                dataValue = v.Value;
+                                dataValue = entry.Value;
                             }
-                            dataModel.Add(new DataModel(v.Key, dataValue, v.Key, identifierPath, valueType));
+                            dataModel.Add(new DataModel(entry.Key, dataValue, entry.Key, identifierPath, valueType));
                         }
                     }
                 }
@@ -118,8 +117,7 @@ namespace TcIoTCommunicator
                 {
                     // A null value is still added as a row, so metadata rights and labels below
                     // can still act on it.
-                    var newItem = new DataModel(v.Key, new CustomUndefinedObject() { Value = LocalizationV2.LOCDataListUndefined }, v.Key, identifierPath, DataModelValueType.Value);
-                    dataModel.Add(newItem);
+                    dataModel.Add(new DataModel(entry.Key, new CustomUndefinedObject() { Value = LocalizationV2.LOCDataListUndefined }, entry.Key, identifierPath, DataModelValueType.Value));
                 }
 
                 // Metadata is matched by the full identifierPath, so nested items need keys such
@@ -144,26 +142,26 @@ namespace TcIoTCommunicator
                     }
 
                     // Meta data is supported, parse widget specific metadata
-                    foreach (var m in deserialized.internalMetaData)
+                    foreach (var metaDataEntry in deserialized.internalMetaData)
                     {
                         // Only the first metadata entry whose key equals identifierPath is
-                        // applied, because the loop breaks after it (line 381). Every step below
+                        // applied, because the loop breaks after it. Every step below
                         // works on dataModel.Last(), which is the item added for this value just
                         // above.
-                        if (identifierPath.Equals(m.Key))
+                        if (identifierPath.Equals(metaDataEntry.Key))
                         {
-                            if (m.Value.TryGetValue("iot.DisplayName", out string displayName))
+                            if (metaDataEntry.Value.TryGetValue("iot.DisplayName", out string displayName))
                             {
                                 dataModel.Last().DisplayName = displayName;
                             }
 
                             // "iot.NestedStructIcon" takes precedence; "iot.Icon" is only read
                             // when the first key is absent.
-                            if (m.Value.TryGetValue("iot.NestedStructIcon", out string iconName) ||
-                                m.Value.TryGetValue("iot.Icon", out iconName))
+                            if (metaDataEntry.Value.TryGetValue("iot.NestedStructIcon", out string iconName) ||
+                                metaDataEntry.Value.TryGetValue("iot.Icon", out iconName))
                             {
                                 // The icon is applied according to the item's value type at this
-                                // point. A widget type is set only later (line 235), so a
+                                // point. A widget type is set only later, so a
                                 // widget-to-be is still a NestedStruct here.
                                 if (dataModel.Last().ValueType == DataModelValueType.NestedStruct)
                                 {
@@ -190,7 +188,7 @@ namespace TcIoTCommunicator
                             }
 
                             // Handle user rights
-                            if (m.Value.TryGetValue("iot.PermittedUsers", out string permittedUsers) &&
+                            if (metaDataEntry.Value.TryGetValue("iot.PermittedUsers", out string permittedUsers) &&
                                 (string.IsNullOrWhiteSpace(Settings.BrokerUserName) || !permittedUsers.Split(",").Contains(Settings.BrokerUserName)))
                             {
                                 // No permissions to display this element
@@ -202,12 +200,12 @@ namespace TcIoTCommunicator
                                 break;
                             }
 
-                            if (m.Value.TryGetValue("iot.Unit", out string unit))
+                            if (metaDataEntry.Value.TryGetValue("iot.Unit", out string unit))
                             {
                                 dataModel.Last().Unit = unit;
                             }
 
-                            if (m.Value.TryGetValue("iot.ReadOnly", out string readOnly))
+                            if (metaDataEntry.Value.TryGetValue("iot.ReadOnly", out string readOnly))
                             {
                                 // Only a case-insensitive "true" makes the item read-only; any
                                 // other text means writable. The lock icon is shown unless the
@@ -224,7 +222,7 @@ namespace TcIoTCommunicator
 
                             // The progress bar needs both limits. With only one of them,
                             // ShowProgress is switched off and the limit is ignored.
-                            if (m.Value.TryGetValue("iot.MinValue", out string minValue) && m.Value.TryGetValue("iot.MaxValue", out string maxValue))
+                            if (metaDataEntry.Value.TryGetValue("iot.MinValue", out string minValue) && metaDataEntry.Value.TryGetValue("iot.MaxValue", out string maxValue))
                             {
                                 try
                                 {
@@ -277,7 +275,7 @@ namespace TcIoTCommunicator
                                 dataModel.Last().ShowProgress = false;
                             }
 
-                            if (m.Value.TryGetValue("iot.DecimalPrecision", out string decimalPrecision))
+                            if (metaDataEntry.Value.TryGetValue("iot.DecimalPrecision", out string decimalPrecision))
                             {
                                 // int.Parse throws on text that is not an integer, and the
                                 // exception leaves Serialize. Without the key the value is -1,
@@ -290,20 +288,20 @@ namespace TcIoTCommunicator
                                 dataModel.Last().DecimalPrecision = -1;
                             }
 
-                            if (m.Value.TryGetValue("iot.ValueTextColor", out string valueTextColor))
+                            if (metaDataEntry.Value.TryGetValue("iot.ValueTextColor", out string valueTextColor))
                             {
                                 dataModel.Last().ValueTextColorString = valueTextColor;
                             }
 
-                            if (m.Value.TryGetValue("iot.ValueTextColorDark", out string valueTextColorDark))
+                            if (metaDataEntry.Value.TryGetValue("iot.ValueTextColorDark", out string valueTextColorDark))
                             {
                                 dataModel.Last().ValueTextColorDarkString = valueTextColorDark;
                             }
 
-                            if (m.Value.TryGetValue("iot.WidgetType", out string widgetType))
+                            if (metaDataEntry.Value.TryGetValue("iot.WidgetType", out string widgetType))
                             {
                                 // Any "iot.WidgetType" switches the item to Widget, even for an
-                                // unknown name, which then gets WidgetType.None (line 378) and
+                                // unknown name, which then gets WidgetType.None and
                                 // keeps its raw value.
                                 dataModel.Last().ValueType = DataModelValueType.Widget;
 
@@ -313,7 +311,7 @@ namespace TcIoTCommunicator
                                     // The cast assumes the widget's value is a JSON object. A
                                     // scalar or null value with a widget type would throw
                                     // InvalidCastException here, or inside the widget parser.
-                                    var lightingWidgetData = SerializeLightingWidgetValue(identifierPath, (JObject)v.Value, deserialized.internalMetaData, out displayName);
+                                    var lightingWidgetData = SerializeLightingWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
                                     // The widget's own sDisplayName overrides the metadata
                                     // "iot.DisplayName" set above, but only when it is not blank.
                                     if (!string.IsNullOrWhiteSpace(displayName))
@@ -326,7 +324,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "RGBW")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.RGBW;
-                                    var rgbWidgetData = SerializeRGBWidgetValue(identifierPath, (JObject)v.Value, deserialized.internalMetaData, out displayName);
+                                    var rgbWidgetData = SerializeRGBWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -337,7 +335,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "RGBWEL2564")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.LED;
-                                    var ledWidgetData = SerializeLEDWidgetValue(identifierPath, (JObject)v.Value, deserialized.internalMetaData, out displayName);
+                                    var ledWidgetData = SerializeLEDWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -348,7 +346,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "Blinds")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.Blinds;
-                                    var blindsWidgetData = SerializeBlindsWidgetValue(identifierPath, (JObject)v.Value, deserialized.internalMetaData, out displayName);
+                                    var blindsWidgetData = SerializeBlindsWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -359,7 +357,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "SimpleBlinds")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.SimpleBlinds;
-                                    var simpleBlindsWidgetData = SerializeSimpleBlindsWidgetValue(identifierPath, (JObject)v.Value, deserialized.internalMetaData, out displayName);
+                                    var simpleBlindsWidgetData = SerializeSimpleBlindsWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -370,7 +368,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "Plug")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.Plug;
-                                    var plugWidgetData = SerializePlugWidgetValue(identifierPath, (JObject)v.Value, deserialized.internalMetaData, out displayName);
+                                    var plugWidgetData = SerializePlugWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -381,7 +379,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "AC")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.AC;
-                                    var acWidgetData = SerializeACWidgetValue(identifierPath, (JObject)v.Value, deserialized.internalMetaData, out displayName);
+                                    var acWidgetData = SerializeACWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -392,7 +390,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "Ventilation")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.Ventilation;
-                                    var ventilationWidgetData = SerializeVentilationWidgetValue(identifierPath, (JObject)v.Value, deserialized.internalMetaData, out displayName);
+                                    var ventilationWidgetData = SerializeVentilationWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -403,7 +401,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "TimeSwitch")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.TimeSwitch;
-                                    var timeSwitchWidgetData = SerializeTimeSwitchWidgetValue(identifierPath, (JObject)v.Value, deserialized.internalMetaData, out displayName);
+                                    var timeSwitchWidgetData = SerializeTimeSwitchWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -416,14 +414,14 @@ namespace TcIoTCommunicator
                                     dataModel.Last().WidgetType = DataModelWidgetType.Chart;
                                     // The chart parser returns no display name; its title comes
                                     // from the metadata "iot.DisplayName" instead.
-                                    var chartWidgetData = SerializeChartWidgetValue(identifierPath, (JObject)v.Value, deserialized.internalMetaData);
+                                    var chartWidgetData = SerializeChartWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData);
                                     dataModel.Last().Value = chartWidgetData;
                                 }
 
                                 else if (widgetType == "ChargingStation")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.ChargingStation;
-                                    var chargingStationWidgetData = SerializeChargingStationWidgetValue(identifierPath, (JObject)v.Value, deserialized.internalMetaData, out displayName);
+                                    var chargingStationWidgetData = SerializeChargingStationWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -434,7 +432,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "EnergyMonitoring")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.EnergyMonitoring;
-                                    var energyMonitoringWidgetData = SerializeEnergyMonitoringWidgetValue(identifierPath, (JObject)v.Value, deserialized.internalMetaData, out displayName);
+                                    var energyMonitoringWidgetData = SerializeEnergyMonitoringWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -445,7 +443,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "General")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.General;
-                                    var generalWidgetData = SerializeGeneralWidgetValue(identifierPath, (JObject)v.Value, deserialized.internalMetaData, out displayName);
+                                    var generalWidgetData = SerializeGeneralWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -481,27 +479,27 @@ namespace TcIoTCommunicator
                 return json.internalValues;
 
             // For a nested struct name, search recursively for the wanted substruct
-            foreach (var p in json.internalValues)
+            foreach (var entry in json.internalValues)
             {
                 // Only top-level objects are candidates. A name whose first component is a scalar
                 // or array finds nothing.
-                if (p.Value is JObject valueStruct)
+                if (entry.Value is JObject valueStruct)
                 {
                     // Found the correct substruct
-                    if (p.Key == nestedStructName)
+                    if (entry.Key == nestedStructName)
                         return valueStruct.ToObject<Dictionary<string, object>>();
 
                     // Split the nested struct name
                     string[] nestedStructNames = nestedStructName.Split(".");
 
                     // First level does not fit -> no need to compute further
-                    if (p.Key != nestedStructNames[0])
+                    if (entry.Key != nestedStructNames[0])
                         continue;
 
                     // Traverse the struct along the identifier path
                     JObject nestedStruct = valueStruct;
                     // Walks from the second path component on, because the first one was matched
-                    // against p.Key just above. For "A.B.C", A is p.Key, then B and C are looked
+                    // against entry.Key just above. For "A.B.C", A is entry.Key, then B and C are looked
                     // up below.
                     for (int i = 1; i < nestedStructNames.Length; i++)
                     {
@@ -521,7 +519,7 @@ namespace TcIoTCommunicator
                     // Record the nested struct if readable
                     if (nestedStruct != null)
                     {
-                        // Also reached when the path has a single component equal to p.Key, but
+                        // Also reached when the path has a single component equal to entry.Key, but
                         // that case has already returned above.
                         return nestedStruct.ToObject<Dictionary<string, object>>();
                     }
@@ -1032,7 +1030,7 @@ namespace TcIoTCommunicator
                     // max 120 give 0.25. The result is null when the position is null; a missing
                     // limit keeps the model's default, and min equal to max divides by zero,
                     // giving infinity or NaN.
-                    widgetValue.Progress = ((double?)widgetValue.PositionValue - widgetValue.PositionDataMinimum) / (widgetValue.PositionDataMaximum - widgetValue.PositionDataMinimum);
+                    widgetValue.Progress = (widgetValue.PositionValue - widgetValue.PositionDataMinimum) / (widgetValue.PositionDataMaximum - widgetValue.PositionDataMinimum);
                 }
             }
 
@@ -1293,25 +1291,25 @@ namespace TcIoTCommunicator
             }
 
             // Visibility metadata
-            if (metaData.TryGetValue(identifierPath, out IDictionary<string, string> timeSwitchWidgetMetadata))
+            if (metaData.TryGetValue(identifierPath, out IDictionary<string, string> ventilationWidgetMetadata))
             {
-                if (timeSwitchWidgetMetadata.TryGetValue("iot.VentilationOnSwitchVisible", out string isOnSwitchVisible))
+                if (ventilationWidgetMetadata.TryGetValue("iot.VentilationOnSwitchVisible", out string isOnSwitchVisible))
                 {
                     widgetValue.IsOnSwitchVisible = Boolean.Parse(isOnSwitchVisible);
                 }
-                if (timeSwitchWidgetMetadata.TryGetValue("iot.VentilationValueRequestVisible", out string isValueRequestVisible))
+                if (ventilationWidgetMetadata.TryGetValue("iot.VentilationValueRequestVisible", out string isValueRequestVisible))
                 {
                     widgetValue.IsValueRequestVisible = Boolean.Parse(isValueRequestVisible);
                 }
-                if (timeSwitchWidgetMetadata.TryGetValue("iot.VentilationSliderVisible", out string isSliderVisible))
+                if (ventilationWidgetMetadata.TryGetValue("iot.VentilationSliderVisible", out string isSliderVisible))
                 {
                     widgetValue.IsSliderVisible = Boolean.Parse(isSliderVisible);
                 }
-                if (timeSwitchWidgetMetadata.TryGetValue("iot.VentilationModeVisible", out string isModeVisible))
+                if (ventilationWidgetMetadata.TryGetValue("iot.VentilationModeVisible", out string isModeVisible))
                 {
                     widgetValue.IsModeVisible = Boolean.Parse(isModeVisible);
                 }
-                if (timeSwitchWidgetMetadata.TryGetValue("iot.VentilationModeChangeable", out string isModeChangeable))
+                if (ventilationWidgetMetadata.TryGetValue("iot.VentilationModeChangeable", out string isModeChangeable))
                 {
                     widgetValue.IsModeChangeable = Boolean.Parse(isModeChangeable);
                 }
@@ -1348,31 +1346,31 @@ namespace TcIoTCommunicator
             {
                 // Start and end times are read as milliseconds since midnight. For example,
                 // 27000000 ms is 07:30:00.
-                double? ms = jsonToken?.Value<double>();
-                widgetValue.StartTime = ms.HasValue ? TimeSpan.FromMilliseconds(ms.Value) : null;
+                double? milliseconds = jsonToken?.Value<double>();
+                widgetValue.StartTime = milliseconds.HasValue ? TimeSpan.FromMilliseconds(milliseconds.Value) : null;
             }
 
             // tEndTime
             if (data.TryGetValue("tEndTime", out jsonToken))
             {
-                double? ms = jsonToken?.Value<double>();
-                widgetValue.EndTime = ms.HasValue ? TimeSpan.FromMilliseconds(ms.Value) : null;
+                double? milliseconds = jsonToken?.Value<double>();
+                widgetValue.EndTime = milliseconds.HasValue ? TimeSpan.FromMilliseconds(milliseconds.Value) : null;
             }
 
             // dStartDate
             if (data.TryGetValue("dStartDate", out jsonToken))
             {
-                double? s = jsonToken?.Value<double>();
+                double? seconds = jsonToken?.Value<double>();
                 // Dates are read as seconds since the Unix epoch and come out as UTC DateTime. For
                 // example, 86400 is 1970-01-02 00:00 UTC.
-                widgetValue.StartDate = s.HasValue ? DateTime.UnixEpoch.AddSeconds(s.Value) : null;
+                widgetValue.StartDate = seconds.HasValue ? DateTime.UnixEpoch.AddSeconds(seconds.Value) : null;
             }
 
             // dEndDate
             if (data.TryGetValue("dEndDate", out jsonToken))
             {
-                double? s = jsonToken?.Value<double>();
-                widgetValue.EndDate = s.HasValue ? DateTime.UnixEpoch.AddSeconds(s.Value) : null;
+                double? seconds = jsonToken?.Value<double>();
+                widgetValue.EndDate = seconds.HasValue ? DateTime.UnixEpoch.AddSeconds(seconds.Value) : null;
             }
 
             // bYearly
@@ -1511,65 +1509,65 @@ namespace TcIoTCommunicator
             // aDataSeriesIdentifier
             if (data.TryGetValue("aDataSeriesIdentifier", out jsonToken))
             {
-                List<string> ids = [.. jsonToken.Values<string>()];
-                widgetValue.DataSeriesIdentifier = ids.ToArray();
+                List<string> dataSeriesIdentifiers = [.. jsonToken.Values<string>()];
+                widgetValue.DataSeriesIdentifier = dataSeriesIdentifiers.ToArray();
             }
 
             // aLegendLabels
             if (data.TryGetValue("aLegendLabels", out jsonToken))
             {
-                List<string> labs = [.. jsonToken.Values<string>()];
-                widgetValue.LegendLabels = labs.ToArray();
+                List<string> legendLabels = [.. jsonToken.Values<string>()];
+                widgetValue.LegendLabels = legendLabels.ToArray();
             }
 
             // Chart Metadata Values
-            if (metaData.TryGetValue(identifierPath, out IDictionary<string, string> thisWidgetMetadata))
+            if (metaData.TryGetValue(identifierPath, out IDictionary<string, string> chartWidgetMetadata))
             {
-                if (thisWidgetMetadata.TryGetValue("iot.DisplayName", out string displayName))
+                if (chartWidgetMetadata.TryGetValue("iot.DisplayName", out string displayName))
                 {
                     // ChartTitle is only set when still blank, which is always the case for a
                     // newly created model unless the model sets a default title.
                     widgetValue.ChartTitle = string.IsNullOrWhiteSpace(widgetValue.ChartTitle) ? displayName : widgetValue.ChartTitle;
                 }
-                if (thisWidgetMetadata.TryGetValue("iot.ChartLegendVisible", out string isLegendVisible))
+                if (chartWidgetMetadata.TryGetValue("iot.ChartLegendVisible", out string isLegendVisible))
                 {
                     // The legend is only on or off: "true" puts it at the top, "false" hides it.
                     widgetValue.LegendVisible = Boolean.Parse(isLegendVisible) ? LiveChartsCore.Measure.LegendPosition.Top : LiveChartsCore.Measure.LegendPosition.Hidden;
                 }
-                if (thisWidgetMetadata.TryGetValue("iot.ChartValuesVisible", out string isValuesVisible))
+                if (chartWidgetMetadata.TryGetValue("iot.ChartValuesVisible", out string isValuesVisible))
                 {
                     widgetValue.ValuesVisible = Boolean.Parse(isValuesVisible);
                 }
-                if (thisWidgetMetadata.TryGetValue("iot.ChartYAxisLabel", out string yAxisLabel))
+                if (chartWidgetMetadata.TryGetValue("iot.ChartYAxisLabel", out string yAxisLabel))
                 {
                     // The Y-axis label becomes IdentifierAxisTitle and the X-axis label becomes
                     // ValueAxisTitle, which suggests the bars run horizontally with values along
                     // X.
                     widgetValue.IdentifierAxisTitle = yAxisLabel;
                 }
-                if (thisWidgetMetadata.TryGetValue("iot.ChartXAxisLabel", out string xAxisLabel))
+                if (chartWidgetMetadata.TryGetValue("iot.ChartXAxisLabel", out string xAxisLabel))
                 {
                     widgetValue.ValueAxisTitle = xAxisLabel;
                 }
-                if (thisWidgetMetadata.TryGetValue("iot.Unit", out string unit))
+                if (chartWidgetMetadata.TryGetValue("iot.Unit", out string unit))
                 {
                     widgetValue.ValueAxisUnit = unit;
                 }
-                if (thisWidgetMetadata.TryGetValue("iot.MinValue", out string minValue))
+                if (chartWidgetMetadata.TryGetValue("iot.MinValue", out string minValue))
                 {
                     // Chart limits are parsed as integers, unlike the double limits used by the
                     // other widgets, so "10.5" throws.
                     widgetValue.DataMinimum = Int32.Parse(minValue);
                 }
-                if (thisWidgetMetadata.TryGetValue("iot.MaxValue", out string maxValue))
+                if (chartWidgetMetadata.TryGetValue("iot.MaxValue", out string maxValue))
                 {
                     widgetValue.DataMaximum = Int32.Parse(maxValue);
                 }
-                if (thisWidgetMetadata.TryGetValue("iot.ChartBarColor1", out string barFillColor1))
+                if (chartWidgetMetadata.TryGetValue("iot.ChartBarColor1", out string barFillColor1))
                 {
                     widgetValue.BarFillColor1 = barFillColor1;
                 }
-                if (thisWidgetMetadata.TryGetValue("iot.ChartBarColor2", out string barFillColor2))
+                if (chartWidgetMetadata.TryGetValue("iot.ChartBarColor2", out string barFillColor2))
                 {
                     widgetValue.BarFillColor2 = barFillColor2;
                 }
@@ -1835,13 +1833,13 @@ namespace TcIoTCommunicator
             }
 
             // Visibility metadata
-            if (metaData.TryGetValue(identifierPath, out IDictionary<string, string> chargingStationWidgetMetadata))
+            if (metaData.TryGetValue(identifierPath, out IDictionary<string, string> energyMonitoringWidgetMetadata))
             {
-                if (chargingStationWidgetMetadata.TryGetValue("iot.EnergyMonitoringPhase2Visible", out string isPhase2Visible))
+                if (energyMonitoringWidgetMetadata.TryGetValue("iot.EnergyMonitoringPhase2Visible", out string isPhase2Visible))
                 {
                     widgetValue.IsPhase2Visible = Boolean.Parse(isPhase2Visible);
                 }
-                if (chargingStationWidgetMetadata.TryGetValue("iot.EnergyMonitoringPhase3Visible", out string isPhase3Visible))
+                if (energyMonitoringWidgetMetadata.TryGetValue("iot.EnergyMonitoringPhase3Visible", out string isPhase3Visible))
                 {
                     widgetValue.IsPhase3Visible = Boolean.Parse(isPhase3Visible);
                 }
@@ -1973,91 +1971,91 @@ namespace TcIoTCommunicator
             }
 
             // Visibility metadata
-            if (metaData.TryGetValue(identifierPath, out IDictionary<string, string> blindsWidgetMetadata))
+            if (metaData.TryGetValue(identifierPath, out IDictionary<string, string> generalWidgetMetadata))
             {
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralValue1SwitchVisible", out string isValue1SwitchVisible))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralValue1SwitchVisible", out string isValue1SwitchVisible))
                 {
                     widgetValue.IsValue1SwitchVisible = Boolean.Parse(isValue1SwitchVisible);
                 }
 
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralWidgetColor", out string color))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralWidgetColor", out string color))
                 {
                     // Color text that cannot be parsed falls back to white. A present key with a
                     // null value is passed to Color.TryParse as null.
-                    widgetValue.Color = Color.TryParse(color ?? null, out Color parsedColor) && parsedColor != null ? parsedColor : Colors.White;
+                    widgetValue.Color = Color.TryParse(color, out Color parsedColor) && parsedColor != null ? parsedColor : Colors.White;
                 }
 
                 // "iot.GeneralWidgetIcon" takes precedence over "iot.Icon". The icon name is
                 // stored as given, without checking it against the supported icon set.
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralWidgetIcon", out string icon) ||
-                    blindsWidgetMetadata.TryGetValue("iot.Icon", out icon))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralWidgetIcon", out string icon) ||
+                    generalWidgetMetadata.TryGetValue("iot.Icon", out icon))
                 {
                     widgetValue.Icon = icon;
                 }
 
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralValue2Visible", out string isValue2Visible))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralValue2Visible", out string isValue2Visible))
                 {
                     widgetValue.IsValue2Visible = Boolean.Parse(isValue2Visible);
                 }
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralValue2SliderVisible", out string isValue2SliderVisible))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralValue2SliderVisible", out string isValue2SliderVisible))
                 {
                     widgetValue.IsValue2SliderVisible = Boolean.Parse(isValue2SliderVisible);
                 }
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralValue2SliderValuesVisible", out string isValue2SliderValuesVisible))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralValue2SliderValuesVisible", out string isValue2SliderValuesVisible))
                 {
                     widgetValue.IsValue2SliderValuesVisible = Boolean.Parse(isValue2SliderValuesVisible);
                 }
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralValue2SliderButtonsVisible", out string isValue2SliderButtonsVisible))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralValue2SliderButtonsVisible", out string isValue2SliderButtonsVisible))
                 {
                     widgetValue.IsValue2SliderButtonsVisible = Boolean.Parse(isValue2SliderButtonsVisible);
                 }
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralValue2SliderButtonsInverted", out string isValue2SliderButtonsInverted))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralValue2SliderButtonsInverted", out string isValue2SliderButtonsInverted))
                 {
                     widgetValue.IsValue2SliderButtonsInverted = Boolean.Parse(isValue2SliderButtonsInverted);
                 }
 
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralValue3Visible", out string isValue3Visible))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralValue3Visible", out string isValue3Visible))
                 {
                     widgetValue.IsValue3Visible = Boolean.Parse(isValue3Visible);
                 }
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralValue3SliderVisible", out string isValue3SliderVisible))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralValue3SliderVisible", out string isValue3SliderVisible))
                 {
                     widgetValue.IsValue3SliderVisible = Boolean.Parse(isValue3SliderVisible);
                 }
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralValue3SliderValuesVisible", out string isValue3SliderValuesVisible))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralValue3SliderValuesVisible", out string isValue3SliderValuesVisible))
                 {
                     widgetValue.IsValue3SliderValuesVisible = Boolean.Parse(isValue3SliderValuesVisible);
                 }
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralValue3SliderButtonsVisible", out string isValue3SliderButtonsVisible))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralValue3SliderButtonsVisible", out string isValue3SliderButtonsVisible))
                 {
                     widgetValue.IsValue3SliderButtonsVisible = Boolean.Parse(isValue3SliderButtonsVisible);
                 }
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralValue3SliderButtonsInverted", out string isValue3SliderButtonsInverted))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralValue3SliderButtonsInverted", out string isValue3SliderButtonsInverted))
                 {
                     widgetValue.IsValue3SliderButtonsInverted = Boolean.Parse(isValue3SliderButtonsInverted);
                 }
 
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralMode1Visible", out string isMode1Visible))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralMode1Visible", out string isMode1Visible))
                 {
                     widgetValue.IsMode1Visible = Boolean.Parse(isMode1Visible);
                 }
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralMode1Changeable", out string isMode1Changeable))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralMode1Changeable", out string isMode1Changeable))
                 {
                     widgetValue.IsMode1Changeable = Boolean.Parse(isMode1Changeable);
                 }
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralMode2Visible", out string isMode2Visible))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralMode2Visible", out string isMode2Visible))
                 {
                     widgetValue.IsMode2Visible = Boolean.Parse(isMode2Visible);
                 }
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralMode2Changeable", out string isMode2Changeable))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralMode2Changeable", out string isMode2Changeable))
                 {
                     widgetValue.IsMode2Changeable = Boolean.Parse(isMode2Changeable);
                 }
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralMode3Visible", out string isMode3Visible))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralMode3Visible", out string isMode3Visible))
                 {
                     widgetValue.IsMode3Visible = Boolean.Parse(isMode3Visible);
                 }
-                if (blindsWidgetMetadata.TryGetValue("iot.GeneralMode3Changeable", out string isMode3Changeable))
+                if (generalWidgetMetadata.TryGetValue("iot.GeneralMode3Changeable", out string isMode3Changeable))
                 {
                     widgetValue.IsMode3Changeable = Boolean.Parse(isMode3Changeable);
                 }
