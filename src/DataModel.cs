@@ -192,7 +192,7 @@ namespace TcIoTCommunicator
                 if (double.IsNaN(DataMinimum) || double.IsNaN(DataMaximum))
                     return 0;
 
-                // This reads the backing field, not the local declared below. Parsing uses the
+                // This reads the backing field, not the Value property. Parsing uses the
                 // current culture. Any value whose text does not parse as a number gives a
                 // progress of 0, for example a widget model or a word.
                 if (double.TryParse(value.ToString(), out double result))
@@ -202,12 +202,12 @@ namespace TcIoTCommunicator
                     // a different value gives an infinity, which counts as out of bounds. A value
                     // equal to both gives NaN, whose comparisons are false, so it is not out of
                     // bounds.
-                    var value = (result - DataMinimum) / (DataMaximum - DataMinimum);
+                    var progress = (result - DataMinimum) / (DataMaximum - DataMinimum);
 
                     // Check the value bounds
-                    OutOfBounds = value < 0 || value > 1;
+                    OutOfBounds = progress < 0 || progress > 1;
 
-                    return value;
+                    return progress;
                 }
                 else
                     return 0;
@@ -481,7 +481,7 @@ namespace TcIoTCommunicator
             {
                 valueModel.SliderEditing = false;
 
-                if (ReadOnly == false)
+                if (!ReadOnly)
                     WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nLight", valueModel.DimmedPercent_SliderValue)));
             }
         }
@@ -490,7 +490,7 @@ namespace TcIoTCommunicator
         {
             // The mode is only offered when the item is writable and the model marks the mode as
             // changeable. Otherwise the click does nothing.
-            if (Value is LightingWidgetValueModel widgetValueModel && ReadOnly == false && widgetValueModel.IsModeChangeable == true)
+            if (Value is LightingWidgetValueModel widgetValueModel && !ReadOnly && widgetValueModel.IsModeChangeable)
             {
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
@@ -522,7 +522,7 @@ namespace TcIoTCommunicator
             {
                 valueModel.DimmedPercent_SliderEditing = false;
 
-                if (ReadOnly == false)
+                if (!ReadOnly)
                     WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nLight", valueModel.DimmedPercent_SliderValue)));
             }
         }
@@ -544,7 +544,7 @@ namespace TcIoTCommunicator
             {
                 valueModel.ColorTemperature_SliderEditing = false;
 
-                if (ReadOnly == false)
+                if (!ReadOnly)
                     WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nColorTemperature", valueModel.ColorTemperature_SliderValue)));
             }
         }
@@ -565,7 +565,7 @@ namespace TcIoTCommunicator
             {
                 valueModel.White_SliderEditing = false;
 
-                if (ReadOnly == false)
+                if (!ReadOnly)
                     WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nWhite", valueModel.White_SliderValue)));
             }
         }
@@ -573,7 +573,7 @@ namespace TcIoTCommunicator
         [RelayCommand]
         public void RGBWidgetModeClicked()
         {
-            if (Value is RGBWidgetValueModel widgetValueModel && ReadOnly == false && widgetValueModel.IsModeChangeable == true)
+            if (Value is RGBWidgetValueModel widgetValueModel && !ReadOnly && widgetValueModel.IsModeChangeable)
             {
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
@@ -587,12 +587,12 @@ namespace TcIoTCommunicator
         [RelayCommand]
         public void RGBWidgetOpenColorPicker()
         {
-            if (Value is RGBWidgetValueModel widgetValueModel && ReadOnly == false)
+            if (Value is RGBWidgetValueModel widgetValueModel && !ReadOnly)
             {
                 // If the model has no colour yet, the picker opens on a fixed default.
                 var popup = new ColorPickerPopup(widgetValueModel.RGBColor ?? Colors.LightGoldenrodYellow);
 
-                if (ReadOnly == false)
+                if (!ReadOnly)
                 {
                     popup.ColorConfirmed += (sender, e) =>
                     {
@@ -630,7 +630,7 @@ namespace TcIoTCommunicator
             {
                 valueModel.Red_SliderEditing = false;
 
-                if (ReadOnly == false)
+                if (!ReadOnly)
                     WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nRed", valueModel.Red_SliderValue)));
             }
         }
@@ -647,7 +647,7 @@ namespace TcIoTCommunicator
             {
                 valueModel.Green_SliderEditing = false;
 
-                if (ReadOnly == false)
+                if (!ReadOnly)
                     WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nGreen", valueModel.Green_SliderValue)));
             }
         }
@@ -664,7 +664,7 @@ namespace TcIoTCommunicator
             {
                 valueModel.Blue_SliderEditing = false;
 
-                if (ReadOnly == false)
+                if (!ReadOnly)
                     WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nBlue", valueModel.Blue_SliderValue)));
             }
         }
@@ -681,7 +681,7 @@ namespace TcIoTCommunicator
             {
                 valueModel.White_SliderEditing = false;
 
-                if (ReadOnly == false)
+                if (!ReadOnly)
                     WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nWhite", valueModel.White_SliderValue)));
             }
         }
@@ -689,7 +689,7 @@ namespace TcIoTCommunicator
         [RelayCommand]
         public void LedWidgetModeClicked()
         {
-            if (Value is LEDWidgetValueModel widgetValueModel && ReadOnly == false && widgetValueModel.IsModeChangeable == true)
+            if (Value is LEDWidgetValueModel widgetValueModel && !ReadOnly && widgetValueModel.IsModeChangeable)
             {
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
@@ -703,7 +703,7 @@ namespace TcIoTCommunicator
         [RelayCommand]
         public void LedWidgetOpenColorPicker()
         {
-            if (Value is LEDWidgetValueModel widgetValueModel && ReadOnly == false)
+            if (Value is LEDWidgetValueModel widgetValueModel && !ReadOnly)
             {
                 ColorPickerPopup popup;
 
@@ -722,7 +722,7 @@ namespace TcIoTCommunicator
                 else
                     popup = new ColorPickerPopup(Colors.LightGoldenrodYellow);
 
-                if (ReadOnly == false)
+                if (!ReadOnly)
                 {
                     popup.ColorConfirmed += (sender, e) =>
                     {
@@ -758,7 +758,7 @@ namespace TcIoTCommunicator
             {
                 model.PositionSliderEditing = false;
 
-                if (ReadOnly == false)
+                if (!ReadOnly)
                     WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nPositionRequest", model.PositionValue_SliderValue)));
             }
         }
@@ -779,7 +779,7 @@ namespace TcIoTCommunicator
             {
                 model.AngleSliderEditing = false;
 
-                if (ReadOnly == false)
+                if (!ReadOnly)
                     WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nAngleRequest", model.AngleValue_SliderValue)));
             }
         }
@@ -787,7 +787,7 @@ namespace TcIoTCommunicator
         [RelayCommand]
         public void BlindsWidgetModeClicked()
         {
-            if (Value is BlindsWidgetValueModel widgetValueModel && ReadOnly == false && widgetValueModel.IsModeChangeable == true)
+            if (Value is BlindsWidgetValueModel widgetValueModel && !ReadOnly && widgetValueModel.IsModeChangeable)
             {
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
@@ -804,7 +804,7 @@ namespace TcIoTCommunicator
         {
             if (Value is BlindsWidgetValueModel widgetValueModel)
             {
-                if (ReadOnly == false)
+                if (!ReadOnly)
                 {
                     // If the down flag is currently false, the up flag is cleared first, so this
                     // command never requests both directions at once. If the down flag is null,
@@ -823,7 +823,7 @@ namespace TcIoTCommunicator
 
             else if (Value is SimpleBlindsWidgetValueModel simpleWidgetValueModel)
             {
-                if (ReadOnly == false)
+                if (!ReadOnly)
                 {
                     if (simpleWidgetValueModel.PositionDown != null)
                     {
@@ -841,7 +841,7 @@ namespace TcIoTCommunicator
         {
             if (Value is BlindsWidgetValueModel widgetValueModel)
             {
-                if (ReadOnly == false)
+                if (!ReadOnly)
                 {
                     if (widgetValueModel.PositionUp != null)
                     {
@@ -856,7 +856,7 @@ namespace TcIoTCommunicator
             }
             else if (Value is SimpleBlindsWidgetValueModel simpleWidgetValueModel)
             {
-                if (ReadOnly == false)
+                if (!ReadOnly)
                 {
                     if (simpleWidgetValueModel.PositionUp != null)
                     {
@@ -872,7 +872,7 @@ namespace TcIoTCommunicator
 
         public void BlindsWidgetAngleDownClicked()
         {
-            if (Value is BlindsWidgetValueModel widgetValueModel && ReadOnly == false)
+            if (Value is BlindsWidgetValueModel widgetValueModel && !ReadOnly)
             {
                 // The angle pair follows the same rule as the position pair: clear the opposite
                 // flag before switching this one on.
@@ -888,7 +888,7 @@ namespace TcIoTCommunicator
         [RelayCommand]
         public void BlindsWidgetAngleUpClicked()
         {
-            if (Value is BlindsWidgetValueModel widgetValueModel && ReadOnly == false)
+            if (Value is BlindsWidgetValueModel widgetValueModel && !ReadOnly)
             {
                 if (widgetValueModel.AngleUp != null)
                 {
@@ -903,7 +903,7 @@ namespace TcIoTCommunicator
 
         public void PlugWidgetModeClicked()
         {
-            if (Value is PlugWidgetValueModel widgetValueModel && ReadOnly == false && widgetValueModel.IsModeChangeable == true)
+            if (Value is PlugWidgetValueModel widgetValueModel && !ReadOnly && widgetValueModel.IsModeChangeable)
             {
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
@@ -919,7 +919,7 @@ namespace TcIoTCommunicator
 
         public void AcWidgetModeClicked()
         {
-            if (Value is ACWidgetValueModel widgetValueModel && ReadOnly == false && widgetValueModel.IsModeChangeable == true)
+            if (Value is ACWidgetValueModel widgetValueModel && !ReadOnly && widgetValueModel.IsModeChangeable)
             {
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
@@ -936,7 +936,7 @@ namespace TcIoTCommunicator
         {
             // This uses a separate changeable flag and list for strength, and writes to
             // .sMode_Strength.
-            if (Value is ACWidgetValueModel widgetValueModel && ReadOnly == false && widgetValueModel.IsModeStrengthChangeable == true)
+            if (Value is ACWidgetValueModel widgetValueModel && !ReadOnly && widgetValueModel.IsModeStrengthChangeable)
             {
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
@@ -953,7 +953,7 @@ namespace TcIoTCommunicator
         {
             // This uses a separate changeable flag and list for lamella, and writes to
             // .sMode_Lamella.
-            if (Value is ACWidgetValueModel widgetValueModel && ReadOnly == false && widgetValueModel.IsModeLamellaChangeable == true)
+            if (Value is ACWidgetValueModel widgetValueModel && !ReadOnly && widgetValueModel.IsModeLamellaChangeable)
             {
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
@@ -982,15 +982,15 @@ namespace TcIoTCommunicator
             {
                 model.CurrentTemperatureSliderEditing = false;
 
-                if (ReadOnly == false)
-                    WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nTemperatureRequest", Convert.ToDouble(model.TemperatureRequest_SliderValue) / 10.0)));
+                if (!ReadOnly)
+                    WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nTemperatureRequest", model.TemperatureRequest_SliderValue / 10.0)));
             }
         }
 
         [RelayCommand]
         public void VentilationWidgetModeClicked()
         {
-            if (Value is VentilationWidgetValueModel widgetValueModel && ReadOnly == false && widgetValueModel.IsModeChangeable == true)
+            if (Value is VentilationWidgetValueModel widgetValueModel && !ReadOnly && widgetValueModel.IsModeChangeable)
             {
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
@@ -1018,7 +1018,7 @@ namespace TcIoTCommunicator
             {
                 model.CurrentValueSliderEditing = false;
 
-                if (ReadOnly == false)
+                if (!ReadOnly)
                     WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nValueRequest", model.ValueRequest_SliderValue)));
             }
         }
@@ -1026,7 +1026,7 @@ namespace TcIoTCommunicator
         [RelayCommand]
         public void TimeSwitchWidgetModeClicked()
         {
-            if (Value is TimeSwitchWidgetValueModel widgetValueModel && ReadOnly == false && widgetValueModel.IsModeChangeable == true)
+            if (Value is TimeSwitchWidgetValueModel widgetValueModel && !ReadOnly && widgetValueModel.IsModeChangeable)
             {
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
@@ -1228,7 +1228,7 @@ namespace TcIoTCommunicator
             if (Value is GeneralWidgetValueModel valueModel)
             {
                 valueModel.Value2SliderEditing = false;
-                if (ReadOnly == false)
+                if (!ReadOnly)
                     WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nValue2Request", valueModel.Value2_SliderValue)));
             }
         }
@@ -1248,7 +1248,7 @@ namespace TcIoTCommunicator
             if (Value is GeneralWidgetValueModel valueModel)
             {
                 valueModel.Value3SliderEditing = false;
-                if (ReadOnly == false)
+                if (!ReadOnly)
                     WeakReferenceMessenger.Default.Send(new TriggerSendCommandMessage(new KeyValuePair<string, object>($"{FullyQualifiedName}.nValue3Request", valueModel.Value3_SliderValue)));
             }
         }
@@ -1260,7 +1260,7 @@ namespace TcIoTCommunicator
         [RelayCommand]
         public void GeneralWidgetMode1Clicked()
         {
-            if (Value is GeneralWidgetValueModel widgetValueModel && ReadOnly == false && widgetValueModel.IsMode1Changeable == true)
+            if (Value is GeneralWidgetValueModel widgetValueModel && !ReadOnly && widgetValueModel.IsMode1Changeable)
             {
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
@@ -1275,7 +1275,7 @@ namespace TcIoTCommunicator
         [RelayCommand]
         public void GeneralWidgetMode2Clicked()
         {
-            if (Value is GeneralWidgetValueModel widgetValueModel && ReadOnly == false && widgetValueModel.IsMode2Changeable == true)
+            if (Value is GeneralWidgetValueModel widgetValueModel && !ReadOnly && widgetValueModel.IsMode2Changeable)
             {
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
@@ -1290,7 +1290,7 @@ namespace TcIoTCommunicator
         [RelayCommand]
         public void GeneralWidgetMode3Clicked()
         {
-            if (Value is GeneralWidgetValueModel widgetValueModel && ReadOnly == false && widgetValueModel.IsMode3Changeable == true)
+            if (Value is GeneralWidgetValueModel widgetValueModel && !ReadOnly && widgetValueModel.IsMode3Changeable)
             {
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
@@ -1304,7 +1304,7 @@ namespace TcIoTCommunicator
         [RelayCommand]
         public void GeneralWidgetValue2DownClicked()
         {
-            if (Value is GeneralWidgetValueModel widgetValueModel && ReadOnly == false)
+            if (Value is GeneralWidgetValueModel widgetValueModel && !ReadOnly)
             {
                 // Value2 and Value3 use the same paired up/down rule as the blinds: clear the
                 // opposite flag first, then send the negated state.
@@ -1321,7 +1321,7 @@ namespace TcIoTCommunicator
         [RelayCommand]
         public void GeneralWidgetValue2UpClicked()
         {
-            if (Value is GeneralWidgetValueModel widgetValueModel && ReadOnly == false)
+            if (Value is GeneralWidgetValueModel widgetValueModel && !ReadOnly)
             {
                 if (widgetValueModel.Value2Up != null)
                 {
@@ -1336,7 +1336,7 @@ namespace TcIoTCommunicator
         [RelayCommand]
         public void GeneralWidgetValue3DownClicked()
         {
-            if (Value is GeneralWidgetValueModel widgetValueModel && ReadOnly == false)
+            if (Value is GeneralWidgetValueModel widgetValueModel && !ReadOnly)
             {
                 if (widgetValueModel.Value3Down != null)
                 {
@@ -1351,7 +1351,7 @@ namespace TcIoTCommunicator
         [RelayCommand]
         public void GeneralWidgetValue3UpClicked()
         {
-            if (Value is GeneralWidgetValueModel widgetValueModel && ReadOnly == false)
+            if (Value is GeneralWidgetValueModel widgetValueModel && !ReadOnly)
             {
                 if (widgetValueModel.Value3Up != null)
                 {
