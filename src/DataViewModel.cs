@@ -1040,37 +1040,37 @@ namespace TcIoTCommunicator
 
 
         [RelayCommand]
-        public async Task DataModelTapped(DataModel value)
+        public async Task DataModelTapped(DataModel item)
         {
             // Items without a value cannot be shown or edited, so a tap on them does nothing.
-            if (value == null || value.Value == null)
+            if (item == null || item.Value == null)
                 return;
 
             if (GraphModeEnabled)
             {
                 // Only items that show a selection box can be picked for the graph. Tapping any
                 // other item in graph mode does nothing.
-                if (value.MultiSelectVisible)
+                if (item.MultiSelectVisible)
                 {
-                    value.IsSelected = !value.IsSelected;
+                    item.IsSelected = !item.IsSelected;
                     SwitchToggled();
                 }
                 return;
             }
 
-            if (value.Value is CustomUndefinedObject)
-                NavigationService.GetInstance().ShowAlert(Resources.Localization.LocalizationV2.LOCDataListDataUndefined, value.Value.ToString(), Resources.Localization.LocalizationV2.LOCOkButton);
-            else if (value.ValueType == DataModelValueType.NestedStruct)
-                await NavigationService.GetInstance().PushAsync(new DataView() { BindingContext = new DataViewModel(mqttService, DeviceName, StreamName, value.FullyQualifiedName), Title = value.DisplayName }, true);
-            else if (value.ValueType == DataModelValueType.Widget)
+            if (item.Value is CustomUndefinedObject)
+                NavigationService.GetInstance().ShowAlert(Resources.Localization.LocalizationV2.LOCDataListDataUndefined, item.Value.ToString(), Resources.Localization.LocalizationV2.LOCOkButton);
+            else if (item.ValueType == DataModelValueType.NestedStruct)
+                await NavigationService.GetInstance().PushAsync(new DataView() { BindingContext = new DataViewModel(mqttService, DeviceName, StreamName, item.FullyQualifiedName), Title = item.DisplayName }, true);
+            else if (item.ValueType == DataModelValueType.Widget)
             {
                 // Read-only widgets ignore taps entirely.
-                if (value.ReadOnly)
+                if (item.ReadOnly)
                     return;
 
                 // A tap toggles the widget's main on/off flag by sending its negation to the named
                 // member below the widget. Widgets listed with a bare break have no tap action.
-                switch (value.WidgetType)
+                switch (item.WidgetType)
                 {
                     case DataModelWidgetType.SimpleBlinds:
                         break;
@@ -1083,79 +1083,78 @@ namespace TcIoTCommunicator
                     case DataModelWidgetType.EnergyMonitoring:
                         break;
                     case DataModelWidgetType.Lighting:
-                        if (value.Value is LightingWidgetValueModel lightingValue)
-                            await SendRxCommand(value.FullyQualifiedName + ".bLight", !lightingValue.IsTurnedOn);
+                        if (item.Value is LightingWidgetValueModel lightingValue)
+                            await SendRxCommand(item.FullyQualifiedName + ".bLight", !lightingValue.IsTurnedOn);
                         break;
                     case DataModelWidgetType.RGBW:
-                        if (value.Value is RGBWidgetValueModel rgbwValue)
-                            await SendRxCommand(value.FullyQualifiedName + ".bLight", !rgbwValue.IsTurnedOn);
+                        if (item.Value is RGBWidgetValueModel rgbwValue)
+                            await SendRxCommand(item.FullyQualifiedName + ".bLight", !rgbwValue.IsTurnedOn);
                         break;
                     case DataModelWidgetType.LED:
-                        if (value.Value is Models.WidgetModels.LEDWidgetValueModel ledValue)
-                            await SendRxCommand(value.FullyQualifiedName + ".bOn", !ledValue.IsTurnedOn);
+                        if (item.Value is Models.WidgetModels.LEDWidgetValueModel ledValue)
+                            await SendRxCommand(item.FullyQualifiedName + ".bOn", !ledValue.IsTurnedOn);
                         break;
                     case DataModelWidgetType.Blinds:
-                        if (value.Value is BlindsWidgetValueModel blindsValue)
-                            await SendRxCommand(value.FullyQualifiedName + ".bActive", !blindsValue.Active);
+                        if (item.Value is BlindsWidgetValueModel blindsValue)
+                            await SendRxCommand(item.FullyQualifiedName + ".bActive", !blindsValue.Active);
                         break;
                     case DataModelWidgetType.Plug:
-                        if (value.Value is PlugWidgetValueModel plugValue)
-                            await SendRxCommand(value.FullyQualifiedName + ".bOn", !plugValue.IsTurnedOn);
+                        if (item.Value is PlugWidgetValueModel plugValue)
+                            await SendRxCommand(item.FullyQualifiedName + ".bOn", !plugValue.IsTurnedOn);
                         break;
                     case DataModelWidgetType.Ventilation:
-                        if (value.Value is VentilationWidgetValueModel ventilationValue)
-                            await SendRxCommand(value.FullyQualifiedName + ".bOn", !ventilationValue.IsTurnedOn);
+                        if (item.Value is VentilationWidgetValueModel ventilationValue)
+                            await SendRxCommand(item.FullyQualifiedName + ".bOn", !ventilationValue.IsTurnedOn);
                         break;
                     case DataModelWidgetType.TimeSwitch:
-                        if (value.Value is TimeSwitchWidgetValueModel timeSwitchValue)
-                            await SendRxCommand(value.FullyQualifiedName + ".bOn", !timeSwitchValue.IsTurnedOn);
+                        if (item.Value is TimeSwitchWidgetValueModel timeSwitchValue)
+                            await SendRxCommand(item.FullyQualifiedName + ".bOn", !timeSwitchValue.IsTurnedOn);
                         break;
                     case DataModelWidgetType.General:
-                        if (value.Value is GeneralWidgetValueModel generalValue)
-                            await SendRxCommand(value.FullyQualifiedName + ".bValue1", !generalValue.Value1);
+                        if (item.Value is GeneralWidgetValueModel generalValue)
+                            await SendRxCommand(item.FullyQualifiedName + ".bValue1", !generalValue.Value1);
                         break;
                     default:
                         break;
                 }
             }
-            else if (value.ReadOnly && value.Value is not string[])
-                NavigationService.GetInstance().ShowAlert(value.DisplayName, value.Value.ToString() + " " + value.Unit, Resources.Localization.LocalizationV2.LOCOkButton);
-            else if (value.Value is string)
+            else if (item.ReadOnly && item.Value is not string[])
+                NavigationService.GetInstance().ShowAlert(item.DisplayName, item.Value.ToString() + " " + item.Unit, Resources.Localization.LocalizationV2.LOCOkButton);
+            else if (item.Value is string)
             {
                 // The popup is built and shown on the main thread because this command may run
                 // after an await.
                 await MainThread.InvokeOnMainThreadAsync(() =>
                 {
-                    PromptPopup prompt = new PromptPopup(value.DisplayName, value.Value.ToString(), Resources.Localization.LocalizationV2.LOCOkButton, Resources.Localization.LocalizationV2.LOCCancelButton, Keyboard.Text);
-                    prompt.okButtonClicked += async (_, e) => await SendRxCommand(value.FullyQualifiedName, (e as PromptEventArgs).Text);
+                    PromptPopup prompt = new PromptPopup(item.DisplayName, item.Value.ToString(), Resources.Localization.LocalizationV2.LOCOkButton, Resources.Localization.LocalizationV2.LOCCancelButton, Keyboard.Text);
+                    prompt.okButtonClicked += async (_, e) => await SendRxCommand(item.FullyQualifiedName, (e as PromptEventArgs).Text);
                     NavigationService.GetInstance().ShowPopup(prompt);
                 });
             }
-            else if ((value.Value is int) || (value.Value is long))
+            else if ((item.Value is int) || (item.Value is long))
             {
-                PromptPopup prompt = new PromptPopup(value.DisplayName, value.Value.ToString(), Resources.Localization.LocalizationV2.LOCOkButton, Resources.Localization.LocalizationV2.LOCCancelButton, Keyboard.Numeric);
+                PromptPopup prompt = new PromptPopup(item.DisplayName, item.Value.ToString(), Resources.Localization.LocalizationV2.LOCOkButton, Resources.Localization.LocalizationV2.LOCCancelButton, Keyboard.Numeric);
                 prompt.okButtonClicked += async (_, e) =>
                 {
                     // Input is parsed as a double and truncated toward zero, so "12.7" is sent as
                     // 12 and "-3.9" as -3. Text that does not parse sends nothing.
                     if (double.TryParse((e as PromptEventArgs).Text, out double result))
-                        await SendRxCommand(value.FullyQualifiedName, (long)result);
+                        await SendRxCommand(item.FullyQualifiedName, (long)result);
                 };
                 NavigationService.GetInstance().ShowPopup(prompt);
             }
-            else if (value.Value is double)
+            else if (item.Value is double)
             {
-                PromptPopup prompt = new PromptPopup(value.DisplayName, value.Value.ToString(), Resources.Localization.LocalizationV2.LOCOkButton, Resources.Localization.LocalizationV2.LOCCancelButton, Keyboard.Numeric);
+                PromptPopup prompt = new PromptPopup(item.DisplayName, item.Value.ToString(), Resources.Localization.LocalizationV2.LOCOkButton, Resources.Localization.LocalizationV2.LOCCancelButton, Keyboard.Numeric);
                 prompt.okButtonClicked += async (_, e) =>
                 {
                     if (double.TryParse((e as PromptEventArgs).Text, out double result))
-                        await SendRxCommand(value.FullyQualifiedName, result);
+                        await SendRxCommand(item.FullyQualifiedName, result);
                 };
                 NavigationService.GetInstance().ShowPopup(prompt);
             }
-            else if (value.Value is bool)
+            else if (item.Value is bool boolValue)
             {
-                bool value2 = (bool)value.Value;
                 // The TRUE/FALSE action sheet is shown only when both quick-toggle settings are
                 // off. Otherwise a tap sends the inverse of the current value right away.
                 if (!Settings.ToggleBoolean && !Settings.DisplayBooleansAsSwitch)
@@ -1164,17 +1163,17 @@ namespace TcIoTCommunicator
                     {
                         // bool.TryParse ignores case, so "TRUE" and "FALSE" parse. Any other
                         // result, such as cancelling, sends nothing.
-                        if (bool.TryParse(await NavigationService.GetInstance().ShowActionSheet(value.DisplayName, new List<string>() { "TRUE", "FALSE" }, Resources.Localization.LocalizationV2.LOCCancelButton), out bool result))
-                            await SendRxCommand(value.FullyQualifiedName, result);
+                        if (bool.TryParse(await NavigationService.GetInstance().ShowActionSheet(item.DisplayName, new List<string>() { "TRUE", "FALSE" }, Resources.Localization.LocalizationV2.LOCCancelButton), out bool result))
+                            await SendRxCommand(item.FullyQualifiedName, result);
                     });
                 }
                 else
-                    await SendRxCommand(value.FullyQualifiedName, !value2);
+                    await SendRxCommand(item.FullyQualifiedName, !boolValue);
             }
-            else if (value.Value is string[] value2)
+            else if (item.Value is string[] items)
             {
                 // String arrays are shown read-only, with their items joined by commas.
-                NavigationService.GetInstance().ShowAlert(value.DisplayName, string.Join(", ", value2), Resources.Localization.LocalizationV2.LOCOkButton);
+                NavigationService.GetInstance().ShowAlert(item.DisplayName, string.Join(", ", items), Resources.Localization.LocalizationV2.LOCOkButton);
             }
         }
 
