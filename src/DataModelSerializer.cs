@@ -122,10 +122,10 @@ namespace TcIoTCommunicator
 
                 // Metadata is matched by the full identifierPath, so nested items need keys such
                 // as "Parent.Child" and not just the local key.
-                if (deserialized.internalMetaData != null)
+                if (deserialized.MetaData != null)
                 {
                     // Is item flagged For deletion in MetaData
-                    if (deserialized.internalMetaData.TryGetValue("deleted", out IDictionary<string, string> deletedItems))
+                    if (deserialized.MetaData.TryGetValue("deleted", out IDictionary<string, string> deletedItems))
                     {
                         // The "deleted" entry is read again for every value and overwrites the
                         // earlier result, so removable ends up as the key set of that entry. It
@@ -136,13 +136,13 @@ namespace TcIoTCommunicator
 
                     // Looks up the display name of the requested sub-struct under its full dotted
                     // path. A null entry leaves it empty, an entry without "iot.DisplayName" null.
-                    if (!string.IsNullOrEmpty(nestedStructName) && deserialized.internalMetaData.ContainsKey(nestedStructName))
+                    if (!string.IsNullOrEmpty(nestedStructName) && deserialized.MetaData.ContainsKey(nestedStructName))
                     {
-                        deserialized.internalMetaData[nestedStructName]?.TryGetValue("iot.DisplayName", out nestedDisplayName);
+                        deserialized.MetaData[nestedStructName]?.TryGetValue("iot.DisplayName", out nestedDisplayName);
                     }
 
                     // Meta data is supported, parse widget specific metadata
-                    foreach (var metaDataEntry in deserialized.internalMetaData)
+                    foreach (var metaDataEntry in deserialized.MetaData)
                     {
                         // Only the first metadata entry whose key equals identifierPath is
                         // applied, because the loop breaks after it. Every step below
@@ -311,7 +311,7 @@ namespace TcIoTCommunicator
                                     // The cast assumes the widget's value is a JSON object. A
                                     // scalar or null value with a widget type would throw
                                     // InvalidCastException here, or inside the widget parser.
-                                    var lightingWidgetData = SerializeLightingWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
+                                    var lightingWidgetData = SerializeLightingWidgetValue(identifierPath, (JObject)entry.Value, deserialized.MetaData, out displayName);
                                     // The widget's own sDisplayName overrides the metadata
                                     // "iot.DisplayName" set above, but only when it is not blank.
                                     if (!string.IsNullOrWhiteSpace(displayName))
@@ -324,7 +324,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "RGBW")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.RGBW;
-                                    var rgbWidgetData = SerializeRGBWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
+                                    var rgbWidgetData = SerializeRGBWidgetValue(identifierPath, (JObject)entry.Value, deserialized.MetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -335,7 +335,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "RGBWEL2564")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.LED;
-                                    var ledWidgetData = SerializeLEDWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
+                                    var ledWidgetData = SerializeLEDWidgetValue(identifierPath, (JObject)entry.Value, deserialized.MetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -346,7 +346,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "Blinds")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.Blinds;
-                                    var blindsWidgetData = SerializeBlindsWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
+                                    var blindsWidgetData = SerializeBlindsWidgetValue(identifierPath, (JObject)entry.Value, deserialized.MetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -357,7 +357,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "SimpleBlinds")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.SimpleBlinds;
-                                    var simpleBlindsWidgetData = SerializeSimpleBlindsWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
+                                    var simpleBlindsWidgetData = SerializeSimpleBlindsWidgetValue(identifierPath, (JObject)entry.Value, deserialized.MetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -368,7 +368,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "Plug")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.Plug;
-                                    var plugWidgetData = SerializePlugWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
+                                    var plugWidgetData = SerializePlugWidgetValue(identifierPath, (JObject)entry.Value, deserialized.MetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -379,7 +379,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "AC")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.AC;
-                                    var acWidgetData = SerializeACWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
+                                    var acWidgetData = SerializeACWidgetValue(identifierPath, (JObject)entry.Value, deserialized.MetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -390,7 +390,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "Ventilation")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.Ventilation;
-                                    var ventilationWidgetData = SerializeVentilationWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
+                                    var ventilationWidgetData = SerializeVentilationWidgetValue(identifierPath, (JObject)entry.Value, deserialized.MetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -401,7 +401,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "TimeSwitch")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.TimeSwitch;
-                                    var timeSwitchWidgetData = SerializeTimeSwitchWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
+                                    var timeSwitchWidgetData = SerializeTimeSwitchWidgetValue(identifierPath, (JObject)entry.Value, deserialized.MetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -414,14 +414,14 @@ namespace TcIoTCommunicator
                                     dataModel.Last().WidgetType = DataModelWidgetType.Chart;
                                     // The chart parser returns no display name; its title comes
                                     // from the metadata "iot.DisplayName" instead.
-                                    var chartWidgetData = SerializeChartWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData);
+                                    var chartWidgetData = SerializeChartWidgetValue(identifierPath, (JObject)entry.Value, deserialized.MetaData);
                                     dataModel.Last().Value = chartWidgetData;
                                 }
 
                                 else if (widgetType == "ChargingStation")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.ChargingStation;
-                                    var chargingStationWidgetData = SerializeChargingStationWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
+                                    var chargingStationWidgetData = SerializeChargingStationWidgetValue(identifierPath, (JObject)entry.Value, deserialized.MetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -432,7 +432,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "EnergyMonitoring")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.EnergyMonitoring;
-                                    var energyMonitoringWidgetData = SerializeEnergyMonitoringWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
+                                    var energyMonitoringWidgetData = SerializeEnergyMonitoringWidgetValue(identifierPath, (JObject)entry.Value, deserialized.MetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -443,7 +443,7 @@ namespace TcIoTCommunicator
                                 else if (widgetType == "General")
                                 {
                                     dataModel.Last().WidgetType = DataModelWidgetType.General;
-                                    var generalWidgetData = SerializeGeneralWidgetValue(identifierPath, (JObject)entry.Value, deserialized.internalMetaData, out displayName);
+                                    var generalWidgetData = SerializeGeneralWidgetValue(identifierPath, (JObject)entry.Value, deserialized.MetaData, out displayName);
                                     if (!string.IsNullOrWhiteSpace(displayName))
                                     {
                                         dataModel.Last().DisplayName = displayName;
@@ -476,10 +476,10 @@ namespace TcIoTCommunicator
         {
             // Empty nested struct name -> return  the top level object
             if (string.IsNullOrWhiteSpace(nestedStructName))
-                return json.internalValues;
+                return json.Values;
 
             // For a nested struct name, search recursively for the wanted substruct
-            foreach (var entry in json.internalValues)
+            foreach (var entry in json.Values)
             {
                 // Only top-level objects are candidates. A name whose first component is a scalar
                 // or array finds nothing.

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace TcIoTCommunicator;
 
 /// <summary>
-/// Shape of a data message; the Values and MetaData keys map to internally named dictionaries.
+/// Shape of a data message; the Values and MetaData keys map to the dictionaries of the same name.
 /// </summary>
 public class DataModelJson
 {
@@ -19,10 +19,10 @@ public class DataModelJson
     public bool ForceUpdate { get; set; }
 
     [JsonProperty("Values")]
-    public IDictionary<string, object> internalValues { get; set; }
+    public IDictionary<string, object> Values { get; set; }
 
     [JsonProperty("MetaData")]
-    public IDictionary<string, IDictionary<string, string>> internalMetaData { get; set; }
+    public IDictionary<string, IDictionary<string, string>> MetaData { get; set; }
 
 }
 
