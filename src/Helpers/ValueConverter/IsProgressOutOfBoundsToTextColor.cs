@@ -9,7 +9,7 @@ public class IsProgressOutOfBoundsToTextColor : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-		if (value != null && value is bool isProgressOutOfBounds)
+		if (value is bool isProgressOutOfBounds)
 		{
 			if (!isProgressOutOfBounds)
 			{
