@@ -61,13 +61,13 @@ public partial class DataView : ContentPage
 					},
 					Children =
 					{
-						At(Themed(Bound(new Helpers.Image2
+						At(Themed(Bound(new Helpers.TintedImage
 						{
 							VerticalOptions = LayoutOptions.Start,
 							HorizontalOptions = LayoutOptions.Center,
 							HeightRequest = 40,
 							WidthRequest = 40
-						}, Image.SourceProperty, "Value.IconSource"), Helpers.Image2.TintColorProperty, Colors.Black, Colors.White), column: 0, row: 0, rowSpan: 4),
+						}, Image.SourceProperty, "Value.IconSource"), Helpers.TintedImage.TintColorProperty, Colors.Black, Colors.White), column: 0, row: 0, rowSpan: 4),
 						At(new Grid
 						{
 							VerticalOptions = LayoutOptions.Start,

@@ -54,7 +54,7 @@ namespace TcIoTCommunicator
                     }
                 };
 
-                var icon = new Image2
+                var icon = new TintedImage
                 {
                     VerticalOptions = LayoutOptions.Start,
                     HorizontalOptions = LayoutOptions.Center,
@@ -67,7 +67,7 @@ namespace TcIoTCommunicator
                 // phase gauges; rows 4 and 5 use both columns and run under it.
                 Grid.SetRowSpan(icon, 4);
                 icon.SetBinding(Image.SourceProperty, new Binding("Value.IconSource"));
-                icon.SetAppThemeColor(Image2.TintColorProperty, Colors.Black, Colors.White);
+                icon.SetAppThemeColor(TintedImage.TintColorProperty, Colors.Black, Colors.White);
                 content.Children.Add(icon);
 
                 var titleGrid = new Grid

@@ -73,14 +73,14 @@ namespace TcIoTCommunicator
                 tapArea.Behaviors.Add(tapBehavior);
                 contentGrid.Children.Add(tapArea);
 
-                Image2 iconImage = new Image2();
+                TintedImage iconImage = new TintedImage();
                 Grid.SetColumn(iconImage, 0);
                 Grid.SetRow(iconImage, 0);
                 Grid.SetRowSpan(iconImage, 4);
                 iconImage.VerticalOptions = LayoutOptions.Start;
                 iconImage.HorizontalOptions = LayoutOptions.Center;
                 iconImage.SetBinding(Image.SourceProperty, new Binding("Value.IconSource"));
-                iconImage.SetAppThemeColor(Image2.TintColorProperty, Colors.Black, Colors.White);
+                iconImage.SetAppThemeColor(TintedImage.TintColorProperty, Colors.Black, Colors.White);
                 iconImage.HeightRequest = 40.0;
                 iconImage.WidthRequest = 40.0;
                 iconImage.InputTransparent = true;
@@ -137,12 +137,12 @@ namespace TcIoTCommunicator
                 modeBehavior.PressedOpacity = 0.4;
                 modeLayout.Behaviors.Add(modeBehavior);
 
-                Image2 expanderImage = new Image2();
+                TintedImage expanderImage = new TintedImage();
                 expanderImage.VerticalOptions = LayoutOptions.Center;
                 expanderImage.HorizontalOptions = LayoutOptions.Center;
                 expanderImage.Source = ImageSource.FromFile("ic_expander.png");
                 expanderImage.SetBinding(VisualElement.IsVisibleProperty, new Binding("Value.IsModeChangeable"));
-                expanderImage.SetAppThemeColor(Image2.TintColorProperty, Colors.Black, Colors.White);
+                expanderImage.SetAppThemeColor(TintedImage.TintColorProperty, Colors.Black, Colors.White);
                 expanderImage.HeightRequest = 15.0;
                 expanderImage.WidthRequest = 15.0;
                 modeLayout.Children.Add(expanderImage);

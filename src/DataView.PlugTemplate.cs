@@ -80,7 +80,7 @@ public partial class DataView
             touchArea.Behaviors.Add(tapBehavior);
             contentGrid.Children.Add(touchArea);
 
-            var icon = new Image2
+            var icon = new TintedImage
             {
                 VerticalOptions = LayoutOptions.Start,
                 HorizontalOptions = LayoutOptions.Center,
@@ -93,7 +93,7 @@ public partial class DataView
             // Spans both rows so the 40-unit icon sits beside the name and mode lines.
             Grid.SetRowSpan(icon, 4);
             icon.SetBinding(Image.SourceProperty, new Binding("Value.IconSource"));
-            icon.SetAppThemeColor(Image2.TintColorProperty, Colors.Black, Colors.White);
+            icon.SetAppThemeColor(TintedImage.TintColorProperty, Colors.Black, Colors.White);
             contentGrid.Children.Add(icon);
 
             var nameLabel = new Label
@@ -150,7 +150,7 @@ public partial class DataView
             modeBehavior.PressedOpacity = 0.4;
             modeLayout.Behaviors.Add(modeBehavior);
 
-            var expanderIcon = new Image2
+            var expanderIcon = new TintedImage
             {
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center,
@@ -159,7 +159,7 @@ public partial class DataView
                 WidthRequest = 15,
             };
             expanderIcon.SetBinding(VisualElement.IsVisibleProperty, new Binding("Value.IsModeChangeable"));
-            expanderIcon.SetAppThemeColor(Image2.TintColorProperty, Colors.Black, Colors.White);
+            expanderIcon.SetAppThemeColor(TintedImage.TintColorProperty, Colors.Black, Colors.White);
             modeLayout.Children.Add(expanderIcon);
 
             // A converter in the page resources takes precedence over the application-wide one; if

@@ -46,7 +46,7 @@ public partial class DataView : ContentPage
 		grid.RowDefinitions.Add(new RowDefinition(GridLength.Auto));
 		grid.RowDefinitions.Add(new RowDefinition(GridLength.Auto));
 
-		Image2 img = new Image2();
+		TintedImage img = new TintedImage();
 		Grid.SetColumn(img, 0);
 		Grid.SetRow(img, 0);
 		Grid.SetRowSpan(img, 3);
@@ -55,7 +55,7 @@ public partial class DataView : ContentPage
 		// Value is expected to expose IconSource, Progress and IsPositionSliderVisible; the
 		// bindings stay empty if it does not.
 		img.SetBinding(Image.SourceProperty, "Value.IconSource");
-		img.SetAppThemeColor(Image2.TintColorProperty, Colors.Black, Colors.White);
+		img.SetAppThemeColor(TintedImage.TintColorProperty, Colors.Black, Colors.White);
 		img.HeightRequest = 40;
 		img.WidthRequest = 40;
 

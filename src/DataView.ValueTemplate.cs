@@ -51,16 +51,16 @@ namespace TcIoTCommunicator {
             Grid.SetRowSpan(iconGrid, 3);
             iconGrid.SetBinding(VisualElement.IsVisibleProperty, new Binding("IconVisible"));
 
-            var tintedIcon = new Image2 { VerticalOptions = LayoutOptions.Center };
+            var tintedIcon = new TintedImage { VerticalOptions = LayoutOptions.Center };
             tintedIcon.SetBinding(Image.SourceProperty, new Binding("NestedStructIconSource"));
             tintedIcon.SetBinding(VisualElement.IsVisibleProperty, new Binding("IconIsMultiColor", converter: (IValueConverter)FindStaticResource("InvertedBoolConverter")));
-            tintedIcon.SetAppThemeColor(Image2.TintColorProperty, Colors.Black, Colors.White);
+            tintedIcon.SetAppThemeColor(TintedImage.TintColorProperty, Colors.Black, Colors.White);
             tintedIcon.HeightRequest = 40;
             tintedIcon.WidthRequest = 40;
             tintedIcon.Margin = new Thickness(0, 0, 10, 0);
             iconGrid.Children.Add(tintedIcon);
 
-            var multiColorIcon = new Image2 { VerticalOptions = LayoutOptions.Center };
+            var multiColorIcon = new TintedImage { VerticalOptions = LayoutOptions.Center };
             multiColorIcon.SetBinding(Image.SourceProperty, new Binding("NestedStructIconSource"));
             multiColorIcon.SetBinding(VisualElement.IsVisibleProperty, new Binding("IconIsMultiColor"));
             multiColorIcon.HeightRequest = 40;

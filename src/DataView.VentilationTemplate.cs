@@ -87,7 +87,7 @@ public partial class DataView : ContentPage
             tapArea.Behaviors.Add(tapBehavior);
             contentGrid.Children.Add(tapArea);
 
-            var iconImage = new Image2
+            var iconImage = new TintedImage
             {
                 VerticalOptions = LayoutOptions.Start,
                 HorizontalOptions = LayoutOptions.Center
@@ -98,7 +98,7 @@ public partial class DataView : ContentPage
             // column 1 and beyond.
             Grid.SetRowSpan(iconImage, 3);
             iconImage.SetBinding(Image.SourceProperty, new Binding("Value.IconSource"));
-            iconImage.SetAppThemeColor(Image2.TintColorProperty, Colors.Black, Colors.White);
+            iconImage.SetAppThemeColor(TintedImage.TintColorProperty, Colors.Black, Colors.White);
             iconImage.HeightRequest = 40;
             iconImage.WidthRequest = 40;
             // This is input-transparent so taps on the icon fall through to the tile-wide tap area
@@ -158,14 +158,14 @@ public partial class DataView : ContentPage
             modeBehavior.PressedOpacity = 0.4;
             modeLayout.Behaviors.Add(modeBehavior);
 
-            var expanderImage = new Image2
+            var expanderImage = new TintedImage
             {
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center,
                 Source = ImageSource.FromFile("ic_expander.png")
             };
             expanderImage.SetBinding(VisualElement.IsVisibleProperty, new Binding("Value.IsModeChangeable"));
-            expanderImage.SetAppThemeColor(Image2.TintColorProperty, Colors.Black, Colors.White);
+            expanderImage.SetAppThemeColor(TintedImage.TintColorProperty, Colors.Black, Colors.White);
             expanderImage.HeightRequest = 15;
             expanderImage.WidthRequest = 15;
             modeLayout.Children.Add(expanderImage);
@@ -325,7 +325,7 @@ public partial class DataView : ContentPage
             maximumLabel.Margin = new Thickness(0, 0, 0, -5);
             sliderGrid.Children.Add(maximumLabel);
 
-            var sliderMinImage = new Image2
+            var sliderMinImage = new TintedImage
             {
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center
@@ -333,7 +333,7 @@ public partial class DataView : ContentPage
             Grid.SetColumn(sliderMinImage, 0);
             sliderMinImage.SetBinding(Image.SourceProperty, new Binding("Value.SliderMinIconSource"));
             sliderMinImage.BackgroundColor = Colors.Transparent;
-            sliderMinImage.SetAppThemeColor(Image2.TintColorProperty, Colors.Black, Colors.White);
+            sliderMinImage.SetAppThemeColor(TintedImage.TintColorProperty, Colors.Black, Colors.White);
             sliderMinImage.HeightRequest = 25;
             sliderMinImage.WidthRequest = 25;
             sliderGrid.Children.Add(sliderMinImage);
@@ -377,7 +377,7 @@ public partial class DataView : ContentPage
             valueSlider.Behaviors.Add(dragCompletedBehavior);
             sliderGrid.Children.Add(valueSlider);
 
-            var sliderMaxImage = new Image2
+            var sliderMaxImage = new TintedImage
             {
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center
@@ -385,7 +385,7 @@ public partial class DataView : ContentPage
             Grid.SetColumn(sliderMaxImage, 2);
             sliderMaxImage.SetBinding(Image.SourceProperty, new Binding("Value.SliderMaxIconSource"));
             sliderMaxImage.BackgroundColor = Colors.Transparent;
-            sliderMaxImage.SetAppThemeColor(Image2.TintColorProperty, Colors.Black, Colors.White);
+            sliderMaxImage.SetAppThemeColor(TintedImage.TintColorProperty, Colors.Black, Colors.White);
             sliderMaxImage.HeightRequest = 25;
             sliderMaxImage.WidthRequest = 25;
             sliderGrid.Children.Add(sliderMaxImage);

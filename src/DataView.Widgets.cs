@@ -83,9 +83,9 @@ public partial class DataView
     {
         var row = WidgetRow("Value.IconSource", null, false, out var body);
         var decimalConverter = (IValueConverter)FindStaticResource("DecimalValueConverter");
-        var modeIcon = new Image2 { HeightRequest = 25, WidthRequest = 25 };
+        var modeIcon = new TintedImage { HeightRequest = 25, WidthRequest = 25 };
         modeIcon.SetBinding(Image.SourceProperty, "Value.AcModeIconSource");
-        modeIcon.SetBinding(Image2.TintColorProperty, "Value.AcModeIconColor");
+        modeIcon.SetBinding(TintedImage.TintColorProperty, "Value.AcModeIconColor");
         var current = Text("Value.CurrentTemperatureAndPrecision", decimalConverter);
         current.SetBinding(Label.TextColorProperty, new Binding("Value.OutOfBounds", converter: (IValueConverter)FindStaticResource("OutOfBoundsToTextColor")));
         var request = Visible(Line(new Label { Text = "→" }, Text("Value.TemperatureRequestAndPrecision", decimalConverter), Text("Value.Unit")), "Value.IsTemperatureRequestVisible");
@@ -187,10 +187,10 @@ public partial class DataView
         border.SetAppThemeColor(VisualElement.BackgroundColorProperty, Color.FromArgb("#E5E9EC"), Color.FromArgb("#333333"));
 
         var header = new Grid { ColumnSpacing = 5, ColumnDefinitions = { new(GridLength.Auto), new(GridLength.Star), new(GridLength.Auto), new(GridLength.Auto), new(GridLength.Auto) } };
-        var icon = new Image2 { HeightRequest = 40, WidthRequest = 40, IsVisible = iconPath != null };
+        var icon = new TintedImage { HeightRequest = 40, WidthRequest = 40, IsVisible = iconPath != null };
         if (iconPath != null)
             icon.SetBinding(Image.SourceProperty, iconPath);
-        icon.SetAppThemeColor(Image2.TintColorProperty, Colors.Black, Colors.White);
+        icon.SetAppThemeColor(TintedImage.TintColorProperty, Colors.Black, Colors.White);
         header.Add(icon, 0);
         var name = Text("DisplayName");
         name.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));

@@ -155,9 +155,9 @@ public partial class TwincatListView : ContentPage
 		disconnectedLabel.HorizontalTextAlignment = TextAlignment.Center;
 		disconnectedHeader.Children.Add(disconnectedLabel);
 
-		var expanderImage = new Image2();
+		var expanderImage = new TintedImage();
 		expanderImage.Source = ImageSource.FromFile("ic_expander.png");
-		expanderImage.SetValue(Image2.TintColorProperty, Colors.White);
+		expanderImage.SetValue(TintedImage.TintColorProperty, Colors.White);
 		expanderImage.Rotation = 0;
 		expanderImage.HorizontalOptions = LayoutOptions.End;
 		expanderImage.HeightRequest = 20;

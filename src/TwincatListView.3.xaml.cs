@@ -97,7 +97,7 @@ public partial class TwincatListView : ContentPage
 			? converter
 			: Application.Current?.Resources["InvertBoolConverter"]) as IValueConverter;
 
-		var tintedIcon = new Image2
+		var tintedIcon = new TintedImage
 		{
 			VerticalOptions = LayoutOptions.Center,
 			HorizontalOptions = LayoutOptions.Start,
@@ -114,10 +114,10 @@ public partial class TwincatListView : ContentPage
 		tintedIcon.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsIconMulticolor", converter: invertBoolConverter));
 		// Only the tinted icon gets a theme tint, black on light and white on dark. The multicolor
 		// icon keeps its own colors.
-		tintedIcon.SetAppThemeColor(Image2.TintColorProperty, Colors.Black, Colors.White);
+		tintedIcon.SetAppThemeColor(TintedImage.TintColorProperty, Colors.Black, Colors.White);
 		contentGrid.Children.Add(tintedIcon);
 
-		var multicolorIcon = new Image2
+		var multicolorIcon = new TintedImage
 		{
 			VerticalOptions = LayoutOptions.Center,
 			HorizontalOptions = LayoutOptions.Start,

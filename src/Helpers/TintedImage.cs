@@ -6,9 +6,9 @@ namespace TcIoTCommunicator.Helpers;
 /// An image whose icon is tinted with TintColor through the toolkit's IconTintColorBehavior. A null
 /// TintColor shows the icon in its own colours.
 /// </summary>
-public class Image2 : Image
+public class TintedImage : Image
 {
-    public static readonly BindableProperty TintColorProperty = BindableProperty.Create(nameof(TintColor), typeof(Color), typeof(Image2), null, propertyChanged: OnTintColorChanged);
+    public static readonly BindableProperty TintColorProperty = BindableProperty.Create(nameof(TintColor), typeof(Color), typeof(TintedImage), null, propertyChanged: OnTintColorChanged);
 
     public Color TintColor
     {
@@ -18,7 +18,7 @@ public class Image2 : Image
 
     private static void OnTintColorChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        var image = (Image2)bindable;
+        var image = (TintedImage)bindable;
 
         foreach (var behavior in image.Behaviors.OfType<IconTintColorBehavior>().ToList())
             image.Behaviors.Remove(behavior);
