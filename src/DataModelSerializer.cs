@@ -567,7 +567,7 @@ namespace TcIoTCommunicator
                     }
                     if (nLightMetadata.TryGetValue("iot.MinValue", out string minValue))
                     {
-                        // Double.Parse uses the current culture and throws on bad text, so
+                        // Double.Parse throws on bad text, so
                         // malformed limits abort the whole Serialize call rather than just this
                         // widget.
                         widgetValue.DataMinimum = Double.Parse(minValue, CultureInfo.InvariantCulture);
