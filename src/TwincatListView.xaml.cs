@@ -27,9 +27,9 @@ public partial class TwincatListView : ContentPage
         _ = ((Button)sender).RotateTo(rotated ? 0 : -72, 250);
         exFabButtonList.Animate("exFab",
             t => {
-                int hintoo = Convert.ToInt32(t * 30);
+                int step = Convert.ToInt32(t * 30);
                 // Closed: right margin goes -290 to 10; open: 0 to -300.
-                int target = rotated ? (hintoo * 10) * -1 : ((hintoo * 10) - 290);
+                int target = rotated ? (step * 10) * -1 : ((step * 10) - 290);
                 return new Thickness(0, 0, target, 0);
             },
             newThickness => exFabButtonList.Margin = newThickness,
