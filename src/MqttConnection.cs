@@ -15,7 +15,7 @@ using System.Threading.Tasks;
 namespace TcIoTCommunicator
 {
     /// <summary>
-    /// Wraps one MQTTnet client; Inititalize must run before Connect, Subscribe or Unsubscribe,
+    /// Wraps one MQTTnet client; Initialize must run before Connect, Subscribe or Unsubscribe,
     /// since those use the client and options it creates.
     /// </summary>
     public class MqttConnection
@@ -93,7 +93,7 @@ namespace TcIoTCommunicator
         /// Each call creates a new client and adds fresh event handlers to it; the previous client
         /// is replaced without being disconnected here.
         /// </summary>
-        public void Inititalize(string brokerAddress, int port, string clientId, string user, string userPassword, MqttSslProtocols encryption, X509Certificate2 caFile, X509Certificate2 pfxFile, bool AllowUntrusted, int timeout)
+        public void Initialize(string brokerAddress, int port, string clientId, string user, string userPassword, MqttSslProtocols encryption, X509Certificate2 caCertificate, X509Certificate2 clientCertificate, bool AllowUntrusted, int timeout)
         {
             try
             {
@@ -103,7 +103,7 @@ namespace TcIoTCommunicator
             {
             }
 
-            var o = new MqttClientOptionsBuilder()
+            var optionsBuilder = new MqttClientOptionsBuilder()
                 .WithTcpServer(brokerAddress, port, AddressFamily.Unspecified)
                 .WithClientId(clientId)
                 .WithCredentials(user, userPassword)
@@ -114,8 +114,8 @@ namespace TcIoTCommunicator
             // must match the SslProtocols flags.
             if (encryption != MqttSslProtocols.None)
             {
-                X509Certificate2Collection clientCertificates = pfxFile != null ? new X509Certificate2Collection() { pfxFile } : null;
-                X509Certificate2Collection trustChain = caFile != null ? new X509Certificate2Collection() { caFile } : null;
+                X509Certificate2Collection clientCertificates = clientCertificate != null ? new X509Certificate2Collection() { clientCertificate } : null;
+                X509Certificate2Collection trustChain = caCertificate != null ? new X509Certificate2Collection() { caCertificate } : null;
                 SslProtocols protocol = (SslProtocols)encryption;
 
                 var tlsOptionsBuilder = new MqttClientTlsOptionsBuilder()
@@ -142,10 +142,10 @@ namespace TcIoTCommunicator
                     return true;
                 });
 
-                o.WithTlsOptions(tlsOptionsBuilder.Build());
+                optionsBuilder.WithTlsOptions(tlsOptionsBuilder.Build());
             }
 
-            options = o.Build();
+            options = optionsBuilder.Build();
 
             mqtt.DisconnectedAsync += (args) =>
             {

@@ -269,11 +269,11 @@ public class MqttService
         disconnectedByUser |= IsConnected;
 
         // An empty path means no certificate is given.
-        var certificate = caFilePath != "" ? X509CertificateLoader.LoadCertificateFromFile(caFile) : null;
-        var certificate2 = pfxFilePath != "" ? X509CertificateLoader.LoadPkcs12FromFile(pfxFile, pfxPassword, X509KeyStorageFlags.DefaultKeySet) : null;
+        var caCertificate = caFilePath != "" ? X509CertificateLoader.LoadCertificateFromFile(caFile) : null;
+        var clientCertificate = pfxFilePath != "" ? X509CertificateLoader.LoadPkcs12FromFile(pfxFile, pfxPassword, X509KeyStorageFlags.DefaultKeySet) : null;
 
         // encryption must name an MqttSslProtocols member, or Enum.Parse throws.
-        mqtt.Inititalize(address, port, clientId, username, password, (MqttSslProtocols)Enum.Parse(typeof(MqttSslProtocols), encryption), certificate, certificate2, AllowUntrusted, timeout);
+        mqtt.Initialize(address, port, clientId, username, password, (MqttSslProtocols)Enum.Parse(typeof(MqttSslProtocols), encryption), caCertificate, clientCertificate, AllowUntrusted, timeout);
         // A result code of 0 from Connect means success.
         return await mqtt.Connect() == 0;
     }
