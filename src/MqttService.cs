@@ -62,7 +62,7 @@ public class MqttService
         // retained descriptions arrive. The wildcards match every device and stream Desc, so
         // retained descriptions arrive as DeviceAdded events once connected.
         ConnectionOpened?.Invoke(sender, e);
-        await mqtt.Subscribe(rootTopic + "/+/+/Desc", 1);
+        await mqtt.Subscribe(rootTopic + "/+/+/Desc", Constants.QoS);
     }
 
     /// <summary>
@@ -223,7 +223,7 @@ public class MqttService
         {
             // Published retained, so the machine gets this phone's push details even if it
             // connects later.
-            await mqtt.Publish($"{rootTopic}/{device.Name}/{device.StreamName}/Communicator/{Settings.DeviceId}" , JsonConvert.SerializeObject(pushInfos), 1, true);
+            await mqtt.Publish($"{rootTopic}/{device.Name}/{device.StreamName}/Communicator/{Settings.DeviceId}" , JsonConvert.SerializeObject(pushInfos), Constants.QoS, true);
         }
     }
 
@@ -231,7 +231,7 @@ public class MqttService
     {
         if (IsConnected)
         {
-            await mqtt.Publish($"{rootTopic}/{deviceName}/{streamName}/Communicator/{Settings.DeviceId}/active", "1", 1, false);
+            await mqtt.Publish($"{rootTopic}/{deviceName}/{streamName}/Communicator/{Settings.DeviceId}/active", "1", Constants.QoS, false);
         }
     }
 
@@ -239,7 +239,7 @@ public class MqttService
     {
         if (IsConnected)
         {
-            await mqtt.Publish($"{rootTopic}/{deviceName}/{streamName}/Communicator/{Settings.DeviceId}/heartbeat", "1", 1, false);
+            await mqtt.Publish($"{rootTopic}/{deviceName}/{streamName}/Communicator/{Settings.DeviceId}/heartbeat", "1", Constants.QoS, false);
         }
     }
 
@@ -250,7 +250,7 @@ public class MqttService
         {
             // The whole message is written back retained under its own guid, replacing the stored
             // one.
-            await mqtt.Publish($"{rootTopic}/{device.Name}/{device.StreamName}/Messages/{message.Guid}", JsonConvert.SerializeObject(message), 1, true);
+            await mqtt.Publish($"{rootTopic}/{device.Name}/{device.StreamName}/Messages/{message.Guid}", JsonConvert.SerializeObject(message), Constants.QoS, true);
         }
     }
 
@@ -282,7 +282,7 @@ public class MqttService
     {
         if (IsConnected)
         {
-            await mqtt.Subscribe($"{rootTopic}/{deviceName}/{streamName}/Desc/Icon", 1);
+            await mqtt.Subscribe($"{rootTopic}/{deviceName}/{streamName}/Desc/Icon", Constants.QoS);
         }
     }
 
@@ -290,7 +290,7 @@ public class MqttService
     {
         if (IsConnected)
         {
-            await mqtt.Subscribe($"{rootTopic}/{deviceName}/{streamName}/Messages/+", 1);
+            await mqtt.Subscribe($"{rootTopic}/{deviceName}/{streamName}/Messages/+", Constants.QoS);
         }
         else
         {
@@ -303,7 +303,7 @@ public class MqttService
     {
         if (IsConnected)
         {
-            await mqtt.Subscribe($"{rootTopic}/{deviceName}/{streamName}/Json/Tx/Data", 1);
+            await mqtt.Subscribe($"{rootTopic}/{deviceName}/{streamName}/Json/Tx/Data", Constants.QoS);
         }
     }
 
@@ -327,7 +327,7 @@ public class MqttService
     {
         if (IsConnected)
         {
-            await mqtt.Subscribe($"{rootTopic}/{deviceName}/{streamName}/Communicator/{Settings.DeviceId}/unreadMessages", 1);
+            await mqtt.Subscribe($"{rootTopic}/{deviceName}/{streamName}/Communicator/{Settings.DeviceId}/unreadMessages", Constants.QoS);
         }
     }
 
@@ -337,7 +337,7 @@ public class MqttService
         {
             // An empty retained publish clears the broker's stored message, which subscribers see
             // as MessageDeleted.
-            await mqtt.Publish($"{rootTopic}/{deviceName}/{streamName}/Messages/{guid}", "", 1, true);
+            await mqtt.Publish($"{rootTopic}/{deviceName}/{streamName}/Messages/{guid}", "", Constants.QoS, true);
         }
     }
 
@@ -346,7 +346,7 @@ public class MqttService
         if (IsConnected)
         {
             // Resets the retained unread count to "0" for this phone.
-            await mqtt.Publish($"{rootTopic}/{deviceName}/{streamName}/Communicator/{Settings.DeviceId}/unreadMessages", "0", 1, true);
+            await mqtt.Publish($"{rootTopic}/{deviceName}/{streamName}/Communicator/{Settings.DeviceId}/unreadMessages", "0", Constants.QoS, true);
         }
     }
 
@@ -355,7 +355,7 @@ public class MqttService
         if (IsConnected)
         {
             // Clearing the retained Desc makes every client raise DeviceDeleted for this stream.
-            await mqtt.Publish($"{rootTopic}/{deviceName}/{streamName}/Desc", "", 1, true);
+            await mqtt.Publish($"{rootTopic}/{deviceName}/{streamName}/Desc", "", Constants.QoS, true);
         }
     }
 
@@ -363,7 +363,7 @@ public class MqttService
     {
         if (IsConnected)
         {
-            await mqtt.Publish($"{rootTopic}/{deviceName}/{streamName}/Json/Tx/Data", "", 1, true);
+            await mqtt.Publish($"{rootTopic}/{deviceName}/{streamName}/Json/Tx/Data", "", Constants.QoS, true);
         }
     }
 
@@ -374,7 +374,7 @@ public class MqttService
         string json = JsonConvert.SerializeObject(new Dictionary<string, IDictionary<string, object>>() { { "Values", values } });
         if (IsConnected)
         {
-            await mqtt.Publish($"{rootTopic}/{deviceName}/{streamName}/Json/Rx/Data", json, 1, false);
+            await mqtt.Publish($"{rootTopic}/{deviceName}/{streamName}/Json/Rx/Data", json, Constants.QoS, false);
         }
     }
 
