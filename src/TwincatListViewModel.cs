@@ -338,9 +338,9 @@ namespace TcIoTCommunicator
                             {
                                 if (detailSubPage.Navigation.NavigationStack.FirstOrDefault() is SettingsView settingsPage)
                                 {
-                                    if (settingsPage.BindingContext is SettingsViewModel page)
+                                    if (settingsPage.BindingContext is SettingsViewModel settingsViewModel)
                                     {
-                                        page.LoadRecentConnection(connection);
+                                        settingsViewModel.LoadRecentConnection(connection);
                                         await CheckUpdatedSettingsAsync(false);
                                     }
                                 }
@@ -669,10 +669,10 @@ namespace TcIoTCommunicator
                     // collection, so bound views keep the same instance. If the list changes
                     // during the sort and IndexOf returns -1, Move throws and the sort is quietly
                     // skipped.
-                    List<DeviceModel> temp = [.. ListTwincat.OrderBy(x => x.Name)];
-                    for (int i = 0; i < temp.Count; i++)
+                    List<DeviceModel> sortedDevices = [.. ListTwincat.OrderBy(x => x.Name)];
+                    for (int i = 0; i < sortedDevices.Count; i++)
                     {
-                        ListTwincat.Move(ListTwincat.IndexOf(temp[i]), i);
+                        ListTwincat.Move(ListTwincat.IndexOf(sortedDevices[i]), i);
                     }
                 }
                 catch (Exception)
@@ -1034,16 +1034,15 @@ namespace TcIoTCommunicator
                     // This builds the back stack from the path. For example, "a.b.c" inserts the
                     // device view, then data pages for "a" and "a.b", all before the target page
                     // for "a.b.c".
-                    string tempPath = "";
+                    string partialPath = "";
                     foreach (string section in dataPath.Split("."))
                     {
-                        string topath = tempPath == "" ? section : string.Join(".", [tempPath, section]);
-                        tempPath = topath;
-                        if (tempPath != dataPath)
+                        partialPath = partialPath == "" ? section : string.Join(".", [partialPath, section]);
+                        if (partialPath != dataPath)
                         {
                             DataView newPage = new()
                             {
-                                BindingContext = new DataViewModel(mqttService, device.Name, device.StreamName, tempPath)
+                                BindingContext = new DataViewModel(mqttService, device.Name, device.StreamName, partialPath)
                             };
                             NavigationService.GetInstance().InsertPageBefore(newPage, targetPage);
                         }
@@ -1066,11 +1065,11 @@ namespace TcIoTCommunicator
             List<DataModel> dataList = [];
             // monitoringData is "name?display name" pairs joined by "~". An element without "?"
             // shows its name as display name, as a value without one does on the data page.
-            string[] subset = monitoringData.Split("~");
-            foreach (string element in subset)
+            string[] elements = monitoringData.Split("~");
+            foreach (string element in elements)
             {
-                string[] subelement = element.Split("?");
-                dataList.Add(new DataModel(subelement[0], string.Empty, subelement.Length > 1 ? subelement[1] : subelement[0], subelement[0]));
+                string[] nameAndDisplayName = element.Split("?");
+                dataList.Add(new DataModel(nameAndDisplayName[0], string.Empty, nameAndDisplayName.Length > 1 ? nameAndDisplayName[1] : nameAndDisplayName[0], nameAndDisplayName[0]));
             }
 
             MainThread.BeginInvokeOnMainThread(async () =>
@@ -1103,16 +1102,15 @@ namespace TcIoTCommunicator
                     if (!string.IsNullOrWhiteSpace(dataPath))
                     {
                         //show all data pathes in navigation stack as data pages
-                        string tempPathD = "";
+                        string partialPath = "";
                         foreach (string section in dataPath.Split("."))
                         {
-                            string toPathD = tempPathD == "" ? section : string.Join(".", [tempPathD, section]);
-                            tempPathD = toPathD;
-                            if (tempPathD != dataPath)
+                            partialPath = partialPath == "" ? section : string.Join(".", [partialPath, section]);
+                            if (partialPath != dataPath)
                             {
                                 DataView newDataPage = new()
                                 {
-                                    BindingContext = new DataViewModel(mqttService, device.Name, device.StreamName, tempPathD)
+                                    BindingContext = new DataViewModel(mqttService, device.Name, device.StreamName, partialPath)
                                 };
                                 NavigationService.GetInstance().InsertPageBefore(newDataPage, targetPage);
                             }
