@@ -12,7 +12,7 @@ public class DeviceModel : ObservableObject
     private DateTime timestamp;
     private string online = Resources.Localization.LocalizationV2.LOCTcListStatusNotAvailable;
     private string icon = "Default";
-    private byte[] _customIcon = null;
+    private byte[] customIconBytes = null;
     private string customIcon = null;
     private string permittedUsers = "*";
     private int unreadAlarms = 0;
@@ -117,7 +117,7 @@ public class DeviceModel : ObservableObject
             {
                 // The decoded bytes are cached once here; a string that is not valid Base64 throws
                 // a FormatException from this setter before either field changes.
-                _customIcon = value != null ? Convert.FromBase64String(value) : null;
+                customIconBytes = value != null ? Convert.FromBase64String(value) : null;
                 customIcon = value;
                 OnPropertyChanged(nameof(CustomIcon));
                 OnPropertyChanged(nameof(IconSource1));
@@ -127,7 +127,7 @@ public class DeviceModel : ObservableObject
                 // icon, matching what the Icon setter would have set.
                 if (value == null)
                 {
-                    IsIconMulticolor = Icon == "TwinCAT" || Icon == "Default" ? true : false;
+                    IsIconMulticolor = Icon == "TwinCAT" || Icon == "Default";
                 }
             }
         }
@@ -162,7 +162,7 @@ public class DeviceModel : ObservableObject
                 // each load builds a fresh stream over the cached bytes.
                 try // try to parse the content as a image
                 {
-                    return ImageSource.FromStream(() => new MemoryStream(_customIcon));
+                    return ImageSource.FromStream(() => new MemoryStream(customIconBytes));
                 }
                 catch (Exception) // fallback icon for unsupported images
                 {
@@ -188,7 +188,7 @@ public class DeviceModel : ObservableObject
             {
                 try // try to parse the content as a image
                 {
-                    return ImageSource.FromStream(() => new MemoryStream(_customIcon));
+                    return ImageSource.FromStream(() => new MemoryStream(customIconBytes));
                 }
                 catch (Exception) // fallback icon for unsupported images
                 {
