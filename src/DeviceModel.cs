@@ -65,8 +65,8 @@ public class DeviceModel : ObservableObject
             {
                 icon = value;
                 OnPropertyChanged(nameof(Icon));
-                OnPropertyChanged(nameof(IconSource1));
-                OnPropertyChanged(nameof(IconSource2));
+                OnPropertyChanged(nameof(TintedIconSource));
+                OnPropertyChanged(nameof(MulticolorIconSource));
                 // A custom icon decides its own colouring, so the multicolor flag only follows the
                 // named icon while no custom icon is set.
                 if (CustomIcon == null)
@@ -120,8 +120,8 @@ public class DeviceModel : ObservableObject
                 customIconBytes = value != null ? Convert.FromBase64String(value) : null;
                 customIcon = value;
                 OnPropertyChanged(nameof(CustomIcon));
-                OnPropertyChanged(nameof(IconSource1));
-                OnPropertyChanged(nameof(IconSource2));
+                OnPropertyChanged(nameof(TintedIconSource));
+                OnPropertyChanged(nameof(MulticolorIconSource));
 
                 // Clearing the custom icon restores the multicolor flag derived from the named
                 // icon, matching what the Icon setter would have set.
@@ -152,7 +152,7 @@ public class DeviceModel : ObservableObject
     /// entry, so that entry must exist in the icon table.
     /// </summary>
     [JsonIgnore]
-    public ImageSource IconSource1
+    public ImageSource TintedIconSource
     {
         get
         {
@@ -180,7 +180,7 @@ public class DeviceModel : ObservableObject
 
 
     [JsonIgnore]
-    public ImageSource IconSource2
+    public ImageSource MulticolorIconSource
     {
         get
         {

@@ -107,7 +107,7 @@ public partial class TwincatListView : ContentPage
 		};
 		// A span of 4 on a three-row grid is allowed; the icon covers every row either way.
 		Grid.SetRowSpan(tintedIcon, 4);
-		tintedIcon.SetBinding(Image.SourceProperty, new Binding("IconSource1"));
+		tintedIcon.SetBinding(Image.SourceProperty, new Binding("TintedIconSource"));
 		// The tinted and multicolor icons share one cell and are switched by IsIconMulticolor, so
 		// only one shows at a time. Without the converter the tinted icon would show together with
 		// the multicolor one.
@@ -126,7 +126,7 @@ public partial class TwincatListView : ContentPage
 			Margin = new Thickness(0)
 		};
 		Grid.SetRowSpan(multicolorIcon, 4);
-		multicolorIcon.SetBinding(Image.SourceProperty, new Binding("IconSource2"));
+		multicolorIcon.SetBinding(Image.SourceProperty, new Binding("MulticolorIconSource"));
 		multicolorIcon.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsIconMulticolor"));
 		contentGrid.Children.Add(multicolorIcon);
 
