@@ -38,7 +38,7 @@ public partial class QrPreviewPopup : CommunityToolkit.Maui.Views.Popup
 
     }
 
-    private void Button_Clicked(object sender, EventArgs e)
+    private void ExportButton_Clicked(object sender, EventArgs e)
     {
         ShareFileRequest request = new ShareFileRequest
         {
@@ -50,7 +50,7 @@ public partial class QrPreviewPopup : CommunityToolkit.Maui.Views.Popup
         Share.RequestAsync(request);
     }
 
-    private void Button_Clicked_1(object sender, EventArgs e)
+    private void CopyUrlButton_Clicked(object sender, EventArgs e)
     {
         Clipboard.SetTextAsync(qrCodeString);
         // The toast shows right after the copy starts, not once the clipboard write finishes.
