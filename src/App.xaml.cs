@@ -7,7 +7,7 @@ namespace TcIoTCommunicator
     public partial class App : Microsoft.Maui.Controls.Application
     {
         private Page mainView;
-        private FingerprintView fingerprintV;
+        private FingerprintView fingerprintView;
         private NavigationPage fingerprintPage;
         /// <summary>
         /// True while the fingerprint view is on screen. It is used to skip sleep handling and to
@@ -68,22 +68,22 @@ namespace TcIoTCommunicator
 
             // Built up front even when fingerprint login shows first, so that OpenMainView can
             // place it later without creating a new view.
-            mainView = Constants.TabletMode ? new MainViewTablet() : (Page)new MainView();
+            mainView = Constants.TabletMode ? new MainViewTablet() : new MainView();
 
 
             if (Settings.UseFingerprint)
             {
-                fingerprintV = new FingerprintView();
-                fingerprintPage = new NavigationPage(fingerprintV)
+                fingerprintView = new FingerprintView();
+                fingerprintPage = new NavigationPage(fingerprintView)
                 {
                     BarBackgroundColor = Constants.Color_PrivalixRed,
                     BarTextColor = Colors.White,
                 };
                 // Appearing and Disappearing track the login screen, so OnSleep and shortcut
                 // handling can tell when login is still in progress.
-                fingerprintV.Appearing += (object? sender, EventArgs e) => { isAuthenticating = true; };
-                fingerprintV.Disappearing += (object? sender, EventArgs e) => { isAuthenticating = false; };
-                fingerprintV.Authorized += (object? sender, EventArgs e) =>
+                fingerprintView.Appearing += (object? sender, EventArgs e) => { isAuthenticating = true; };
+                fingerprintView.Disappearing += (object? sender, EventArgs e) => { isAuthenticating = false; };
+                fingerprintView.Authorized += (object? sender, EventArgs e) =>
                 {
                     // The main view must be in Windows[0] before a pending shortcut is processed,
                     // because CheckForAppActionRequest inspects that page.
@@ -263,8 +263,8 @@ namespace TcIoTCommunicator
                     {
                         // On tablets the settings view model is expected at the root of the detail
                         // stack.
-                        if (Windows[0].Page is MainViewTablet projectExplorerSplitView &&
-                            projectExplorerSplitView is not null && (Windows[0].Page as MainViewTablet).Detail.Navigation.NavigationStack.Count > 0 &&
+                        if (Windows[0].Page is MainViewTablet mainViewTablet &&
+                            mainViewTablet is not null && (Windows[0].Page as MainViewTablet).Detail.Navigation.NavigationStack.Count > 0 &&
                             (Windows[0].Page as MainViewTablet).Detail.Navigation.NavigationStack[0].BindingContext is SettingsViewModel settingsViewModel)
                         {
                             await settingsViewModel.ScanQrCodeClicked();
@@ -298,8 +298,8 @@ namespace TcIoTCommunicator
                 {
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
-                        if (Windows[0].Page is MainViewTablet projectExplorerSplitView &&
-                            projectExplorerSplitView is not null)
+                        if (Windows[0].Page is MainViewTablet mainViewTablet &&
+                            mainViewTablet is not null)
                         {
                             // Prepare the settings page with the connection details from recent connections and try to connect with the twincat
                             if ((Windows[0].Page as MainViewTablet).Detail.Navigation.NavigationStack.Count > 0 &&
