@@ -20,7 +20,7 @@ public class AppOpenedByUrlMessage : ValueChangedMessage<string[]>
     /// </summary>
     public static string[] ParseNavigationLink(string qrCodeData)
     {
-        if (qrCodeData.Split("://")[0].Equals("tciotcommunicator") &&
+        if (qrCodeData.Split("://")[0].Equals(Constants.CustomUrlAppScheme) &&
             qrCodeData.Contains("/navigate"))
         {
             string navigateDevice = "";
