@@ -127,7 +127,7 @@ public partial class TwincatListView : ContentPage
 		bottomStack.Children.Add(exFabButtonList);
 
 		exFab.ImageSource = ImageSource.FromFile("ic_star_white_36pt.png");
-		exFab.BackgroundColor = new Color(0.9372549f, 0f, 0f, 1f);
+		exFab.BackgroundColor = Constants.Color_PrivalixRed;
 		exFab.HorizontalOptions = LayoutOptions.End;
 		exFab.VerticalOptions = LayoutOptions.End;
 		exFab.Margin = new Thickness(10);
@@ -195,6 +195,6 @@ public partial class TwincatListView : ContentPage
 	/// change.
 	/// </summary>
 	private static object ProvideTranslation(string key) {
-		return ((IMarkupExtension)new TranslationExtension { Text = key }).ProvideValue(null);
+		return new TranslationExtension { Text = key }.ProvideValue(null);
 	}
 }
