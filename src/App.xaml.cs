@@ -264,8 +264,8 @@ namespace TcIoTCommunicator
                         // On tablets the settings view model is expected at the root of the detail
                         // stack.
                         if (Windows[0].Page is MainViewTablet mainViewTablet &&
-                            mainViewTablet is not null && (Windows[0].Page as MainViewTablet).Detail.Navigation.NavigationStack.Count > 0 &&
-                            (Windows[0].Page as MainViewTablet).Detail.Navigation.NavigationStack[0].BindingContext is SettingsViewModel settingsViewModel)
+                            mainViewTablet is not null && mainViewTablet.Detail.Navigation.NavigationStack.Count > 0 &&
+                            mainViewTablet.Detail.Navigation.NavigationStack[0].BindingContext is SettingsViewModel settingsViewModel)
                         {
                             await settingsViewModel.ScanQrCodeClicked();
                         }
@@ -302,13 +302,13 @@ namespace TcIoTCommunicator
                             mainViewTablet is not null)
                         {
                             // Prepare the settings page with the connection details from recent connections and try to connect with the twincat
-                            if ((Windows[0].Page as MainViewTablet).Detail.Navigation.NavigationStack.Count > 0 &&
-                                (Windows[0].Page as MainViewTablet).Detail.Navigation.NavigationStack[0].BindingContext is SettingsViewModel settingsViewModel)
+                            if (mainViewTablet.Detail.Navigation.NavigationStack.Count > 0 &&
+                                mainViewTablet.Detail.Navigation.NavigationStack[0].BindingContext is SettingsViewModel settingsViewModel)
                                 settingsViewModel.LoadRecentConnection(connection);
 
                             // Automatically refresh TreeView
-                            if ((Windows[0].Page as MainViewTablet).Flyout.Navigation.NavigationStack.Count > 0 &&
-                                (Windows[0].Page as MainViewTablet).Flyout.Navigation.NavigationStack[0].BindingContext is TwincatListViewModel twincatListViewModel && twincatListViewModel.RefreshCommand.CanExecute(null))
+                            if (mainViewTablet.Flyout.Navigation.NavigationStack.Count > 0 &&
+                                mainViewTablet.Flyout.Navigation.NavigationStack[0].BindingContext is TwincatListViewModel twincatListViewModel && twincatListViewModel.RefreshCommand.CanExecute(null))
                             {
                                 twincatListViewModel.RefreshCommand.Execute(null);
                             }
