@@ -485,7 +485,7 @@ public partial class DataView : ContentPage
 			// value rather than a binding. A label therefore keeps the language that was active at
 			// that moment. ProvideValue is passed null, so the extension must not depend on a
 			// service provider.
-			label.SetValue(Label.TextProperty, ((IMarkupExtension)new TranslationExtension { Text = key }).ProvideValue(null));
+			label.SetValue(Label.TextProperty, new TranslationExtension { Text = key }.ProvideValue(null));
 			return label;
 		}
 

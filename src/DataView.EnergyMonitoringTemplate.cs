@@ -334,7 +334,7 @@ namespace TcIoTCommunicator
                 // The translation extension is run directly with a null service provider, so the
                 // text is fixed when the card is built and will not follow a later language change
                 // on this card.
-                object text = ((IMarkupExtension)new TranslationExtension { Text = key }).ProvideValue(null);
+                object text = new TranslationExtension { Text = key }.ProvideValue(null);
                 label.SetValue(Label.TextProperty, text);
                 return label;
             }

@@ -206,7 +206,7 @@ public partial class DataView : ContentPage
 	/// change.
 	/// </summary>
 	private static object ProvideTranslation(string key) {
-		return ((IMarkupExtension)new TranslationExtension { Text = key }).ProvideValue(null);
+		return new TranslationExtension { Text = key }.ProvideValue(null);
 	}
 
 	/// <summary>

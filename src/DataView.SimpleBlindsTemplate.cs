@@ -141,7 +141,7 @@ public partial class DataView : ContentPage
 		Label buttonLabel = new Label();
 		// The translation markup extension is called directly in code, so the label text is
 		// resolved once when the template is built and does not follow a later language change.
-		buttonLabel.SetValue(Label.TextProperty, ((IMarkupExtension)new TranslationExtension { Text = translationKey }).ProvideValue(null!));
+		buttonLabel.SetValue(Label.TextProperty, new TranslationExtension { Text = translationKey }.ProvideValue(null));
 		buttonLabel.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
 		buttonLabel.BackgroundColor = new Microsoft.Maui.Graphics.Color(0.4f, 0.4f, 0.4f, 1.0f);
 		buttonLabel.TextColor = Microsoft.Maui.Graphics.Colors.White;
