@@ -205,6 +205,8 @@ namespace TcIoTCommunicator
                                 dataModel.Last().Unit = unit;
                             }
 
+                            // Without the key the item stays as created: writable, or read-only
+                            // for an array-error row.
                             if (metaDataEntry.Value.TryGetValue("iot.ReadOnly", out string readOnly))
                             {
                                 // Only a case-insensitive "true" makes the item read-only; any
@@ -212,12 +214,6 @@ namespace TcIoTCommunicator
                                 // HideReadOnlyIcons setting is on.
                                 dataModel.Last().ReadOnly = readOnly.Equals("true", StringComparison.CurrentCultureIgnoreCase);
                                 dataModel.Last().ShowReadOnly = dataModel.Last().ReadOnly && !Settings.HideReadOnlyIcons;
-                            }
-                            else if (dataModel.Last().Value as string != LocalizationV2.LOCDataSerializeArrayError)
-                            {
-                                // Without the key the item is writable; the array-error rows keep
-                                // the ReadOnly flag they were created with.
-                                dataModel.Last().ReadOnly = false;
                             }
 
                             // The progress bar needs both limits. With only one of them,
