@@ -274,8 +274,8 @@ public class ChargingStationWidgetValueModel : INotifyPropertyChanged
 
 	public ChargingStationWidgetValueModel()
 	{
-		// The handler captures this instance; the singleton helper holds it weakly. IconSource itself never changes, and the notice only makes bindings
-		// read it again.
+		// The handler captures this instance; the singleton helper holds it weakly. IconSource
+		// itself never changes, and the notice only makes bindings read it again.
 		AppThemeHelper.Instance.ThemeChanged += (_, _) => OnPropertyChanged(nameof(IconSource));
 	}
 

@@ -1,5 +1,6 @@
 // Stand-in for LiveChartsCore.SkiaSharpView.Maui.PieChart (package not served here): holds what
-// the energy-monitoring gauges (DataView.ChargingStationTemplate/.EnergyMonitoringTemplate) bind and set; nothing is drawn (no renderer here).
+// the energy-monitoring gauges (DataView.ChargingStationTemplate/.EnergyMonitoringTemplate) bind
+// and set; nothing is drawn (no renderer here).
 using LiveChartsCore;
 
 namespace LiveChartsCore.SkiaSharpView.Maui;

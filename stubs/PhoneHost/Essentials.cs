@@ -129,8 +129,6 @@ public class HostSecureStorage(string file) : ISecureStorage
 {
 	readonly HostPreferences values = new(file);
 
-	public string FilePath => file;
-
 	public Task<string> GetAsync(string key) => Task.FromResult(values.Get<string>(key, null));
 
 	public Task SetAsync(string key, string value)

@@ -47,7 +47,6 @@ public static class Host
 
 	public static HostOptions Options { get; private set; }
 	public static HostPreferences Preferences { get; private set; }
-	public static HostSecureStorage SecureStorage { get; private set; }
 	public static HostFileSystem FileSystem { get; private set; }
 	public static HostAppActions AppActions { get; private set; }
 	public static HostClipboard Clipboard { get; } = new();
@@ -110,12 +109,11 @@ public static class Host
 	{
 		Options = options ??= new HostOptions();
 		Preferences = new HostPreferences(options.PrefsFile ?? Path.Combine(options.DataFolder, "preferences.json"));
-		SecureStorage = new HostSecureStorage(Path.Combine(options.DataFolder, "securestorage.json"));
 		FileSystem = new HostFileSystem(options.DataFolder, options.PackageFolder);
 		AppActions = new HostAppActions();
 		DeviceInfo = new HostDeviceInfo(options.Tablet);
 		Loop.Install();
-		Essentials.Install(Preferences, SecureStorage, FileSystem, AppActions, Clipboard, FilePicker, DeviceInfo);
+		Essentials.Install(Preferences, new HostSecureStorage(Path.Combine(options.DataFolder, "securestorage.json")), FileSystem, AppActions, Clipboard, FilePicker, DeviceInfo);
 		Loop.UnhandledException -= OnUnhandled;
 		Loop.UnhandledException += OnUnhandled;
 		Loop.AfterEachAction = Refresh;
